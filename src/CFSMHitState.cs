@@ -1,0 +1,29 @@
+using UnityEngine;
+using XLua;
+
+/// <summary>
+/// 这个类是用于PlayerController状态的信息
+/// </summary>
+[Hotfix(HotfixFlag.Stateless)]
+public class CFSMHitState : CFSMStateTemplate<CPlayerBase>
+{
+    public CFSMHitState(PlayerState_Enum State, CPlayerBase Player) : base(State, Player)
+    {
+
+    }
+
+    public override void OnStateEnter(params object[] args)
+    {
+        base.OnStateEnter(args);
+    }
+
+    public override void OnStateStay()
+    {
+        base.OnStateStay();
+    }
+
+    public override void OnStateExit()
+    {
+        base.OnStateExit();
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using XLua;
+
+/// <summary>
+/// 这个类是用于PlayerController状态的信息
+/// </summary>
+[Hotfix(HotfixFlag.Stateless)]
+public class CFSMSkillState : CFSMStateTemplate<CPlayerBase>
+{
+    public CFSMSkillState(PlayerState_Enum State, CPlayerBase Player) : base(State, Player)
+    {
+
+    }
+
+    public override bool TranslateStateCondition()
+    {
+        return true;
+    }
+
+    public override void OnStateEnter(params object[] args)
+    {
+        base.OnStateEnter(args);
+    }
+
+    public override void OnStateStay()
+    {
+        base.OnStateStay();
+    }
+
+    public override void OnStateExit()
+    {
+        base.OnStateExit();
+    }
+}

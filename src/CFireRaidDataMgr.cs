@@ -1,0 +1,73 @@
+/*
+ * Loads the raid table into a dictionary keyed by byte raid id and hands out single entries or the
+ * whole table.
+ */
+using System;
+using System.Collections.Generic;
+using XLua;
+
+[Hotfix(HotfixFlag.Stateless)]
+public class CFireRaidData
+{
+    public byte ID;
+    public byte MaxMemberNum;
+    public UInt32 RaidHp;
+    public byte  RewardType;
+    public UInt32 RewardValue;
+    public byte MedalReward;
+    public Int16 LimitTime;
+    public float MedalAddHpRate;
+    public float MedalAddCoinRate;
+}
+[Hotfix(HotfixFlag.Stateless)]
+public class CFireRaidDataMgr
+{
+    Dictionary<byte,CFireRaidData> RaidDataDictionary = new Dictionary<byte, CFireRaidData>();
+    public void LoadFireRaidDataFile()
+    {
+        List<string[]> rows;
+        CReadCsvBase.ReaderCsvDataFromAB(GameDefine.CsvAssetBundle, "FireRaidCsv.txt", out rows);
+        int LineCount = rows.Count;
+        CFireRaidData NewFardData = null;
+
+        for (int i = 2; i < LineCount; ++i)
+        {
+            NewFardData = new CFireRaidData();
+            
+            // Unparsable or out-of-range numbers become 0, so an id above 255 maps to 0 and can
+            // collide on Add, which throws on a repeated id.
+            byte.TryParse(rows[i][0], out NewFardData.ID);
+            byte.TryParse(rows[i][1], out NewFardData.MaxMemberNum);
+            UInt32.TryParse(rows[i][2], out NewFardData.RaidHp);
+            byte.TryParse(rows[i][3], out NewFardData.RewardType);
+            UInt32.TryParse(rows[i][4], out NewFardData.RewardValue);
+            byte.TryParse(rows[i][5], out NewFardData.MedalReward);
+            // LimitTime is a signed 16-bit value, so a number beyond 32767 parses to 0.
+            Int16.TryParse(rows[i][6], out NewFardData.LimitTime);
+            float.TryParse(rows[i][7], out NewFardData.MedalAddHpRate);
+            float.TryParse(rows[i][8], out NewFardData.MedalAddCoinRate);
+            RaidDataDictionary.Add(NewFardData.ID, NewFardData);
+        }
+    }
+    /// <summary>
+    /// Returns null rather than throwing for an unknown id.
+    /// </summary>
+    public CFireRaidData GetFireRaidData(byte ID)
+    {
+        if (RaidDataDictionary.ContainsKey(ID))
+        {
+          
+           return RaidDataDictionary[ID];
+        }
+
+        return null;
+    }
+    /// <summary>
+    /// Hands back a reference to the field, so callers can read or replace the live dictionary.
+    /// </summary>
+    public ref Dictionary<byte, CFireRaidData> GetFireRaidDataDic()
+    {
+        return ref RaidDataDictionary;
+    }
+
+}
