@@ -118,7 +118,7 @@ public class CBaseUI
         CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(CurTaskData.BuildType, out BuildingDatalist);
         switch (CurTaskData.Type)
         {
-            case CTaskData.TaskType_Enum.ObjectUpgrade:
+            case TaskType_Enum.ObjectUpgrade:
                 {
                     CBuildingData buildingTask = null;
                     buildingTask = BuildingDatalist.Find((CBuildingData Value) =>
@@ -133,7 +133,7 @@ public class CBaseUI
                     }
                 }
                 break;
-            case CTaskData.TaskType_Enum.UnlockBuildings:
+            case TaskType_Enum.UnlockBuildings:
                 {
                     CBuildingData buildingTask = null;
                     buildingTask = BuildingDatalist.Find((CBuildingData Value) =>
@@ -153,7 +153,7 @@ public class CBaseUI
                     }
                 }
                 break;
-            case CTaskData.TaskType_Enum.AttendanceCount:
+            case TaskType_Enum.AttendanceCount:
                 {
                     if(BuildingDatalist.Count>0)
                     {
@@ -165,7 +165,7 @@ public class CBaseUI
                     }
                 }
                 break;
-            case CTaskData.TaskType_Enum.UnlockMap:
+            case TaskType_Enum.UnlockMap:
                 {
                     CGameUIManager GameUIManager = CGameUIManager.GetInstance();
                     if(GameUIManager.IsGameUIObject(GameUIEnum.TaskUI))

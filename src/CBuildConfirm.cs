@@ -121,7 +121,7 @@ public class CBuildConfirm : CBaseUI
         CPlayerController PlayerController = CPlayerController.GetInstance();
         if(!PlayerController.PlayerData.ChangePlayerCoin(-CurBuildMoney))
         {
-             (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.EventUI) as CEventUI).AdvertisingContribution(CEventUI.EventType_Enum.EventType_Coin);             //这里取消了建造
+             (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.EventUI) as CEventUI).AdvertisingContribution(EventType_Enum.EventType_Coin);             //这里取消了建造
             return;
         }
         OnCloseUIEvent(eventtype, null,null);

@@ -81,7 +81,7 @@ public class CEventDataMgr
     public CEventData GetRandomEventDataByType(EventType_Enum etType)
     {
         // Only the upper bound is checked here; lower values go on to the slot-minus-one lookup.
-        if (etType >= EventType_Enum.EventType_Num)
+        if (etType >= EventType_Enum.EventType_Count)
         {
             return null;
         }
@@ -118,5 +118,5 @@ public class CEventDataMgr
     /// Both of these are filled only by AddEventData and are never cleared.
     /// </summary>
     readonly Dictionary<UInt32, CEventData> EventDataDictionary = new Dictionary<UInt32, CEventData>();
-    readonly List<UInt32>[] EventDataTypeList = new List<uint>[(int)EventType_Enum.EventType_Num];
+    readonly List<UInt32>[] EventDataTypeList = new List<uint>[(int)EventType_Enum.EventType_Count];
 }

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RO;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using cfg.common;
 using DG.Tweening;
 using System;
 using System.Collections;
@@ -634,7 +633,7 @@ public class CFireman : CPlayerBase
                                 PlayerTopUI.AddPlayerTimeIconUI(_antionTime, this);
                             }
 
-                            if (ObjectData.EventType == (int)InteractiveEventType_Enum.SHOWER)
+                            if (ObjectData.EventType == (int)InteractiveEventType_Enum.ShowerEventType)
                             {
                                 SetPlayerMainTexture(RoleData.RolePrefabData.ShowerTexture);
                                 CurInteractiveFurniture.ParentRootTransform.Find("EffectWater").gameObject.SetActive(true);
@@ -682,7 +681,7 @@ public class CFireman : CPlayerBase
                             //事件效果
                             switch ((InteractiveEventType_Enum)ObjectData.EventType)
                             {
-                                case InteractiveEventType_Enum.KEEPACCOUNTS:
+                                case InteractiveEventType_Enum.IncomeEventType:
                                     //算账
                                     if (CurActionBuilding != null && CurAttendanceFurniture == null)
                                     {
@@ -693,11 +692,11 @@ public class CFireman : CPlayerBase
                                         PlayerTopUI.AddMoneyIconUI(localPlayerData.PlayerCoin - CurMoney, GetPlayerPostion());
                                     }
                                     break;
-                                case InteractiveEventType_Enum.UNIFORM:
+                                case InteractiveEventType_Enum.ActionEventType:
                                     SetPlayerApparel("hat", PlayerAction == PlayerActionState.GetEquipment ? true : false);
                                     SetPlayerMainTexture(PlayerAction == PlayerActionState.GetEquipment ? RoleData.RolePrefabData.AttendanceTexture : RoleData.RolePrefabData.NomalTexture);
                                     break;
-                                case InteractiveEventType_Enum.SHOWER:
+                                case InteractiveEventType_Enum.ShowerEventType:
                                     SetPlayerMainTexture(RoleData.RolePrefabData.NomalTexture);
                                     CurInteractiveFurniture.ParentRootTransform.Find("EffectWater").gameObject.SetActive(false);
                                     break;

@@ -143,9 +143,9 @@ public class CGameUIManager
     /// <summary> 获取指定游戏界面对象 </summary>
     public CBaseUI GetGameUIObject(GameUIEnum UIEnum)
     {
-        // Rejects GameUIEnum_End and any value after it, so the creation switch never sees an
+        // Rejects GameUI_Max_Enum and any value after it, so the creation switch never sees an
         // out-of-range value.
-        if(UIEnum >= GameUIEnum.GameUIEnum_End)
+        if(UIEnum >= GameUIEnum.GameUI_Max_Enum)
         {
             DebugLog.LogError("界面枚举类型无效");
             return null;

@@ -318,7 +318,7 @@ public class CGarage : CBuildingBase
         }
 
         // 回收金币
-        if (CurFireTruckData.EventType == (int)ObjEventType.DispatchCenter)
+        if (CurFireTruckData.EventType == (int)InteractiveEventType_Enum.IncomeEventType)
         {
             CLocalPlayerData CurLocalPlayerData = CPlayerController.GetInstance().PlayerData;
 

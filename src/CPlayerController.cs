@@ -2,7 +2,6 @@ using DG.Tweening;
 using SWS;
 using System.Collections;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -4,13 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using XLua;
 
-public enum PlayerIconType
-{
-    TimeType,
-    IconType,
-    TalkType
-};
-
 [Hotfix(HotfixFlag.Stateless)]
 public class CPlayerTopUI : CBaseUI
 {
@@ -156,7 +149,7 @@ public class CPlayerTopUI : CBaseUI
         // 排除非忙碌非正常状态和 已经在播放的小人
         CurList.RemoveAll(Value => PlayerIconList.Find(IconValue => IconValue.CurPlayer == Value) != null ||
                                    (Value.PlayerAction != PlayerActionState.Busy &&
-                                    Value.PlayerAction != PlayerActionState.Normal));
+                                    Value.PlayerAction != PlayerActionState.Casual));
         if (CurList.Count == 0)
             return;
 

@@ -372,7 +372,7 @@ public class CRaidOperationUI : CBaseUI
         else if (CurFireRaidData.RewardType == 1 || CurFireRaidData.RewardType == 2)
         {
             //播放货币播放动画 
-            CurrencyType CurCurrencyType = CurFireRaidData.RewardType == 1 ? CurrencyType.Money : CurrencyType.Diamend;
+            CurrencyType CurCurrencyType = CurFireRaidData.RewardType == 1 ? CurrencyType.Gold : CurrencyType.Diamond;
 
             InfomationUI.PlayCurrencyEffect(30, 50, CurCurrencyType, (int)(CurFireRaidData.RewardValue));
         }

@@ -26,10 +26,6 @@ public enum JoySitckEvent
     JoySitck_LongPress  //长按
 };
 
-//摇杆发送状态
-public delegate void JoyStickHandler(object JoyStickObject, JoyStickArgs _args);
-//射线状态
-public delegate void JoyStickRaycastTargetHandler(Image image);
 
 //XLua标记，并且状态=0
 [Hotfix]

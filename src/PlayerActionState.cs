@@ -21,4 +21,8 @@ public enum PlayerActionState
     ReturnEquipment,//归还装备状态中
 
     EndOfAttendance,//一键出勤结束。
+
+    FrontOfFireTruck,//消防车前。
+
+    AlarmToDanger,//警报赶往现场。
 }
