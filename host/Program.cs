@@ -78,7 +78,7 @@ public static class Program
             {
                 case "wait":
                     RunFrames(float.Parse(rest, CultureInfo.InvariantCulture));
-                    Console.WriteLine("ok");
+                    Console.WriteLine("waited " + rest);
                     break;
                 case "click":
                 case "press":
@@ -93,18 +93,18 @@ public static class Program
                     else if (words[0] == "press") StubEngine.Press(target);
                     else StubEngine.Release(target);
                     RunFrames(FrameTime);
-                    Console.WriteLine("ok");
+                    Console.WriteLine(words[0].TrimEnd('e') + "ed " + rest);
                     break;
                 case "drag":
                     string[] d = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     StubEngine.Drag(float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture));
                     RunFrames(0.5f);
-                    Console.WriteLine("ok");
+                    Console.WriteLine("dragged " + rest);
                     break;
                 case "pinch":
                     StubEngine.Pinch(float.Parse(rest, CultureInfo.InvariantCulture));
                     RunFrames(0.5f);
-                    Console.WriteLine("ok");
+                    Console.WriteLine("pinched " + rest);
                     break;
                 case "show":
                     Console.Write(Show(rest));

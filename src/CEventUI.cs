@@ -146,7 +146,7 @@ public class CEventUI : CBaseUI
         if (CurEventData.Type == EventType_Enum.EventType_Random 
             || CurEventData.Type == EventType_Enum.EventType_Double)
         {
-            ((CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.MainUI) as CMainUI).InitEventTimer(CurEventData.Type));
+            (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.MainUI) as CMainUI).InitEventTimer(CurEventData.Type);
         }
     }
 

@@ -1,0 +1,16 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour: the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable() { }
+
+        protected virtual void OnDisable() { }
+
+        /// <summary>True while enabled and the object is active in the hierarchy.</summary>
+        public virtual bool IsActive()
+        {
+            return enabled && gameObject.activeInHierarchy;
+        }
+    }
+}

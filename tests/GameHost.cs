@@ -1,0 +1,66 @@
+// Test helper: runs the console host as a player would, one command at a time, on its own data folder.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+public sealed class GameHost : IDisposable
+{
+    readonly Process HostProcess;
+    readonly BlockingCollection<string> Lines = new BlockingCollection<string>();
+    public readonly StringBuilder Log = new StringBuilder();
+    public readonly string DataDir;
+
+    public GameHost(string dataDir = null, string extraArgs = "")
+    {
+        DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "firestation-test-" + Guid.NewGuid().ToString("N"));
+        var info = new ProcessStartInfo("dotnet", $"FireStationHost.dll --data \"{DataDir}\" {extraArgs}")
+        {
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+        };
+        HostProcess = Process.Start(info);
+        HostProcess.OutputDataReceived += (s, e) => { if (e.Data != null) Lines.Add(e.Data); };
+        HostProcess.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (Log) Log.AppendLine(e.Data); };
+        HostProcess.BeginOutputReadLine();
+        HostProcess.BeginErrorReadLine();
+    }
+
+    /// <summary>Sends one command and returns what it answered.</summary>
+    public string Run(string command)
+    {
+        HostProcess.StandardInput.WriteLine(command);
+        HostProcess.StandardInput.WriteLine("wait 0");
+        var answer = new StringBuilder();
+        string line;
+        while (Lines.TryTake(out line, TimeSpan.FromSeconds(120)))
+        {
+            if (line == "waited 0")
+            {
+                return answer.ToString();
+            }
+            answer.AppendLine(line);
+        }
+        throw new TimeoutException("no answer to " + command + "\n" + answer + "\n" + Log);
+    }
+
+    /// <summary>Quits the game and waits for the program to end.</summary>
+    public void Quit()
+    {
+        HostProcess.StandardInput.WriteLine("quit");
+        HostProcess.WaitForExit(60000);
+    }
+
+    public void Dispose()
+    {
+        if (!HostProcess.HasExited)
+        {
+            HostProcess.Kill(true);
+        }
+        HostProcess.Dispose();
+    }
+}
