@@ -75,7 +75,7 @@ public class GameMain : MonoBehaviour
         CreateSceneObject("EventSystem", null).AddComponent<EventSystem>();
 
         GameObject Canvas = CreateSceneObject("Canvas_AlwaysUI", null);
-        Canvas.AddComponent<Canvas>();
+        Canvas.AddComponent<Canvas>().worldCamera = UICamera.GetComponent<Camera>();
         CreateSceneObject("UI", Canvas.transform);
         CreateSceneObject("MiddleUI", Canvas.transform);
         PromptUIPointTransform = CreateSceneObject("PromptUI", Canvas.transform).transform;

@@ -57,7 +57,7 @@ public class GuideBase : MonoBehaviour
     public virtual void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxConllider = null)
     {
         material = GetComponent<Image>().material;
-        Camera CanvasCamera = _canvas.worldCamera;
+        Camera CanvasCamera = GameMain.UICamera.GetComponent<Camera>();
         Vector3 Position;
         if (worldBoxConllider != null)
         {

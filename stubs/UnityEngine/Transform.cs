@@ -72,8 +72,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The child at index; a placeholder makes the children it lacks (named by index; a childless one asked for -1, as
+        /// code clamping "childCount - 1" does, gets its first).</summary>
         public Transform GetChild(int index)
         {
+            if (gameObject.m_Placeholder && index == -1 && m_Children.Count == 0) index = 0;
             while (gameObject.m_Placeholder && index >= m_Children.Count) MakeChild(m_Children.Count.ToString());
             if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
             return m_Children[index];
@@ -128,7 +131,12 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return Divide(Quaternion.Inverse(rotation) * (p - position), lossyScale); }
 
-        public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
+        /// <summary>The children at the time of the call; a placeholder with none gets one blank child "0" (its points, slots...).</summary>
+        public IEnumerator GetEnumerator()
+        {
+            if (gameObject.m_Placeholder && m_Children.Count == 0) MakeChild("0");
+            return m_Children.ToArray().GetEnumerator();
+        }
 
         internal virtual void CopyValues(Transform from)
         {
