@@ -476,7 +476,7 @@ public class CAnswerUI : CBaseUI
         //第3次开始需要倒计时了
         if (CPlayerController.GetInstance().PlayerAnswerCount < GameConstant.GetInstance.AnswerIntervalDataList.Count)
         {
-            CPlayerController.GetInstance().RegisterAnswerTimer(GameConstant.GetInstance.AnswerIntervalDataList[CPlayerController.GetInstance().PlayerAnswerCount - 1]);
+            CPlayerController.GetInstance().RegisterAnswerTimer(GameConstant.GetInstance.AnswerIntervalDataList[CPlayerController.GetInstance().PlayerAnswerCount]);
         }
     }
 

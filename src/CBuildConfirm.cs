@@ -51,10 +51,7 @@ public class CBuildConfirm : CBaseUI
         MoveBgTransform.DOLocalMoveY(0.0f, 0.1f).OnComplete(() =>
         {
             XPointEvent.AutoAddListener(BgImageObject, OnCloseUIEvent);
-            if (CPlayerController.GetInstance().PlayerData.PlayerCoin - CurBuildMoney >= 0)
-            {
-                XPointEvent.AutoAddListener(BuildButtonImage.gameObject, OnBuildBuildingEvent);
-            }
+            XPointEvent.AutoAddListener(BuildButtonImage.gameObject, OnBuildBuildingEvent);
             UIAnimationState = true;
         });   
     }

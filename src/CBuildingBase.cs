@@ -125,7 +125,7 @@ public class CBuildingBase
             CurMoney = PropertyDictionary[ArticlePropertyType_Enum.MoneyType];
         }
         CMapData CurMapData = CGameMapManager.GetInstance().CurMapData;
-        return (long)(CurMoney * (1.0f + CurPlayerData.GetAttributeValue(PropertyType_Enum.ConstructionRevenueType) + CurPlayerData.MedalIncomeRate + CurMapData.MoneyRate + CurPlayerData.PlayerCoinMagnification));
+        return (long)(CurMoney * (1.0f + CurPlayerData.GetAttributeValue(PropertyType_Enum.ConstructionRevenueType) + CurPlayerData.MedalIncomeRate + CurMapData.MoneyRate) * Math.Max(1, CurPlayerData.PlayerCoinMagnification));
     }
     /// <summary>
     /// 获取物件对象

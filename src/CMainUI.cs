@@ -393,6 +393,9 @@ public class CMainUI : CBaseUI {
     this.nDoubleIncomeTime = Mathf.Clamp(DoubleIncomeTime, this.nDoubleIncomeTime, GameConstant.GetInstance.IncomeMaxTime * 60);
     if (this.nDoubleIncomeTime > 0) {
       CPlayerController.GetInstance().PlayerData.PlayerCoinMagnification = 2;
+      if (this.CurPersecondCall != null) {
+        this.CurPersecondCall.SetDeleteFlag(true);
+      }
       this.CurPersecondCall = new CTimerPersecondCall(this.nDoubleIncomeTime, this.DialogTimerCallback);
       CTimerManager.Instance.RegisterTimer(this.CurPersecondCall);
       this.DialogTimerCallback(new object[] { (float)this.nDoubleIncomeTime });

@@ -223,6 +223,12 @@ public class CObstacleUI : CBaseUI
             return;
         }
 
+        //支付清理费用
+        if (!CPlayerController.GetInstance().PlayerData.ChangePlayerCoin(-CurObstacleData.NeedMoney))
+        {
+            return;
+        }
+
         //开始障碍物倒计时
         CPlayerController.GetInstance().AddObstacleTimeData(CurObstacleData.ID, CurObstacleData.NeedTime * 60);
 

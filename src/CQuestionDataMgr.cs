@@ -1,7 +1,7 @@
 /*
  * Loads quiz questions and reward rows from two CSV files in the asset bundle. It then draws a
  * random set of distinct questions whose size is capped by the number of reward rows. Reward rows
- * are addressed by their 0-based position in the file. Both load methods must run before drawing,
+ * are addressed by the 1-based question number (row n of the file for question n). Both load methods must run before drawing,
  * or RandAnswerQuestionDataList returns an empty list.
  */
 using System.Collections.Generic;
@@ -127,13 +127,13 @@ public class CQuestionDataMgr
 	{
 		OutRewardData = null;
 
-		// Index is 0-based. Anything outside the loaded rows returns null instead of throwing.
-		if (Index < 0 || Index >= AnswerRewardDataList.Count)
+		// Index is the 1-based question number. Anything outside the loaded rows returns null instead of throwing.
+		if (Index < 1 || Index > AnswerRewardDataList.Count)
 		{
 			return;
 		}
 
-		OutRewardData = AnswerRewardDataList[Index];
+		OutRewardData = AnswerRewardDataList[Index - 1];
 	}
 
 	public int GetQuestionMaxCount()

@@ -1,5 +1,5 @@
 /*
- * Steps every registered timer once a frame, and drops those that have ended or are flagged for
+ * Steps every registered timer once a second (with the time gathered over the frames), and drops those that have ended or are flagged for
  * deletion. Timers may register, flag or clear others from inside their callbacks.
  */
 using System.Collections.Generic;
@@ -22,9 +22,21 @@ public class CTimerManager
         }
     }
 
+    /// <summary>
+    /// Time gathered since the last step: the timers step once a second, so a CTimerPersecondCall calls back once a second.
+    /// </summary>
+    private float Elapsed;
+
     public void Update(float timedelta)
     {
-        // Timers registered during this pass first step next frame; those removed by Clear are skipped.
+        Elapsed += timedelta;
+        if (Elapsed < 1f)
+        {
+            return;
+        }
+        timedelta = Elapsed;
+        Elapsed = 0;
+        // Timers registered during this pass first step at the next step; those removed by Clear are skipped.
         SingleTimeBase[] CurTimers = TimerList.ToArray();
         foreach (SingleTimeBase Timer in CurTimers)
         {

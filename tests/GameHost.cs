@@ -48,6 +48,18 @@ public sealed class GameHost : IDisposable
         throw new TimeoutException("no answer to " + command + "\n" + answer + "\n" + Log);
     }
 
+    /// <summary>Plays the first run's tutorial (guide 1000) through and closes the login reward it ends with.</summary>
+    public void FinishTutorial()
+    {
+        Run("wait 8");
+        Run("click BuildingRoot/5/Lounge_1(Clone)");
+        Run("wait 2");
+        Run("click Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/btn_build/Button_build");
+        Run("wait 6");
+        Run("click Canvas_AlwaysUI/PromptUI/LoginReward8day(Clone)/ImageBG/Button_NoAdv");
+        Run("wait 3");
+    }
+
     /// <summary>Quits the game and waits for the program to end.</summary>
     public void Quit()
     {

@@ -62,14 +62,19 @@ namespace UnityEngine
                 if (mb.m_Live && !mb.m_Destroyed) Send(mb, message, value);
         }
 
-        /// <summary>"Root/child/grandchild" through the scene roots, active or not; null if absent (never creates).</summary>
+        /// <summary>"Root/child/grandchild" through the scene roots, active or not; null if absent (never creates).
+        /// "name[n]" picks the n-th (from 0) of the children that share that name.</summary>
         public static GameObject FindPath(string path)
         {
             string[] parts = path.Trim('/').Split('/');
             GameObject cur = Roots().Find(r => r.name == parts[0]);
             for (int i = 1; i < parts.Length && cur != null; i++)
             {
-                Transform next = cur.m_Transform.m_Children.Find(c => c.name == parts[i]);
+                string name = parts[i];
+                int n = 0, open = name.LastIndexOf('[');
+                if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n)) name = name.Substring(0, open);
+                List<Transform> same = cur.m_Transform.m_Children.FindAll(c => c.name == name);
+                Transform next = n < same.Count ? same[n] : null;
                 cur = next == null ? null : next.gameObject;
             }
             return cur;

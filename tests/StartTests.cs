@@ -1,0 +1,63 @@
+// Jobs 1 and 22: the start, the map, the top bar, the saves across a restart, and the game clock.
+using Xunit;
+
+public class StartTests
+{
+    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
+
+    [Fact]
+    public void FirstStartBuildsTheMapAndARestartFindsTheSaves()
+    {
+        string dataDir;
+        string coins;
+        using (var host = new GameHost())
+        {
+            dataDir = host.DataDir;
+            host.Run("wait 3");
+            string map = host.Run("show BuildingRoot");
+            Assert.Contains("#Building", map);
+            Assert.Contains("#BuildLockIcon", map);
+            Assert.Contains("#ZoneLock", map);
+            string bar = host.Run("show " + TopBar);
+            Assert.Contains("Text_Money \"5K\"", bar);
+            Assert.Contains("Text_Diamond \"0\"", bar);
+            Assert.Contains(" /h\"", bar);
+            Assert.Contains("Welcome chief!", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
+            Assert.Contains("Btn_Task", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/Right"));
+
+            host.FinishTutorial();
+            coins = host.Run("show " + TopBar + "/Money/Text_Money");
+            Assert.DoesNotContain("\"5K\"", coins);
+            host.Quit();
+        }
+        using (var host = new GameHost(dataDir))
+        {
+            host.Run("wait 3");
+            Assert.Equal(coins, host.Run("show " + TopBar + "/Money/Text_Money"));
+            Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
+            Assert.Contains("\"1/3\"", host.Run("show BuildingRoot/5") + host.Run("click BuildingRoot/5/Lounge_1(Clone)") + host.Run("show Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/Image"));
+        }
+    }
+
+    [Fact]
+    public void TheGameClockPaysTheIncomeEachHour()
+    {
+        using (var host = new GameHost())
+        {
+            host.FinishTutorial();
+            host.Run("wait 30");
+            Assert.DoesNotContain("sprite=perhour", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt"));
+            string before = host.Run("show " + TopBar + "/Money/Text_Money");
+            string prompt = "";
+            for (int i = 0; i < 40 && !prompt.Contains("sprite=perhour"); i++)
+            {
+                host.Run("wait 0.5");
+                prompt = host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt");
+            }
+            Assert.Contains("sprite=perhour", prompt);
+            Assert.Contains("\"+ ", prompt);
+            host.Run("wait 1");
+            Assert.NotEqual(before, host.Run("show " + TopBar + "/Money/Text_Money"));
+        }
+    }
+}
