@@ -185,6 +185,11 @@ public static class Program
                 if (image.sprite != null) text.Append(" sprite=").Append(image.sprite.name);
                 if (image.fillAmount < 1f) text.Append(" fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
             }
+            if (part is Camera cam)
+            {
+                Vector3 at = cam.transform.position;
+                text.Append(string.Format(CultureInfo.InvariantCulture, " pos=({0:0.##}, {1:0.##}, {2:0.##}) size={3:0.##}", at.x, at.y, at.z, cam.orthographicSize));
+            }
             if (part is Toggle toggle)
             {
                 text.Append(toggle.isOn ? " [on]" : " [off]");

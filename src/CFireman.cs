@@ -131,12 +131,8 @@ public class CFireman : CPlayerBase
                 }
                 lastIndex = -1;
             }
-            int QueueCount = QueuePointTransform.childCount;
-            if (index >= QueueCount)
-            {
-                index = QueueCount - 1; //防止越界
-            }
-            Transform QueenPointTransform = QueuePointTransform.GetChild(index);
+            //排队人数多于排队点时站在最后一个排队点（防止越界），队伍位置仍为index
+            Transform QueenPointTransform = QueuePointTransform.GetChild(Mathf.Min(index, QueuePointTransform.childCount - 1));
             StartPlayerMove(PlayerAction != PlayerActionState.Casual ? true : false);
             SetNavMeshAgent(QueenPointTransform.position);
             yield return new WaitUntil(() =>

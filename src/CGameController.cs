@@ -226,6 +226,10 @@ public class CGameController
     //本地控制
     public void Initializtion()
     {
+        if (nVisitorAccountId != 0)
+        {
+            CPlayerController.GetInstance().PlayerData.PlayerID = nVisitorAccountId;
+        }
         SetGameState(GameState_Enum.GameState_Login);
         LoadSceneFinishCallBack(GameState);
     }
@@ -472,7 +476,7 @@ public class CGameController
             nPlatForm = 2;
         }
 
-        login.Add((uint)GetPlayerID());
+        login.Add(nVisitorAccountId);
         login.Add(SystemInfo.deviceUniqueIdentifier);
         login.Add(GameMain.Instance.GetAppCodeVersion());
         login.Add(nPlatForm);

@@ -193,6 +193,7 @@ public class CInformationUI : CBaseUI
 		CurMedalObject.transform.DOLocalRotate(new Vector3(0, 0, 800), CurDelayTime, RotateMode.WorldAxisAdd);
 		yield return new WaitForSeconds(CurDelayTime);
 		CPlayerController.GetInstance().PlayerData.AddMedalCount(Value);
+		CGameMapManager.GetInstance().CalculationGameRevenue();
 		UnityEngine.Object.Destroy(CurMedalObject);
 	}
 

@@ -67,7 +67,7 @@ public class CLoginRewardUI : CBaseUI
 		else
 		{
 			CLoginRewardData CurRewardData;
-			CGameDataMgr.Instance.LoginRwardDataMgr.GetLoginRewardData((int)CPlayerController.GetInstance().LoginRewardTotalCount, out CurRewardData);
+			CGameDataMgr.Instance.LoginRwardDataMgr.GetLoginRewardData((int)Mathf.Clamp(CPlayerController.GetInstance().LoginRewardTotalCount + 1, (uint)1, (uint)9), out CurRewardData);
 			if (CurRewardData != null)
 			{
 				this.RootMainUI.transform.Find("ImageBG/ImageRewardBG/Text_Num").GetComponent<Text>().text = string.Format("X{0}", CurRewardData.RewardNum);

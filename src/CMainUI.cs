@@ -304,7 +304,7 @@ public class CMainUI : CBaseUI {
     }
     this.CurDoubleEventIncomeIEnumerator = null;
     this.DoubleEventTransform.gameObject.SetActive(false);
-    CPlayerController.GetInstance().PlayerData.PlayerCoinMagnification = 0;
+    CPlayerController.GetInstance().PlayerData.PlayerCoinMagnification = this.nDoubleIncomeTime > 0 ? 2 : 0;
     CGameMapManager.GetInstance().CalculationGameRevenue();
     if (this.CurDoubleIncomeAction != null) {
       this.CurDoubleIncomeAction();
@@ -444,7 +444,7 @@ public class CMainUI : CBaseUI {
     if (this.nDoubleIncomeTime == 0) {
       this.DoubleIncomeText.gameObject.SetActive(false);
       this.DoubleIncomeTextInfo.gameObject.SetActive(true);
-      CPlayerController.GetInstance().PlayerData.PlayerCoinMagnification = 0;
+      CPlayerController.GetInstance().PlayerData.PlayerCoinMagnification = this.nDoubleEventIncomeTime > 0 ? 2 : 0;
       CGameMapManager.GetInstance().CalculationGameRevenue();
       if (this.CurDoubleIncomeAction != null) {
         this.CurDoubleIncomeAction();

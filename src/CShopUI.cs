@@ -563,18 +563,18 @@ public class CShopUI : CBaseUI
             = "Lv" + TipsDataMgr.GetTipsText(2012, CurrentLv==0 ?0:CurrentLv - addlv, addlv);
         go.transform.Find("AttributeContent/CardInfo/Image_NameBg/Text").GetComponent<Text>().text = CardData.Name;
 
-        int Currentpower = CurrentLv == 0?0:CFireRaidUI.ComputeCardFightPower(CardData.ID, (byte)(CurrentLv-addlv));
+        int Currentpower = CurrentLv == addlv?0:CFireRaidUI.ComputeCardFightPower(CardData.ID, (byte)(CurrentLv-addlv));
         int NextPower = CFireRaidUI.ComputeCardFightPower(CardData.ID, 0);
         go.transform.Find("AttributeContent/Top/Text_Power").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, Currentpower,NextPower-Currentpower);
 
 
         CurrentLv--;
         Transform target = go.transform.Find("AttributeContent/Panel");
-        int curDamage = CurrentLv == 0 ? 0 : CardData.Damage + CardData.AddDam * (CurrentLv-addlv);
+        int curDamage = CurrentLv < addlv ? 0 : CardData.Damage + CardData.AddDam * (CurrentLv-addlv);
         int NextDamage = CardData.Damage + CardData.AddDam * CurrentLv;
         target.Find("Attribute_Dam/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curDamage,NextDamage-curDamage);
 
-        float curCriRate = CurrentLv == 0 ? 0 : (CardData.CritcalRate + CardData.AddCritcalRate * (CurrentLv-addlv))*100.0f;
+        float curCriRate = CurrentLv < addlv ? 0 : (CardData.CritcalRate + CardData.AddCritcalRate * (CurrentLv-addlv))*100.0f;
         float NextCriRate = (CardData.CritcalRate + CardData.AddCritcalRate * CurrentLv)*100.0f;
         target.Find("Attribute_BaoJiLu/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2013, curCriRate, NextCriRate-curCriRate);
 
@@ -584,13 +584,13 @@ public class CShopUI : CBaseUI
         int NextCriDamage = (int)(CardData.CritcalDamMul + CardData.AddCritcalDamMul * CurrentLv) * NextDamage;
         target.Find("Attribute_BaoJiShanHai/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curCriDamage, NextCriDamage - curCriDamage);
 
-        ushort curStrength = CurrentLv == 0 ? (ushort)0 : (ushort)(CardData.Strength + CardData.AddStrength * (CurrentLv-addlv));
-        target.Find("Attribute_LiLiang/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curStrength, CardData.AddStrength * addlv);
+        ushort curStrength = CurrentLv < addlv ? (ushort)0 : (ushort)(CardData.Strength + CardData.AddStrength * (CurrentLv-addlv));
+        target.Find("Attribute_LiLiang/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curStrength, CardData.Strength + CardData.AddStrength * CurrentLv - curStrength);
 
-        float curSpeed = CurrentLv == 0 ? 0 : (CardData.Speed + CardData.AddSpeed * (CurrentLv-addlv));
-        target.Find("Attribute_SuDu/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curSpeed,CardData.AddSpeed*addlv);
+        float curSpeed = CurrentLv < addlv ? 0 : (CardData.Speed + CardData.AddSpeed * (CurrentLv-addlv));
+        target.Find("Attribute_SuDu/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curSpeed, CardData.Speed + CardData.AddSpeed * CurrentLv - curSpeed);
 
-        float CurrentValue = CurrentLv == 0 ? 0 : (CardData.AttributeValue + CardData.AttributeAddValue * (CurrentLv - addlv));
+        float CurrentValue = CurrentLv < addlv ? 0 : (CardData.AttributeValue + CardData.AttributeAddValue * (CurrentLv - addlv));
         string Descript = string.Format(CardData.AddLvDescription, CurrentValue, (CardData.AttributeValue + CardData.AttributeAddValue * CurrentLv));
         go.transform.Find("AttributeContent/SkillPanel/Panel/TextSkillInfo").GetComponent<Text>().text = Descript;
 

@@ -58,7 +58,7 @@ public class GameMain : MonoBehaviour
         Constant.DoubleIncomeState = DoubleIncomeState;
         Constant.TurntableIntervalDataList = new List<int> { 0, 300, 600, 1200, 1800 };
         Constant.AnswerIntervalDataList = new List<int> { 300, 600, 1200 };
-        Color[] Colors = { Color.white, Color.green, Color.red, Color.yellow, Color.gray, Color.black, Color.cyan, Color.blue };
+        Color[] Colors = { Color.white, Color.green, Color.red, Color.yellow, Color.gray, Color.black, Color.cyan, Color.blue, Color.gray };
         foreach (Color CurColor in Colors)
         {
             Constant.ColorDataList.Add(new GameConstant.ColorData { color = CurColor, description = CurColor.ToString() });
@@ -68,7 +68,7 @@ public class GameMain : MonoBehaviour
 
         GameObject CameraRoot = CreateSceneObject("CameraRoot", null);
         MainCamera = CreateSceneObject("Main Camera", CameraRoot.transform).transform;
-        MainCamera.gameObject.AddComponent<Camera>();
+        MainCamera.gameObject.AddComponent<Camera>().orthographicSize = Constant.FovMaxValue;
         CreateSceneObject("ScreenGlow", CreateSceneObject("Camera_Effect", CameraRoot.transform).transform).AddComponent<ParticleSystem>();
         UICamera = CreateSceneObject("UICamera", null).transform;
         UICamera.gameObject.AddComponent<Camera>();

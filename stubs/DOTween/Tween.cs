@@ -32,7 +32,8 @@ namespace DG.Tweening
         private readonly Func<Action<float>> Begin;
         private Action<float> Apply;
         private float Delay;
-        private float Elapsed;
+        /// <summary>A double, so that a tween of n frames' time ends on its n-th frame, not one later by float drift.</summary>
+        private double Elapsed;
         private TweenCallback CompleteCallback;
         private TweenCallback UpdateCallback;
 
@@ -111,7 +112,7 @@ namespace DG.Tweening
             }
             Elapsed += deltaTime;
             bool done = Elapsed >= Duration;
-            Apply(done ? 1f : Elapsed / Duration);
+            Apply(done ? 1f : (float)(Elapsed / Duration));
             if (UpdateCallback != null)
             {
                 UpdateCallback();

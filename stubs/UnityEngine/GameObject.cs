@@ -11,6 +11,8 @@ namespace UnityEngine
         internal bool m_Active = true;
         /// <summary>Came from a blank placeholder asset: Find makes missing children, GetComponent adds missing components.</summary>
         internal bool m_Placeholder;
+        /// <summary>Made on lookup under a placeholder; m_Point: made as a blank point of such a node (see Transform.childCount).</summary>
+        internal bool m_Made, m_Point;
         /// <summary>A loaded asset, not in the scene: never active in the hierarchy.</summary>
         internal bool m_Asset;
         /// <summary>On a root: survives scene loads.</summary>
@@ -169,6 +171,8 @@ namespace UnityEngine
             copy.layer = layer;
             copy.m_Active = m_Active;
             copy.m_Placeholder = m_Placeholder;
+            copy.m_Made = m_Made;
+            copy.m_Point = m_Point;
             map[this] = copy;
             map[m_Transform] = copy.m_Transform;
             copy.m_Transform.CopyValues(m_Transform);

@@ -14,7 +14,29 @@ namespace UnityEngine
         Vector3 m_LocalScale = new Vector3(1f, 1f, 1f);
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public int childCount { get { return m_Children.Count; } }
+        /// <summary>A node made on lookup inside a world prefab placeholder (not under a Canvas) stands for a prefab node that
+        /// holds its points (queue spots, seats, paths): read while empty, it gets four blank points "0".."3" (a truck seats four).</summary>
+        public int childCount
+        {
+            get
+            {
+                if (m_Children.Count == 0 && HoldsPoints())
+                    for (int i = 0; i < 4; i++) MakeChild(i.ToString()).gameObject.m_Point = true;
+                return m_Children.Count;
+            }
+        }
+
+        bool HoldsPoints()
+        {
+            if (!gameObject.m_Made || gameObject.m_Point) return false;
+            bool inPrefab = false;
+            for (Transform t = m_Parent; t != null; t = t.m_Parent)
+            {
+                if (t.gameObject.m_Components.Exists(c => c is Canvas)) return false;
+                inPrefab |= t.gameObject.m_Placeholder && !t.gameObject.m_Made && t.m_Parent != null;
+            }
+            return inPrefab;
+        }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
@@ -72,11 +94,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The child at index; a placeholder makes the children it lacks (named by index; a childless one asked for -1, as
-        /// code clamping "childCount - 1" does, gets its first).</summary>
+        /// <summary>The child at index; a placeholder makes the children it lacks (named by index).</summary>
         public Transform GetChild(int index)
         {
-            if (gameObject.m_Placeholder && index == -1 && m_Children.Count == 0) index = 0;
             while (gameObject.m_Placeholder && index >= m_Children.Count) MakeChild(m_Children.Count.ToString());
             if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
             return m_Children[index];
@@ -100,6 +120,7 @@ namespace UnityEngine
         Transform MakeChild(string childName)
         {
             GameObject child = GameObject.MakePlaceholder(childName);
+            child.m_Made = true;
             child.m_Transform.SetParent(this, false);
             return child.m_Transform;
         }
