@@ -77,6 +77,7 @@ public class CameraTests
 
             // Opening a building glides the camera to its furniture and zooms in: a drag at once is ignored.
             host.Run("drag 100 0");
+            host.Run("wait 1");
             host.Run("click BuildingRoot/6/Drill_1(Clone)");
             host.Run("drag 100 0");
             Assert.Equal(new[] { 0f, 0f, 30f }, CameraState(host));

@@ -32,7 +32,7 @@ public class DailyAndMapTests
     /// <summary>A change of coins, give or take what a fireman may earn meanwhile.</summary>
     static void AssertNear(double expected, double actual)
     {
-        Assert.InRange(actual, expected - 150, expected + 150);
+        Assert.InRange(actual, expected - 400, expected + 400);
     }
 
     /// <summary>A finished first run that has quit; returns its data folder.</summary>

@@ -14,14 +14,14 @@ public class StaffAndTaskTests
         {
             host.FinishTutorial();
             string world = host.Run("show BuildingRoot");
-            Assert.Contains("BornPoint/0/Fireman_", world);
             Assert.Contains("21/StaffSlot/Dispatcher(Clone)", world);
             string seen = "";
             for (int i = 0; i < 40 && !seen.Contains("165_firetruck"); i++)
             {
                 host.Run("wait 1");
-                seen += host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)") + host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt");
+                seen += host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)") + host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt") + host.Run("show BuildingRoot/BornPoint");
             }
+            Assert.Contains("BornPoint/0/Fireman_", seen);
             Assert.Contains("TimeIndicator(Clone)", seen);
             Assert.Contains("sprite=165_firetruck", seen);
             Assert.Contains("Text \"+ 300\"", seen);

@@ -260,6 +260,7 @@ public static class Program
 
         UMessage player = new UMessage(5u);
         UMessage map = new UMessage(216u);
+        string sent;
         lock (DataLock)
         {
             PlayerRecord rec;
@@ -273,6 +274,8 @@ public static class Program
                 SaveData();
             }
             link.PlayerId = rec.Id;
+            sent = ": coin " + rec.Coin + ", diamond " + rec.Diamond + ", map " + rec.MapId + ", tasks " + string.Join(",", rec.Tasks)
+                + ", buildings " + rec.Buildings.Count;
 
             player.Add("Player" + rec.Id);
             player.Add(rec.Id);
@@ -306,7 +309,7 @@ public static class Program
             }
         }
         Console.WriteLine("2 login (asked id " + askedId + ", device " + device + ", version " + version
-            + ", platform " + platform + ") -> player " + link.PlayerId);
+            + ", platform " + platform + ") -> player " + link.PlayerId + sent);
         link.Send(player);
         link.Send(map);
     }
