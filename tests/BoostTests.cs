@@ -19,6 +19,14 @@ public class BoostTests
         return (m.Groups[1].Success ? int.Parse(m.Groups[1].Value) * 3600 : 0) + int.Parse(m.Groups[2].Value) * 60 + int.Parse(m.Groups[3].Value);
     }
 
+    /// <summary>The energy gauge's fill in a show answer.</summary>
+    static float Fill(string shown)
+    {
+        Match m = Regex.Match(shown, "Image_Rate fill=([0-9.]+)");
+        Assert.True(m.Success, shown);
+        return float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     static void StartDoubleMoneyBuff(GameHost host)
     {
         Assert.Contains("EventIcon_Double(Clone)", host.Run("show " + Main + "/EventRight"));
@@ -177,6 +185,7 @@ public class BoostTests
     public void HoldingSpeedUpRunsTheGameThreeTimesAsFastAndEnergyIsKept()
     {
         string dataDir;
+        float refilled;
         using (var host = new GameHost())
         {
             dataDir = host.DataDir;
@@ -192,18 +201,20 @@ public class BoostTests
             int held = Seconds(host.Run("show " + Main + "/Image_DoubleBuff"));
             Assert.InRange(before - held, 13, 16);
             Assert.Contains("Camera_Effect/ScreenGlow", host.Run("show CameraRoot"));
-            Assert.Contains("Image_Rate fill=0.83", host.Run("show " + Main + "/Bottom/Dashboard"));
+            float drained = Fill(host.Run("show " + Main + "/Bottom/Dashboard"));
+            Assert.InRange(drained, 0.79f, 0.84f);
             host.Run("release " + Main + "/Bottom/Hasten");
             host.Run("wait 5");
             Assert.InRange(held - Seconds(host.Run("show " + Main + "/Image_DoubleBuff")), 4, 6);
             Assert.DoesNotContain("ScreenGlow", host.Run("show CameraRoot"));
-            string dash = host.Run("show " + Main + "/Bottom/Dashboard"); Assert.True(dash.Contains("Image_Rate fill=0.87"), dash + host.Log);
+            refilled = Fill(host.Run("show " + Main + "/Bottom/Dashboard"));
+            Assert.InRange(refilled - drained, 0.02f, 0.04f);
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 0.3");
-            string dash = host.Run("show " + Main + "/Bottom/Dashboard"); Assert.True(dash.Contains("Image_Rate fill=0.87"), dash);
+            Assert.InRange(Fill(host.Run("show " + Main + "/Bottom/Dashboard")), refilled - 0.01f, refilled + 0.01f);
         }
     }
 

@@ -60,10 +60,9 @@ public class DailyAndMapTests
     /// <summary>Moves the saved quit time back by the given seconds.</summary>
     static void AwayFor(string dataDir, long seconds)
     {
-        string file = Path.Combine(dataDir, "PlayerPrefs.json");
-        string key = JsonNode.Parse(File.ReadAllText(file)).AsObject().Select(p => p.Key).First(k => k.EndsWith("OfflineTime"));
-        string xml = JsonNode.Parse(File.ReadAllText(file))[key][1].GetValue<string>();
-        long quit = long.Parse(Regex.Match(xml, "<long>(\\d+)</long>").Groups[1].Value);
+        JsonObject prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "PlayerPrefs.json"))).AsObject();
+        string key = prefs.Select(p => p.Key).First(k => k.EndsWith("OfflineTime"));
+        long quit = long.Parse(Regex.Match(prefs[key][1].GetValue<string>(), "<long>(\\d+)</long>").Groups[1].Value);
         SetPref(dataDir, key, "long", (quit - seconds).ToString());
     }
 
