@@ -110,6 +110,10 @@ public class GameMain : MonoBehaviour
         CMsgDispatcher.GetInstance().DispatchMessages();
         CGameController.GetInstance().Update(Time.deltaTime);
         CGameSceneManger.GetInstance().Update(Time.deltaTime);
+        if (!string.IsNullOrEmpty(ServerAddress))
+        {
+            CGameController.GetInstance().CheckConnectSeverState();
+        }
     }
 
     void OnApplicationPause(bool PauseState)

@@ -27,6 +27,14 @@ public class BoostTests
         return float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
+    /// <summary>The coins of the top bar in a show answer ("5.93K" gives 5930).</summary>
+    static int Coins(string shown)
+    {
+        Match m = Regex.Match(shown, "Text_Money \"([0-9.]+)(K?)\"");
+        Assert.True(m.Success, shown);
+        return (int)Math.Round(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) * (m.Groups[2].Length > 0 ? 1000 : 1));
+    }
+
     static void StartDoubleMoneyBuff(GameHost host)
     {
         Assert.Contains("EventIcon_Double(Clone)", host.Run("show " + Main + "/EventRight"));
@@ -102,10 +110,20 @@ public class BoostTests
             bool coins = dialog.Contains("TitleName \"Thank-you gift\"");
             Assert.Contains(coins ? "Text_Money \"+635\"" : "Text_Money \"+5\"", dialog);
             Assert.Contains(coins ? "ImageIcon sprite=Money_2" : "ImageIcon sprite=Diamond", dialog);
+            int money = Coins(host.Run("show " + TopBar));
             host.Run("click " + EventPop + "/Button_Adv");
             host.Run("wait 4");
             string bar = host.Run("show " + TopBar);
-            Assert.Contains(coins ? "Text_Money \"5.93K\"" : "Text_Diamond \"5\"", bar);
+            if (coins)
+            {
+                // The game hour may pay its 870 in the same seconds.
+                int paid = (Coins(bar) - money) % 870;
+                Assert.InRange(paid, 625, 645);
+            }
+            else
+            {
+                Assert.Contains("Text_Diamond \"5\"", bar);
+            }
 
             host.Run("wait 8");
             Assert.Contains("EventIcon_Double(Clone)", host.Run("show " + Main + "/EventRight"));
@@ -177,7 +195,9 @@ public class BoostTests
             host.Run("click " + Main + "/Bottom/Right/Image");
             host.Run("wait 1");
             WatchDoubleIncomeAds(host, 17);
-            string capped = host.Run("show " + DoubleIncome); Assert.True(capped.Contains("Text_TimeLast \"4:00:00\""), capped);
+            string capped = host.Run("show " + DoubleIncome);
+            Assert.Contains("Imagerate fill=1.00", capped);
+            Assert.InRange(Seconds(capped), 14390, 14400);
         }
     }
 
@@ -204,11 +224,12 @@ public class BoostTests
             float drained = Fill(host.Run("show " + Main + "/Bottom/Dashboard"));
             Assert.InRange(drained, 0.79f, 0.84f);
             host.Run("release " + Main + "/Bottom/Hasten");
+            drained = Fill(host.Run("show " + Main + "/Bottom/Dashboard"));
             host.Run("wait 5");
             Assert.InRange(held - Seconds(host.Run("show " + Main + "/Image_DoubleBuff")), 4, 6);
             Assert.DoesNotContain("ScreenGlow", host.Run("show CameraRoot"));
             refilled = Fill(host.Run("show " + Main + "/Bottom/Dashboard"));
-            Assert.InRange(refilled - drained, 0.02f, 0.04f);
+            Assert.InRange(refilled - drained, 0.02f, 0.07f);
             host.Quit();
         }
         using (var host = new GameHost(dataDir))

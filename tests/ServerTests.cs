@@ -216,7 +216,7 @@ public class ServerTests
         }
     }
 
-    [Fact(Skip = "nothing calls CGameController.CheckConnectSeverState yet (see the issue 5 report)")]
+    [Fact]
     public void ADroppedConnectionReconnectsAndLogsInAgain()
     {
         string dataFile = TempFile();

@@ -43,12 +43,22 @@ namespace UnityEngine
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 
-        /// <summary>The file of that name (with any extension) as a TextAsset; for other types, a blank placeholder (the same one each time).</summary>
+        /// <summary>The file of that name (with any extension) as a TextAsset; for other types, a blank placeholder (the same one each time).
+        /// A file "name.prefab" lists, a path a line, the children that prefab holds ready-made (rows the code fills, not makes).</summary>
         public Object LoadAsset(string name, Type type)
         {
             string key = (type == typeof(Object) ? "GameObject" : type.Name) + ":" + name;
             Object asset;
             if (m_Loaded.TryGetValue(key, out asset) && asset != null) return asset;
+            string prefab = Directory.Exists(m_Folder) ? Path.Combine(m_Folder, name + ".prefab") : null;
+            if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(prefab))
+            {
+                GameObject made = GameObject.MakeAsset(name);
+                foreach (string line in File.ReadAllLines(prefab))
+                    if (line.Trim().Length > 0) made.transform.Find(line.Trim());
+                m_Loaded[key] = made;
+                return made;
+            }
             string file = FindFile(name);
             if (file != null && type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset { name = name, m_Bytes = File.ReadAllBytes(file) };
             else if (type == typeof(TextAsset)) return null;
