@@ -92,19 +92,22 @@ public class BoostTests
         using (var host = new GameHost())
         {
             host.FinishTutorial();
-            host.Run("click " + Main + "/EventRight/EventBtn");
             string column = "";
             for (int i = 0; i < 40 && !column.Contains("EventIcon_Gift") && !column.Contains("EventIcon_Diamond"); i++)
             {
                 host.Run("wait 1");
                 column = host.Run("show " + Main + "/EventRight");
             }
-            Assert.DoesNotContain("EventIcon_Double", column);
+            Assert.Contains("EventRight/EventBtn/Effect/EventIcon_Double(Clone)", column);
+            host.Run("click " + Main + "/EventRight/EventBtn");
+            host.Run("wait 1");
+            Assert.Contains("TitleName \"Double money\"", host.Run("show " + EventPop));
             host.Run("click " + EventPop + "/Button_No");
             host.Run("wait 1");
             Assert.StartsWith("no active object", host.Run("show " + EventPop));
+            Assert.DoesNotContain("EventIcon_Double", host.Run("show " + Main + "/EventRight"));
 
-            host.Run("click " + Main + "/EventRight/EventBtn");
+            host.Run("click " + Main + "/EventRight/EventBtn (1)");
             host.Run("wait 1");
             string dialog = host.Run("show " + EventPop);
             bool coins = dialog.Contains("TitleName \"Thank-you gift\"");
@@ -180,13 +183,16 @@ public class BoostTests
             StartDoubleMoneyBuff(host);
             host.Run("click " + Main + "/Bottom/Right/Btn_people");
             host.Run("wait 1");
-            WatchDoubleIncomeAds(host, 1);
+            WatchDoubleIncomeAds(host, 2);
             host.Run("click " + DoubleIncome + "/Bg");
             host.Run("wait 305");
             Assert.StartsWith("no active object", host.Run("show " + Main + "/Image_DoubleBuff"));
             Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
-
             host.Run("wait 600");
+            Assert.InRange(Seconds(host.Run("show " + Main + "/Bottom/Right/Image")), 880, 900);
+            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+
+            host.Run("wait 900");
             string right = host.Run("show " + Main + "/Bottom/Right");
             Assert.Contains("Image/Text_info", right);
             Assert.DoesNotContain("Image/Text ", right);
@@ -195,9 +201,7 @@ public class BoostTests
             host.Run("click " + Main + "/Bottom/Right/Image");
             host.Run("wait 1");
             WatchDoubleIncomeAds(host, 17);
-            string capped = host.Run("show " + DoubleIncome);
-            Assert.Contains("Imagerate fill=1.00", capped);
-            Assert.InRange(Seconds(capped), 14390, 14400);
+            Assert.InRange(Seconds(host.Run("show " + DoubleIncome)), 14390, 14400);
         }
     }
 

@@ -63,4 +63,84 @@ public class StaffAndTaskTests
             Assert.Matches("Truck calls [1-3]/3", host.Run("show " + Shortcut));
         }
     }
+
+    [Fact]
+    public void TaskListShowsProgressGoesToEachTypeAndClaims()
+    {
+        const string Rows = "Canvas_AlwaysUI/PromptUI/TaskPop(Clone)/View/TaskView/Viewport/Content/";
+        const string TaskButton = "click Canvas_AlwaysUI/UI/MainUI(Clone)/Right/Btn_Task";
+        const string Confirm = "Canvas_AlwaysUI/UI/BuildConfirm(Clone)";
+        using (var host = new GameHost())
+        {
+            host.FinishTutorial();
+            host.Run("drag 200 100");
+            Assert.DoesNotContain("pos=(0, 0, 0)", host.Run("show CameraRoot"));
+            host.Run(TaskButton);
+            host.Run("wait 2");
+            string list = host.Run("show " + Rows);
+            Assert.Contains("Task2/Image_FinishRateBG/Text_FinsihNum \"0/3\"", list);
+            Assert.Contains("Task2/Image_Reward sprite=Diamond", list);
+            Assert.Contains("Task3/Button_Go", list);
+            // AttendanceCount: the camera goes to the garage, the list stays open.
+            host.Run("click " + Rows + "Task2/Button_Go");
+            host.Run("wait 1");
+            Assert.Contains("pos=(0, 0, 0)", host.Run("show CameraRoot"));
+            host.Run("click " + Rows + "Task1/Button_Go");
+            host.Run("wait 2");
+            host.Run("click " + BuildButton);
+            host.Run("wait 1");
+            host.Run("click " + BuildButton);
+            host.Run("wait 2");
+            host.Run(TaskButton);
+            host.Run("wait 2");
+            Assert.Contains("Task1/Button_Reward", host.Run("show " + Rows + "Task1"));
+            string coins = host.Run("show " + Money);
+            host.Run("click " + Rows + "Task1/Button_Reward");
+            host.Run("wait 3");
+            Assert.NotEqual(coins, host.Run("show " + Money));
+            Assert.Contains("Task3/Text_Target \"Upgrade the fire truck to level 2\"", host.Run("show " + Rows));
+            // UnlockBuildings: the build dialog of the shower room.
+            host.Run("click " + Rows + "Task2/Button_Go");
+            host.Run("wait 2");
+            Assert.Contains("Text_Title \"Shower Room\"", host.Run("show " + Confirm));
+            host.Run("click " + Confirm + "/ImageBG/BtnBuild");
+            host.Run("wait 5");
+            host.Run(TaskButton);
+            host.Run("wait 2");
+            host.Run("click " + Rows + "Task2/Button_Reward");
+            host.Run("wait 3");
+            // The canteen costs more than the coins left: the build is refused.
+            host.Run("click " + Rows + "Task3/Button_Go");
+            host.Run("wait 2");
+            host.Run("click " + Confirm + "/ImageBG/BtnBuild");
+            host.Run("wait 1");
+            Assert.Contains("TitleName \"Short of coins\"", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
+            Assert.Contains("Text_Title \"Canteen\"", host.Run("show " + Confirm));
+            host.Run("click Canvas_AlwaysUI/UI/EventPop(Clone)/View/Button_No");
+            host.Run("click " + Confirm + "/BG");
+            host.Run("wait 1");
+            host.Run(TaskButton);
+            host.Run("wait 2");
+            host.Run("click " + Rows + "Task2/Button_Go");
+            host.Run("wait 2");
+            for (int i = 0; i < 3; i++)
+            {
+                host.Run("click " + BuildButton);
+                host.Run("wait 1");
+            }
+            host.Run(TaskButton);
+            host.Run("wait 2");
+            host.Run("click " + Rows + "Task2/Button_Reward");
+            host.Run("wait 3");
+            list = host.Run("show " + Rows);
+            Assert.Contains("Task2/Image_FinishRateBG/Text_FinsihNum \"0/1\"", list);
+            Assert.Contains("Task3/Text_Target \"Upgrade the station to level 2\"", list);
+            // UnlockMap: the list closes and the map list opens.
+            host.Run("click " + Rows + "Task3/Button_Go");
+            host.Run("wait 2");
+            Assert.DoesNotContain("TaskPop", host.Run("show Canvas_AlwaysUI/PromptUI"));
+            Assert.Contains("Text_Name \"City Station\"", host.Run("show Canvas_AlwaysUI/UI/MapSelect(Clone)"));
+            Assert.DoesNotContain("Exception", host.Log.ToString());
+        }
+    }
 }
