@@ -42,8 +42,7 @@ public class CameraTests
             host.Run("pinch 100");
             Assert.Equal(57.33f, CameraState(host)[2]);
 
-            host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money");
-            Assert.Matches("MoneyText\\(Clone\\)/MoneyIcon/Text \"\\+ \\d+\"", host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)"));
+            Assert.Matches("MoneyText\\(Clone\\)/MoneyIcon/Text \"\\+ \\d+\"", host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)"));
 
             host.Run("click BuildingRoot/Obstacle_01(Clone)/1/Rubble_01(Clone)");
             host.Run("wait 1");

@@ -135,8 +135,7 @@ public class CoreLoopTests
             host.Run("wait 20");
             long before = Coins(host);
             Assert.Contains("#Money", host.Run("show BuildingRoot/Floor_01(Clone)/fountain_jt"));
-            host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money");
-            string prompt = host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)/PromptRootPoint/MoneyText(Clone)");
+            string prompt = host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)/PromptRootPoint/MoneyText(Clone)");
             int paid = int.Parse(prompt.Split("\"+ ")[1].Split('"')[0]);
             Assert.InRange(paid, 30, 45);
             host.Run("wait 1");

@@ -30,10 +30,13 @@ public sealed class GameHost : IDisposable
         HostProcess.BeginErrorReadLine();
     }
 
-    /// <summary>Sends one command and returns what it answered.</summary>
-    public string Run(string command)
+    /// <summary>Sends the commands at once (so no real time passes between them) and returns what they answered.</summary>
+    public string Run(params string[] commands)
     {
-        HostProcess.StandardInput.WriteLine(command);
+        foreach (string command in commands)
+        {
+            HostProcess.StandardInput.WriteLine(command);
+        }
         HostProcess.StandardInput.WriteLine("wait 0");
         var answer = new StringBuilder();
         string line;
@@ -45,19 +48,19 @@ public sealed class GameHost : IDisposable
             }
             answer.AppendLine(line);
         }
-        throw new TimeoutException("no answer to " + command + "\n" + answer + "\n" + Log);
+        throw new TimeoutException("no answer to " + string.Join("; ", commands) + "\n" + answer + "\n" + Log);
     }
 
     /// <summary>Plays the first run's tutorial (guide 1000) through and closes the login reward it ends with.</summary>
     public void FinishTutorial()
     {
-        Run("wait 8");
-        Run("click BuildingRoot/5/Lounge_1(Clone)");
-        Run("wait 2");
-        Run("click Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/btn_build/Button_build");
-        Run("wait 6");
-        Run("click Canvas_AlwaysUI/PromptUI/LoginReward8day(Clone)/ImageBG/Button_NoAdv");
-        Run("wait 3");
+        Run("wait 8",
+            "click BuildingRoot/5/Lounge_1(Clone)",
+            "wait 2",
+            "click Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/btn_build/Button_build",
+            "wait 6",
+            "click Canvas_AlwaysUI/PromptUI/LoginReward8day(Clone)/ImageBG/Button_NoAdv",
+            "wait 3");
     }
 
     /// <summary>Quits the game and waits for the program to end.</summary>

@@ -13,7 +13,7 @@ public class StartTests
         using (var host = new GameHost())
         {
             dataDir = host.DataDir;
-            host.Run("wait 3");
+            Assert.Contains("Welcome chief!", host.Run("wait 2", "show Canvas_AlwaysUI/UI/Guide(Clone)"));
             string map = host.Run("show BuildingRoot");
             Assert.Contains("#Building", map);
             Assert.Contains("#BuildLockIcon", map);
@@ -22,7 +22,6 @@ public class StartTests
             Assert.Contains("Text_Money \"5K\"", bar);
             Assert.Contains("Text_Diamond \"0\"", bar);
             Assert.Contains(" /h\"", bar);
-            Assert.Contains("Welcome chief!", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
             Assert.Contains("Btn_Task", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/Right"));
 
             host.FinishTutorial();
