@@ -35,6 +35,11 @@ public class BoostTests
         return (int)Math.Round(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) * (m.Groups[2].Length > 0 ? 1000 : 1));
     }
 
+    static int Diamonds(string shown)
+    {
+        return int.Parse(Regex.Match(shown, "Text_Diamond \"(\\d+)\"").Groups[1].Value);
+    }
+
     static void StartDoubleMoneyBuff(GameHost host)
     {
         Assert.Contains("EventIcon_Double(Clone)", host.Run("show " + Main + "/EventRight"));
@@ -271,11 +276,14 @@ public class BoostTests
                     Assert.DoesNotContain("ScreenGlow", host.Run("show CameraRoot"));
                 }
                 Assert.Contains("Text_TimeLast \"" + (i - 1) + "/5\"", host.Run("show " + FastCharge));
+                int diamonds = Diamonds(host.Run("show " + TopBar));
                 host.Run("click " + FastCharge + "/View/Button");
                 host.Run("wait 3");
                 Assert.StartsWith("no active object", host.Run("show " + FastCharge));
                 Assert.DoesNotContain("Image_Rate fill=", host.Run("show " + Main + "/Bottom/Dashboard"));
-                Assert.Contains(i < 5 ? "Text_Diamond \"0\"" : "Text_Diamond \"40\"", host.Run("show " + TopBar));
+                // Only the fifth fast charge pays 40; a truck back from a call may add its 5 by chance (CGarage: 1 in 101 with no card).
+                int extra = Diamonds(host.Run("show " + TopBar)) - diamonds - (i < 5 ? 0 : 40);
+                Assert.True(extra == 0 || extra == 5, "diamonds " + extra + " off");
             }
         }
     }

@@ -135,6 +135,8 @@ public class CoreLoopTests
             host.Run("wait 20");
             long before = Coins(host);
             Assert.Contains("#Money", host.Run("show BuildingRoot/Floor_01(Clone)/fountain_jt"));
+            // The fountain ignores taps within 0.3 real seconds of the last one (the game's start counts as one).
+            System.Threading.Thread.Sleep(300);
             string prompt = host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)/PromptRootPoint/MoneyText(Clone)");
             int paid = int.Parse(prompt.Split("\"+ ")[1].Split('"')[0]);
             Assert.InRange(paid, 30, 45);

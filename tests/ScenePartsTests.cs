@@ -92,15 +92,19 @@ public class ScenePartsTests : IDisposable
 
         Frames(2.9f);
         Assert.Equal(Vector3.zero, npc.transform.position);
+        // Each pick is random (the empty slot or the current target costs a 1 s wait): run until both
+        // targets are reached and a second's rest at the second one is over.
         var visited = new HashSet<string>();
-        int walking = 0, resting = 0;
-        Frames(30f, () =>
+        int walking = 0, resting = 0, after = 0;
+        for (int frame = 0; frame < 30 * 600 && after < 30; frame++)
         {
+            StubEngine.Frame(1f / 30f);
             bool atTarget = npc.transform.position == left.transform.position || npc.transform.position == right.transform.position;
             if (atTarget) visited.Add(npc.transform.position.x < 0 ? "left" : "right");
             if (!atTarget && animator.GetFloat("Spd") == 8) walking++;
             if (atTarget && animator.GetFloat("Spd") == 0) resting++;
-        });
+            if (visited.Count == 2) after++;
+        }
         Assert.Equal(2, visited.Count);
         Assert.True(walking > 0 && resting >= 60, walking + " frames walking, " + resting + " resting");
         Assert.Equal(Vector3.zero, idle.transform.position);

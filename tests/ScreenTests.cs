@@ -107,8 +107,9 @@ public class ScreenTests
                     OpenBox(host);
                 }
             }
-            string wheel = host.Run("show " + Wheel);
-            Assert.Contains("Text_LastNum \"Next free spin in 04:5", wheel);
+            // The 300 s show as 05:00 until the timers' once-a-second step, then run on while a won box opens (a random number of steps).
+            string wheel = host.Run("wait 1", "show " + Wheel);
+            Assert.Contains("Text_LastNum \"Next free spin in 04:", wheel);
             Assert.Contains("Button_Adv [not interactable]", wheel);
             Assert.Contains("Text_Num \"0/4\"", wheel);
             Assert.DoesNotContain("Button_Free", wheel);

@@ -1,4 +1,5 @@
 // Jobs 6 and 7: the staff (firemen, the dispatcher, hotline calls, the truck) and the tasks.
+using System.Collections.Generic;
 using Xunit;
 
 public class StaffAndTaskTests
@@ -15,11 +16,16 @@ public class StaffAndTaskTests
             host.FinishTutorial();
             string world = host.Run("show BuildingRoot");
             Assert.Contains("21/StaffSlot/Dispatcher(Clone)", world);
-            string seen = "";
-            for (int i = 0; i < 40 && !seen.Contains("165_firetruck"); i++)
+            // A fireman is under BornPoint only for the few frames between two furniture uses: look at every frame, a second at a time.
+            var second = new List<string>();
+            for (int f = 0; f < 30; f++)
             {
-                host.Run("wait 1");
-                seen += host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)") + host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt") + host.Run("show BuildingRoot/BornPoint");
+                second.AddRange(new[] { "wait 0.03", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)", "show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt", "show BuildingRoot/BornPoint" });
+            }
+            string seen = "";
+            for (int i = 0; i < 40 && !(seen.Contains("165_firetruck") && seen.Contains("BornPoint/0/Fireman_") && seen.Contains("Text \"+ 300\"")); i++)
+            {
+                seen += host.Run(second.ToArray());
             }
             Assert.Contains("BornPoint/0/Fireman_", seen);
             Assert.Contains("TimeIndicator(Clone)", seen);

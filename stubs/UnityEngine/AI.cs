@@ -36,8 +36,7 @@ namespace UnityEngine.AI
             Vector3 here = transform.position;
             Vector3 to = m_Destination - here;
             float left = to.magnitude, step = speed * Time.deltaTime;
-            if (left <= 1e-5f) return;
-            transform.position = step >= left ? m_Destination : here + to * (step / left);
+            transform.position = step >= left - 1e-5f ? m_Destination : here + to * (step / left);
         }
     }
 }
