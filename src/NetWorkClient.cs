@@ -133,18 +133,7 @@ public class NetWorkClient
 
     public void CloseNetwork()
     {
-        TcpClient socket;
-        lock (StateLock)
-        {
-            socket = CurSocket;
-            CurSocket = null;
-            CurStream = null;
-            bConnected = false;
-        }
-        if (socket != null)
-        {
-            socket.Close();
-        }
+        DropLink(CurStream);
     }
 
     /// <summary>

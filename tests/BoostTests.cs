@@ -1,11 +1,9 @@
 // Jobs 8-10: random and double-money events, double income, speed-up and fast charge.
-using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
 public class BoostTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
     const string Main = "Canvas_AlwaysUI/UI/MainUI(Clone)";
     const string EventPop = "Canvas_AlwaysUI/UI/EventPop(Clone)/View";
     const string DoubleIncome = "Canvas_AlwaysUI/UI/Double_Income(Clone)";
@@ -25,14 +23,6 @@ public class BoostTests
         Match m = Regex.Match(shown, "Image_Rate fill=([0-9.]+)");
         Assert.True(m.Success, shown);
         return float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-    }
-
-    /// <summary>The coins of the top bar in a show answer ("5.93K" gives 5930).</summary>
-    static int Coins(string shown)
-    {
-        Match m = Regex.Match(shown, "Text_Money \"([0-9.]+)(K?)\"");
-        Assert.True(m.Success, shown);
-        return (int)Math.Round(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) * (m.Groups[2].Length > 0 ? 1000 : 1));
     }
 
     static int Diamonds(string shown)
@@ -66,7 +56,7 @@ public class BoostTests
         {
             dataDir = host.DataDir;
             host.FinishTutorial();
-            Assert.Contains("\"870 /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"870 /h\"", host.Income());
             Assert.Contains("EventIcon_Double(Clone)", host.Run("show " + Main + "/EventRight"));
             host.Run("click " + Main + "/EventRight/EventBtn");
             host.Run("wait 1");
@@ -77,17 +67,17 @@ public class BoostTests
             host.Run("click " + EventPop + "/Button_Adv");
             host.Run("wait 2");
             Assert.InRange(Seconds(host.Run("show " + Main + "/Image_DoubleBuff")), 290, 299);
-            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"1.74K /h\"", host.Income());
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 3");
             Assert.InRange(Seconds(host.Run("show " + Main + "/Image_DoubleBuff")), 280, 299);
-            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"1.74K /h\"", host.Income());
             host.Run("wait 305");
             Assert.StartsWith("no active object", host.Run("show " + Main + "/Image_DoubleBuff"));
-            Assert.Contains("\"870 /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"870 /h\"", host.Income());
         }
     }
 
@@ -118,19 +108,18 @@ public class BoostTests
             bool coins = dialog.Contains("TitleName \"Thank-you gift\"");
             Assert.Contains(coins ? "Text_Money \"+635\"" : "Text_Money \"+5\"", dialog);
             Assert.Contains(coins ? "ImageIcon sprite=Money_2" : "ImageIcon sprite=Diamond", dialog);
-            int money = Coins(host.Run("show " + TopBar));
+            long money = host.Coins();
             host.Run("click " + EventPop + "/Button_Adv");
             host.Run("wait 4");
-            string bar = host.Run("show " + TopBar);
             if (coins)
             {
                 // The game hour may pay its 870 in the same seconds.
-                int paid = (Coins(bar) - money) % 870;
+                long paid = (host.Coins() - money) % 870;
                 Assert.InRange(paid, 625, 645);
             }
             else
             {
-                Assert.Contains("Text_Diamond \"5\"", bar);
+                Assert.Contains("Text_Diamond \"5\"", host.Run("show " + GameHost.TopBar));
             }
 
             host.Run("wait 8");
@@ -159,11 +148,11 @@ public class BoostTests
             dialog = host.Run("show " + DoubleIncome);
             Assert.InRange(Seconds(dialog), 3590, 3600);
             Assert.Contains("Text_TimeLast \"4/5\"", dialog);
-            Assert.Contains("Text_Diamond \"0\"", host.Run("show " + TopBar));
+            Assert.Contains("Text_Diamond \"0\"", host.Run("show " + GameHost.TopBar));
             WatchDoubleIncomeAds(host, 1);
             host.Run("wait 3");
             Assert.Contains("Text_TimeLast \"0/5\"", host.Run("show " + DoubleIncome));
-            string bar = host.Run("show " + TopBar);
+            string bar = host.Run("show " + GameHost.TopBar);
             Assert.Contains("Text_Diamond \"40\"", bar);
             Assert.Contains("\"1.74K /h\"", bar);
             host.Run("click " + DoubleIncome + "/Bg");
@@ -175,7 +164,7 @@ public class BoostTests
         {
             host.Run("wait 3");
             Assert.InRange(Seconds(host.Run("show " + Main + "/Bottom/Right/Image")), 4400, 4500);
-            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"1.74K /h\"", host.Income());
         }
     }
 
@@ -192,16 +181,16 @@ public class BoostTests
             host.Run("click " + DoubleIncome + "/Bg");
             host.Run("wait 305");
             Assert.StartsWith("no active object", host.Run("show " + Main + "/Image_DoubleBuff"));
-            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"1.74K /h\"", host.Income());
             host.Run("wait 600");
             Assert.InRange(Seconds(host.Run("show " + Main + "/Bottom/Right/Image")), 880, 900);
-            Assert.Contains("\"1.74K /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"1.74K /h\"", host.Income());
 
             host.Run("wait 900");
             string right = host.Run("show " + Main + "/Bottom/Right");
             Assert.Contains("Image/Text_info", right);
             Assert.DoesNotContain("Image/Text ", right);
-            Assert.Contains("\"870 /h\"", host.Run("show " + TopBar + "/Statistics"));
+            Assert.Contains("\"870 /h\"", host.Income());
 
             host.Run("click " + Main + "/Bottom/Right/Image");
             host.Run("wait 1");
@@ -276,13 +265,13 @@ public class BoostTests
                     Assert.DoesNotContain("ScreenGlow", host.Run("show CameraRoot"));
                 }
                 Assert.Contains("Text_TimeLast \"" + (i - 1) + "/5\"", host.Run("show " + FastCharge));
-                int diamonds = Diamonds(host.Run("show " + TopBar));
+                int diamonds = Diamonds(host.Run("show " + GameHost.TopBar));
                 host.Run("click " + FastCharge + "/View/Button");
                 host.Run("wait 3");
                 Assert.StartsWith("no active object", host.Run("show " + FastCharge));
                 Assert.DoesNotContain("Image_Rate fill=", host.Run("show " + Main + "/Bottom/Dashboard"));
                 // Only the fifth fast charge pays 40; a truck back from a call may add its 5 by chance (CGarage: 1 in 101 with no card).
-                int extra = Diamonds(host.Run("show " + TopBar)) - diamonds - (i < 5 ? 0 : 40);
+                int extra = Diamonds(host.Run("show " + GameHost.TopBar)) - diamonds - (i < 5 ? 0 : 40);
                 Assert.True(extra == 0 || extra == 5, "diamonds " + extra + " off");
             }
         }

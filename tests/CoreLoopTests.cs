@@ -3,7 +3,6 @@ using Xunit;
 
 public class CoreLoopTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
     const string Panel = "Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent";
     const string Guide = "Canvas_AlwaysUI/UI/Guide(Clone)";
 
@@ -34,7 +33,7 @@ public class CoreLoopTests
         {
             dataDir = host.DataDir;
             host.FinishTutorial();
-            long before = Coins(host);
+            long before = host.Coins();
             host.Run("click BuildingRoot/3/EffectLock");
             host.Run("wait 1");
             string dialog = host.Run("show Canvas_AlwaysUI/UI/BuildConfirm(Clone)");
@@ -44,7 +43,7 @@ public class CoreLoopTests
             host.Run("click Canvas_AlwaysUI/UI/BuildConfirm(Clone)/ImageBG/BtnBuild");
             host.Run("wait 2");
             Assert.Contains("Shower_1(Clone) #Building", host.Run("show BuildingRoot/3"));
-            Assert.InRange(before - Coins(host), 2500, 3010);
+            Assert.InRange(before - host.Coins(), 2500, 3010);
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
@@ -62,7 +61,7 @@ public class CoreLoopTests
         using (var host = new GameHost())
         {
             host.FinishTutorial();
-            long before = Coins(host);
+            long before = host.Coins();
             host.Run("click BuildingRoot/8/EffectLock");
             host.Run("wait 1");
             Assert.Contains("NeedMoney \"8K\"", host.Run("show Canvas_AlwaysUI/UI/BuildConfirm(Clone)"));
@@ -70,7 +69,7 @@ public class CoreLoopTests
             host.Run("wait 1");
             Assert.Contains("TitleName \"Short of coins\"", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
             Assert.Contains("#BuildLockIcon", host.Run("show BuildingRoot/8"));
-            Assert.True(Coins(host) >= before);
+            Assert.True(host.Coins() >= before);
         }
     }
 
@@ -80,8 +79,8 @@ public class CoreLoopTests
         using (var host = new GameHost())
         {
             host.FinishTutorial();
-            string income = host.Run("show " + TopBar + "/Statistics");
-            long before = Coins(host);
+            string income = host.Income();
+            long before = host.Coins();
             host.Run("click BuildingRoot/5/Lounge_1(Clone)");
             host.Run("wait 2");
             host.Run("click " + Panel + "/ObjInfo/btn_build/Button_build");
@@ -93,8 +92,8 @@ public class CoreLoopTests
             Assert.Contains("Sofa_2(Clone)", lounge);
             Assert.DoesNotContain("Sofa_1(Clone)", lounge);
             Assert.Contains("\"This item has reached the top level of this station.\"", host.Run("show " + Guide));
-            Assert.InRange(before - Coins(host), 200, 410);
-            Assert.NotEqual(income, host.Run("show " + TopBar + "/Statistics"));
+            Assert.InRange(before - host.Coins(), 200, 410);
+            Assert.NotEqual(income, host.Income());
         }
     }
 
@@ -133,7 +132,7 @@ public class CoreLoopTests
         {
             host.FinishTutorial();
             host.Run("wait 20");
-            long before = Coins(host);
+            long before = host.Coins();
             Assert.Contains("#Money", host.Run("show BuildingRoot/Floor_01(Clone)/fountain_jt"));
             // The fountain ignores taps within 0.3 real seconds of the last one (the game's start counts as one).
             System.Threading.Thread.Sleep(300);
@@ -141,14 +140,7 @@ public class CoreLoopTests
             int paid = int.Parse(prompt.Split("\"+ ")[1].Split('"')[0]);
             Assert.InRange(paid, 30, 45);
             host.Run("wait 1");
-            Assert.True(Coins(host) - before >= paid - 10);
+            Assert.True(host.Coins() - before >= paid - 10);
         }
-    }
-
-    /// <summary>The coins the top bar shows ("5.78K" is 5780).</summary>
-    static long Coins(GameHost host)
-    {
-        string text = host.Run("show " + TopBar + "/Money/Text_Money").Split('"')[1];
-        return text.EndsWith("K") ? (long)(decimal.Parse(text.TrimEnd('K'), System.Globalization.CultureInfo.InvariantCulture) * 1000) : long.Parse(text);
     }
 }

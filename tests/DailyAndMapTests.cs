@@ -1,7 +1,5 @@
 // Jobs 16-20: login reward, offline income, obstacles, map upgrade, settings.
 using System;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -9,25 +7,12 @@ using Xunit;
 
 public class DailyAndMapTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
     const string Login8 = "Canvas_AlwaysUI/PromptUI/LoginReward8day(Clone)/ImageBG";
     const string LoginPerDay = "Canvas_AlwaysUI/PromptUI/LoginRewardPerDay(Clone)/ImageBG";
     const string Offline = "Canvas_AlwaysUI/PromptUI/OffLineMoney(Clone)";
     const string Obstacle = "Canvas_AlwaysUI/PromptUI/ObstacleCleanConfirm(Clone)";
     const string MapRows = "Canvas_AlwaysUI/UI/MapSelect(Clone)/BG/Gridlayout/ViewPort/Content";
     const string Setting = "Canvas_AlwaysUI/UI/SettingPop(Clone)/Image_BG";
-
-    /// <summary>The first amount a show printed ("5.42K" is 5420).</summary>
-    static double Amount(string shown)
-    {
-        Match m = Regex.Match(shown, "\"\\+?([\\d.]+)([KM]?)\"");
-        return double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * (m.Groups[2].Value == "K" ? 1e3 : m.Groups[2].Value == "M" ? 1e6 : 1);
-    }
-
-    static double Coins(GameHost host)
-    {
-        return Amount(host.Run("show " + TopBar + "/Money/Text_Money"));
-    }
 
     /// <summary>A change of coins, give or take what a fireman may earn meanwhile.</summary>
     static void AssertNear(double expected, double actual)
@@ -46,31 +31,39 @@ public class DailyAndMapTests
         }
     }
 
-    /// <summary>Rewrites one saved value: the XML element named tag now holds value.</summary>
-    static void SetPref(string dataDir, string keySuffix, string tag, string value)
-    {
-        string file = Path.Combine(dataDir, "PlayerPrefs.json");
-        JsonObject prefs = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-        string id = prefs.Select(p => p.Key).First(k => k.EndsWith("PlayerCoin")).Replace("PlayerCoin", "");
-        string key = keySuffix.Replace("{id}", id);
-        prefs[key] = new JsonArray("s", "<?xml version=\"1.0\" encoding=\"utf-16\"?>\n<" + tag + ">" + value + "</" + tag + ">");
-        File.WriteAllText(file, prefs.ToJsonString());
-    }
-
     /// <summary>Moves the saved quit time back by the given seconds.</summary>
     static void AwayFor(string dataDir, long seconds)
     {
-        JsonObject prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "PlayerPrefs.json"))).AsObject();
+        JsonObject prefs = GameHost.Prefs(dataDir);
         string key = prefs.Select(p => p.Key).First(k => k.EndsWith("OfflineTime"));
         long quit = long.Parse(Regex.Match(prefs[key][1].GetValue<string>(), "<long>(\\d+)</long>").Groups[1].Value);
-        SetPref(dataDir, key, "long", (quit - seconds).ToString());
+        GameHost.SetPref(dataDir, key, "long", (quit - seconds).ToString());
     }
 
     /// <summary>The login reward was last taken yesterday, after count days.</summary>
     static void LastLoginYesterday(string dataDir, int count)
     {
         DateTime y = DateTime.Now.AddDays(-1);
-        SetPref(dataDir, "__LogineReward__{id}", "string", string.Format("{0}-{1}-{2} 0:0:0|{3}", y.Year, y.Month, y.Day, count));
+        GameHost.SetPref(dataDir, "__LogineReward__{id}", "string", string.Format("{0}-{1}-{2} 0:0:0|{3}", y.Year, y.Month, y.Day, count));
+    }
+
+    /// <summary>Taps the rubble at the path under the first obstacle and waits for its dialog.</summary>
+    static void TapRubble(GameHost host, string rubble)
+    {
+        host.Run("click BuildingRoot/Obstacle_01(Clone)/" + rubble + "(Clone)");
+        host.Run("wait 1");
+    }
+
+    static void OpenMapList(GameHost host)
+    {
+        host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Map/Button");
+        host.Run("wait 1");
+    }
+
+    static void OpenSettings(GameHost host)
+    {
+        host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Setting/Button");
+        host.Run("wait 1");
     }
 
     [Fact]
@@ -87,7 +80,7 @@ public class DailyAndMapTests
             Assert.Contains("DoublePanel/Bg/Text \"X20\"", dialog);
             host.Run("click " + Login8 + "/Button_Double");
             host.Run("wait 4");
-            Assert.Contains("Text_Diamond \"20\"", host.Run("show " + TopBar));
+            Assert.Contains("Text_Diamond \"20\"", host.Run("show " + GameHost.TopBar));
             Assert.StartsWith("no active object", host.Run("show " + Login8));
             host.Quit();
         }
@@ -95,7 +88,7 @@ public class DailyAndMapTests
         {
             host.Run("wait 8");
             Assert.DoesNotContain("LoginReward", host.Run("show Canvas_AlwaysUI/PromptUI"));
-            Assert.Contains("Text_Diamond \"20\"", host.Run("show " + TopBar));
+            Assert.Contains("Text_Diamond \"20\"", host.Run("show " + GameHost.TopBar));
         }
     }
 
@@ -110,10 +103,10 @@ public class DailyAndMapTests
             string dialog = host.Run("show " + LoginPerDay);
             Assert.Contains("ImageRewardBG/Text_Num \"X1000\"", dialog);
             Assert.Contains("DoublePanel/Bg/Text_Num \"X2K\"", dialog);
-            string before = host.Run("show " + TopBar + "/Money/Text_Money");
+            long before = host.Coins();
             host.Run("click " + LoginPerDay + "/Button_NoAdv");
             host.Run("wait 4");
-            Assert.NotEqual(before, host.Run("show " + TopBar + "/Money/Text_Money"));
+            Assert.NotEqual(before, host.Coins());
             host.Quit();
         }
         LastLoginYesterday(dataDir, 3);
@@ -138,13 +131,13 @@ public class DailyAndMapTests
             string dialog = host.Run("show " + Offline);
             Assert.Contains("You were away 3h 0m; only 2h 0m count.", dialog);
             Assert.Contains("Max offline time 2h 0m", dialog);
-            double earned = Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
+            double earned = GameHost.Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
             Assert.True(earned > 0);
-            AssertNear(2 * earned, Amount(host.Run("show " + Offline + "/BG_Money/MoneyDouble/BG/Text")));
-            double before = Coins(host);
+            AssertNear(2 * earned, GameHost.Amount(host.Run("show " + Offline + "/BG_Money/MoneyDouble/BG/Text")));
+            long before = host.Coins();
             host.Run("click " + Offline + "/BG_Money/Btn_GetAdv");
             host.Run("wait 4");
-            AssertNear(2 * earned, Coins(host) - before);
+            AssertNear(2 * earned, host.Coins() - before);
             Assert.Contains("LoginReward8day", host.Run("show Canvas_AlwaysUI/PromptUI"));
         }
     }
@@ -165,12 +158,12 @@ public class DailyAndMapTests
         {
             host.Run("wait 8");
             Assert.Contains("You were away 0h 30m", host.Run("show " + Offline));
-            double earned = Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
+            double earned = GameHost.Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
             Assert.True(earned > 0);
-            double before = Coins(host);
+            long before = host.Coins();
             host.Run("click " + Offline + "/Button_continue");
             host.Run("wait 4");
-            AssertNear(earned, Coins(host) - before);
+            AssertNear(earned, host.Coins() - before);
             Assert.DoesNotContain("LoginReward", host.Run("show Canvas_AlwaysUI/PromptUI"));
         }
     }
@@ -183,18 +176,17 @@ public class DailyAndMapTests
         {
             dataDir = host.DataDir;
             host.FinishTutorial();
-            host.Run("click BuildingRoot/Obstacle_01(Clone)/1/Rubble_01(Clone)");
-            host.Run("wait 1");
+            TapRubble(host, "1/Rubble_01");
             string dialog = host.Run("show " + Obstacle);
             Assert.Contains("BtnBuild/Image/NeedMoney \"1K\"", dialog);
             Assert.Contains("Text_Time \"01:00\"", dialog);
             Assert.Contains("ObjIcon sprite=Icon_TV", dialog);
             Assert.DoesNotContain("BtnBuild [not interactable]", dialog);
-            double before = Coins(host);
+            long before = host.Coins();
             host.Run("click " + Obstacle + "/ImageBG/BtnBuild");
             host.Run("wait 1");
             Assert.Contains("BtnSkipAdv", host.Run("show " + Obstacle));
-            AssertNear(-1000, Coins(host) - before);
+            AssertNear(-1000, host.Coins() - before);
             Assert.Contains("PromptRootPoint/60/TimeIndicator_fill", host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)"));
             host.Run("click " + Obstacle + "/BG");
             host.Run("wait 61");
@@ -216,33 +208,30 @@ public class DailyAndMapTests
     public void ObstacleButtonIsOffForTooFewCoinsOrAnUnclearedEarlierOneAndTheAdCutsThirtyMinutes()
     {
         string dataDir = FinishedFirstRun();
-        SetPref(dataDir, "{id}PlayerCoin", "long", "500");
+        GameHost.SetPref(dataDir, "{id}PlayerCoin", "long", "500");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click BuildingRoot/Obstacle_01(Clone)/1/Rubble_01(Clone)");
-            host.Run("wait 1");
+            TapRubble(host, "1/Rubble_01");
             Assert.Contains("BtnBuild [not interactable]", host.Run("show " + Obstacle));
             host.Run("click " + Obstacle + "/ImageBG/BtnBuild");
             host.Run("wait 1");
             Assert.DoesNotContain("BtnSkipAdv", host.Run("show " + Obstacle));
             host.Quit();
         }
-        SetPref(dataDir, "{id}PlayerCoin", "long", "9000");
+        GameHost.SetPref(dataDir, "{id}PlayerCoin", "long", "9000");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click BuildingRoot/Obstacle_01(Clone)/2/Rubble_02(Clone)");
-            host.Run("wait 1");
+            TapRubble(host, "2/Rubble_02");
             Assert.Contains("BtnBuild [not interactable]", host.Run("show " + Obstacle));
             host.Quit();
         }
-        SetPref(dataDir, "===Obstacle{id}==", "ArrayOfInt", "<int>1</int>");
+        GameHost.SetPref(dataDir, "===Obstacle{id}==", "ArrayOfInt", "<int>1</int>");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click BuildingRoot/Obstacle_01(Clone)/2/Rubble_02(Clone)");
-            host.Run("wait 1");
+            TapRubble(host, "2/Rubble_02");
             host.Run("click " + Obstacle + "/ImageBG/BtnBuild");
             host.Run("click " + Obstacle + "/ImageBG/BtnSkipAdv");
             host.Run("wait 1");
@@ -255,26 +244,24 @@ public class DailyAndMapTests
     public void MapUpgradeWithEnoughCoinsAndMedalsReloadsTheMapAtTheNextLevel()
     {
         string dataDir = FinishedFirstRun();
-        SetPref(dataDir, "{id}PlayerCoin", "long", "25000");
-        SetPref(dataDir, "{id}MedalCount", "unsignedInt", "2");
+        GameHost.SetPref(dataDir, "{id}PlayerCoin", "long", "25000");
+        GameHost.SetPref(dataDir, "{id}MedalCount", "unsignedInt", "2");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Map/Button");
-            host.Run("wait 1");
+            OpenMapList(host);
             string list = host.Run("show " + MapRows);
             Assert.Contains("Text_Status \"In use\"", list);
             Assert.Contains("Text_Name \"City Station\"", list);
             Assert.Contains("Image/Text \"Income +50%\"", list);
             Assert.DoesNotContain("[not interactable]", list);
-            double before = Coins(host);
+            long before = host.Coins();
             host.Run("click " + MapRows + "/MapLevel(Clone)[1]/Button_lock");
             host.Run("wait 8");
             Assert.Contains("Floor_02(Clone)", host.Run("show BuildingRoot"));
             Assert.Contains("Lounge_2(Clone)", host.Run("show BuildingRoot/5"));
-            AssertNear(-20000, Coins(host) - before);
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Map/Button");
-            host.Run("wait 1");
+            AssertNear(-20000, host.Coins() - before);
+            OpenMapList(host);
             list = host.Run("show " + MapRows);
             Assert.Contains("Text_Status \"Unlocked\"", list);
             Assert.Contains("Text_Status \"In use\"", list);
@@ -285,25 +272,23 @@ public class DailyAndMapTests
     public void MapLevelOutOfReachCannotBeBought()
     {
         string dataDir = FinishedFirstRun();
-        SetPref(dataDir, "{id}PlayerCoin", "long", "25000");
+        GameHost.SetPref(dataDir, "{id}PlayerCoin", "long", "25000");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Map/Button");
-            host.Run("wait 1");
+            OpenMapList(host);
             Assert.Contains("Button_lock [not interactable]", host.Run("show " + MapRows));
             host.Run("click " + MapRows + "/MapLevel(Clone)[1]/Button_lock");
             host.Run("wait 2");
             Assert.Contains("Floor_01(Clone)", host.Run("show BuildingRoot"));
             host.Quit();
         }
-        SetPref(dataDir, "{id}PlayerCoin", "long", "19000");
-        SetPref(dataDir, "{id}MedalCount", "unsignedInt", "2");
+        GameHost.SetPref(dataDir, "{id}PlayerCoin", "long", "19000");
+        GameHost.SetPref(dataDir, "{id}MedalCount", "unsignedInt", "2");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 6");
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Map/Button");
-            host.Run("wait 1");
+            OpenMapList(host);
             Assert.Contains("Button_lock [not interactable]", host.Run("show " + MapRows));
         }
     }
@@ -316,8 +301,7 @@ public class DailyAndMapTests
         {
             dataDir = host.DataDir;
             host.FinishTutorial();
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Setting/Button");
-            host.Run("wait 1");
+            OpenSettings(host);
             string dialog = host.Run("show " + Setting);
             Assert.Contains("Toggle_Music [on]", dialog);
             Assert.Contains("Toggle_sound [on]", dialog);
@@ -330,8 +314,7 @@ public class DailyAndMapTests
         {
             host.Run("wait 6");
             Assert.DoesNotContain("play BG_Station", host.Log.ToString());
-            host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Top/Right/Setting/Button");
-            host.Run("wait 1");
+            OpenSettings(host);
             string dialog = host.Run("show " + Setting);
             Assert.Contains("Toggle_Music [off]", dialog);
             Assert.Contains("Toggle_sound [off]", dialog);

@@ -2,11 +2,18 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 public sealed class GameHost : IDisposable
 {
+    /// <summary>The top bar: coins, diamonds and income.</summary>
+    public const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
+
     readonly Process HostProcess;
     readonly BlockingCollection<string> Lines = new BlockingCollection<string>();
     public readonly StringBuilder Log = new StringBuilder();
@@ -61,6 +68,40 @@ public sealed class GameHost : IDisposable
             "wait 6",
             "click Canvas_AlwaysUI/PromptUI/LoginReward8day(Clone)/ImageBG/Button_NoAdv",
             "wait 3");
+    }
+
+    /// <summary>The coins the top bar shows ("5.78K" is 5780).</summary>
+    public long Coins()
+    {
+        return (long)Math.Round(Amount(Run("show " + TopBar + "/Money/Text_Money")));
+    }
+
+    /// <summary>What the top bar's income shows.</summary>
+    public string Income()
+    {
+        return Run("show " + TopBar + "/Statistics");
+    }
+
+    /// <summary>The first amount a show printed ("+5.42K" is 5420, "1.2M" is 1200000).</summary>
+    public static double Amount(string shown)
+    {
+        Match m = Regex.Match(shown, "\"\\+?([\\d.]+)([KM]?)\"");
+        return double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * (m.Groups[2].Value == "K" ? 1e3 : m.Groups[2].Value == "M" ? 1e6 : 1);
+    }
+
+    /// <summary>The saved values (PlayerPrefs.json) of a data folder.</summary>
+    public static JsonObject Prefs(string dataDir)
+    {
+        return JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "PlayerPrefs.json"))).AsObject();
+    }
+
+    /// <summary>Rewrites one saved value of a data folder: the key ("{id}" stands for the player's id) now holds the XML element tag with value.</summary>
+    public static void SetPref(string dataDir, string key, string tag, string value)
+    {
+        JsonObject prefs = Prefs(dataDir);
+        string id = prefs.Select(p => p.Key).First(k => k.EndsWith("PlayerCoin")).Replace("PlayerCoin", "");
+        prefs[key.Replace("{id}", id)] = new JsonArray("s", "<?xml version=\"1.0\" encoding=\"utf-16\"?>\n<" + tag + ">" + value + "</" + tag + ">");
+        File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), prefs.ToJsonString());
     }
 
     /// <summary>Quits the game and waits for the program to end.</summary>

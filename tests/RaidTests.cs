@@ -1,15 +1,13 @@
 // Jobs 14-15: the fire raid (list, team, the raid on the map, win and loss) and the medals.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
 public class RaidTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)";
+    const string Medal = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Medal";
     const string Rows = "Canvas_AlwaysUI/UI/FireRaidPop(Clone)/Bg/BuildingContent/BuildLayout/Viewport/Content/FireRaidInfo(Clone)";
     const string Team = "Canvas_AlwaysUI/UI/FireUI(Clone)";
     const string Cards = Team + "/FireFightContent/Viewport/Content";
@@ -72,6 +70,13 @@ public class RaidTests
         return Result(host);
     }
 
+    /// <summary>Takes the reward of a won raid and waits until it is paid.</summary>
+    static void CloseWonDialog(GameHost host)
+    {
+        host.Run("click " + Won + "/ButtonOk");
+        host.Run("wait 5");
+    }
+
     static string Result(GameHost host)
     {
         string shown = "";
@@ -129,11 +134,10 @@ public class RaidTests
             Assert.Contains(Won + "/ImageRewardBG/RewardContent(Clone)/ImageRewardIcon sprite=CashIcon", shown);
             Assert.Contains("Text_Num \"X2K\"", shown);
             Assert.Contains("ImageRewardIcon sprite=Icon_Medal", shown);
-            string coins = host.Run("show " + TopBar + "/Panel/Money/Text_Money");
-            host.Run("click " + Won + "/ButtonOk");
-            host.Run("wait 5");
-            Assert.NotEqual(coins, host.Run("show " + TopBar + "/Panel/Money/Text_Money"));
-            Assert.Contains("Medal/Text \"1\"", host.Run("show " + TopBar + "/Medal"));
+            string coins = host.Run("show " + GameHost.TopBar + "/Money/Text_Money");
+            CloseWonDialog(host);
+            Assert.NotEqual(coins, host.Run("show " + GameHost.TopBar + "/Money/Text_Money"));
+            Assert.Contains("Medal/Text \"1\"", host.Run("show " + Medal));
 
             OpenRaid(host, 1);
             list = host.Run("show Canvas_AlwaysUI/UI/FireRaidPop(Clone)/Bg/BuildingContent");
@@ -152,7 +156,7 @@ public class RaidTests
     {
         using (var host = PlayerWithCards())
         {
-            string dialog = host.Run("click " + TopBar + "/Medal") + host.Run("wait 1") + host.Run("show Canvas_AlwaysUI/PromptUI/MedalPop(Clone)");
+            string dialog = host.Run("click " + Medal) + host.Run("wait 1") + host.Run("show Canvas_AlwaysUI/PromptUI/MedalPop(Clone)");
             Assert.Contains("TextInfo (1) \"Medal income bonus now 0%\"", dialog);
             Assert.Contains("Text \">=1\"", dialog);
             Assert.Contains("Text_Info \"Income +2%\"", dialog);
@@ -160,12 +164,11 @@ public class RaidTests
             host.Run("click Canvas_AlwaysUI/PromptUI/MedalPop(Clone)/BG");
             host.Run("wait 1");
 
-            int before = Number(host.Run("show " + TopBar + "/Panel/Statistics"), "Text_Statistics");
+            int before = Number(host.Income(), "Text_Statistics");
             List<string> cards = OpenRaid(host, 0);
             Assert.Contains("Success_Dialog", Go(host, cards.Take(2)));
-            host.Run("click " + Won + "/ButtonOk");
-            host.Run("wait 5");
-            int after = Number(host.Run("show " + TopBar + "/Panel/Statistics"), "Text_Statistics");
+            CloseWonDialog(host);
+            int after = Number(host.Income(), "Text_Statistics");
             Assert.True(after > before, before + " -> " + after);
 
             host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Right/Btn_Raid");
@@ -213,7 +216,7 @@ public class RaidTests
             host.Run("click " + Team + "/FireFightContent/BtnClose");
             host.Run("wait 1");
             Assert.StartsWith("no active object", host.Run("show " + Team));
-            Assert.Contains("Medal/Text \"0\"", host.Run("show " + TopBar));
+            Assert.Contains("Medal/Text \"0\"", host.Run("show " + Medal));
         }
     }
 
@@ -239,7 +242,7 @@ public class RaidTests
             Assert.Contains("Box_Common/Button_Diamond", host.Run("show Canvas_AlwaysUI/UI/BoxShop(Clone)"));
             Assert.StartsWith("no active object", host.Run("show " + Fight));
             Assert.Contains("Btn_Raid", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/Right"));
-            Assert.Contains("Medal/Text \"0\"", host.Run("show " + TopBar));
+            Assert.Contains("Medal/Text \"0\"", host.Run("show " + Medal));
         }
     }
 
@@ -253,13 +256,11 @@ public class RaidTests
             dataDir = host.DataDir;
             cards = OpenRaid(host, 0);
             Go(host, cards.Take(2));
-            host.Run("click " + Won + "/ButtonOk");
-            host.Run("wait 5");
+            CloseWonDialog(host);
             OpenRaid(host, 1);
             Assert.Contains("sprite=zs 1", Go(host, cards.Take(2)));
-            host.Run("click " + Won + "/ButtonOk");
-            host.Run("wait 5");
-            Assert.Contains("Text_Diamond \"10\"", host.Run("show " + TopBar));
+            CloseWonDialog(host);
+            Assert.Contains("Text_Diamond \"10\"", host.Run("show " + GameHost.TopBar));
 
             cards = OpenRaid(host, 2);
             Assert.Contains("sprite=Box_Common", Go(host, cards.Take(3)));
@@ -276,17 +277,12 @@ public class RaidTests
 
             cards = OpenRaid(host, 3);
             Assert.Contains("sprite=zpq", Go(host, cards.Take(3)));
-            host.Run("click " + Won + "/ButtonOk");
-            host.Run("wait 5");
-            Assert.Contains("Medal/Text \"4\"", host.Run("show " + TopBar));
+            CloseWonDialog(host);
+            Assert.Contains("Medal/Text \"4\"", host.Run("show " + Medal));
             host.Quit();
         }
-        string file = Path.Combine(dataDir, "PlayerPrefs.json");
-        JsonObject prefs = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-        Assert.Contains("<int>1</int>", prefs.First(p => p.Key.StartsWith("_TurntableCouponsCount")).Value[1].GetValue<string>());
-        string resetKey = prefs.First(p => p.Key.EndsWith("RaidLvTime")).Key;
-        prefs[resetKey] = new JsonArray("s", "<?xml version=\"1.0\" encoding=\"utf-16\"?>\n<dateTime>" + DateTime.Now.ToString("yyyy-MM-dd") + "T00:00:00</dateTime>");
-        File.WriteAllText(file, prefs.ToJsonString());
+        Assert.Contains("<int>1</int>", GameHost.Prefs(dataDir).First(p => p.Key.StartsWith("_TurntableCouponsCount")).Value[1].GetValue<string>());
+        GameHost.SetPref(dataDir, "{id}RaidLvTime", "dateTime", DateTime.Now.ToString("yyyy-MM-dd") + "T00:00:00");
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 5");

@@ -16,7 +16,7 @@ public class ScreenTests
     const string Shop = "Canvas_AlwaysUI/UI/BoxShop(Clone)/BG/Content";
     const string BoxOpen = "Canvas_AlwaysUI/UI/BoxOpen(Clone)";
     const string CardPop = "Canvas_AlwaysUI/PromptUI/CardStatusPop(Clone)";
-    const string Diamonds = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel/Diamond/Text_Diamond";
+    const string Diamonds = GameHost.TopBar + "/Diamond/Text_Diamond";
 
     /// <summary>The right answer of each question, from the game's own table.</summary>
     static readonly Dictionary<string, string> Answers = LoadAnswers();
@@ -85,6 +85,17 @@ public class ScreenTests
         throw new InvalidOperationException("the box never finished\n" + seen + host.Log);
     }
 
+    /// <summary>Spins the wheel for free and opens the box it may win.</summary>
+    static void FreeSpin(GameHost host)
+    {
+        host.Run("click " + Wheel + "/Button_Free");
+        host.Run("wait 4");
+        if (!host.Run("show " + BoxOpen).StartsWith("no active"))
+        {
+            OpenBox(host);
+        }
+    }
+
     [Fact]
     public void WheelFreeSpinsStartACountdownThatARestartKeeps()
     {
@@ -100,12 +111,7 @@ public class ScreenTests
             for (int i = 0; i < 2; i++)
             {
                 Assert.Contains("Button_Free", host.Run("show " + Wheel));
-                host.Run("click " + Wheel + "/Button_Free");
-                host.Run("wait 4");
-                if (!host.Run("show " + BoxOpen).StartsWith("no active"))
-                {
-                    OpenBox(host);
-                }
+                FreeSpin(host);
             }
             // The 300 s show as 05:00 until the timers' once-a-second step, then run on while a won box opens (a random number of steps).
             string wheel = host.Run("wait 1", "show " + Wheel);
@@ -171,15 +177,8 @@ public class ScreenTests
         // Six coupons: once the free spins wait, the coupon spin costs four.
         host.Run("click " + Main + "/Button_turntable");
         host.Run("wait 1");
-        for (int i = 0; i < 2; i++)
-        {
-            host.Run("click " + Wheel + "/Button_Free");
-            host.Run("wait 4");
-            if (!host.Run("show " + BoxOpen).StartsWith("no active"))
-            {
-                OpenBox(host);
-            }
-        }
+        FreeSpin(host);
+        FreeSpin(host);
         string wheel = host.Run("show " + Wheel);
         Assert.Contains("Text_Num \"6/4\"", wheel);
         Assert.DoesNotContain("[not interactable]", wheel);

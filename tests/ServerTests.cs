@@ -10,7 +10,6 @@ using Xunit;
 
 public class ServerTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
     const string Prompt = "Canvas_AlwaysUI/PromptUI";
     const string DialogOk = Prompt + "/CustomConfirmDialog(Clone)/Btn_OK";
 
@@ -123,18 +122,18 @@ public class ServerTests
                 id = AccountId(host);
                 Assert.Contains("2 login (asked id 0,", server.Text);
                 Assert.Contains("-> player " + id + ": coin 5000, diamond 0, map 0", server.Text);
-                Assert.Contains("Text_Money \"5K\"", host.Run("show " + TopBar));
+                Assert.Contains("Text_Money \"5K\"", host.Run("show " + GameHost.TopBar));
                 // Quit during the tutorial: nothing is saved to the server yet.
                 host.Quit();
                 Assert.DoesNotContain("saved player", server.WaitFor("client disconnected", 2));
             }
 
-            string coins;
+            long coins;
             using (var host = LoggedInHost(server, dataDir))
             {
                 Assert.Contains("2 login (asked id " + id + ",", server.Text);
                 host.FinishTutorial();
-                coins = host.Run("show " + TopBar + "/Money/Text_Money");
+                coins = host.Coins();
                 host.Quit();
                 string saved = server.WaitFor("client disconnected", 4);
                 Assert.Contains("220 saved player " + id + ": coin ", saved);
@@ -145,7 +144,7 @@ public class ServerTests
             using (var host = LoggedInHost(server, dataDir))
             {
                 Assert.Matches("-> player " + id + ": coin [1-9][0-9]*, diamond 0, map [1-9], tasks [0-9,]+, buildings [1-9]", server.Text);
-                Assert.Equal(coins, host.Run("show " + TopBar + "/Money/Text_Money"));
+                Assert.Equal(coins, host.Coins());
                 Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
                 // The day's login reward was taken in the first session under the same id.
                 Assert.DoesNotContain("LoginReward", host.Run("show " + Prompt));
@@ -159,20 +158,20 @@ public class ServerTests
         using (var server = new ServerProcess(TempFile()))
         using (var host = LoggedInHost(server))
         {
-            int links = server.Count("client disconnected");
-            server.Send("send 159");
-            host.Run("wait 1");
-            Assert.Contains("\"Lost the login server.\"", host.Run("show " + Prompt));
-            host.Run("click " + DialogOk);
-            host.Run("wait 1");
-            Assert.DoesNotContain("CustomConfirmDialog", host.Run("show " + Prompt));
+            // The message opens a dialog with the text; OK closes it.
+            void MessageShowsItsDialog(string message, string text)
+            {
+                server.Send(message);
+                host.Run("wait 1");
+                Assert.Contains(text, host.Run("show " + Prompt));
+                host.Run("click " + DialogOk);
+                host.Run("wait 1");
+                Assert.DoesNotContain("CustomConfirmDialog", host.Run("show " + Prompt));
+            }
 
-            server.Send("send 18");
-            host.Run("wait 1");
-            Assert.Contains("\"You have left the game.\"", host.Run("show " + Prompt));
-            host.Run("click " + DialogOk);
-            host.Run("wait 1");
-            Assert.DoesNotContain("CustomConfirmDialog", host.Run("show " + Prompt));
+            int links = server.Count("client disconnected");
+            MessageShowsItsDialog("send 159", "\"Lost the login server.\"");
+            MessageShowsItsDialog("send 18", "\"You have left the game.\"");
             Assert.Equal(links, server.Count("client disconnected"));
 
             server.Send("send 60");
@@ -188,7 +187,7 @@ public class ServerTests
             host.Run("click " + DialogOk);
             host.Run("wait 3");
             Assert.DoesNotContain("CustomConfirmDialog", host.Run("show " + Prompt));
-            Assert.Contains("Text_Money", host.Run("show " + TopBar));
+            Assert.Contains("Text_Money", host.Run("show " + GameHost.TopBar));
             Assert.Contains("#Building", host.Run("show BuildingRoot"));
             Assert.DoesNotContain("CMsgDispatcher", host.Log.ToString());
         }
@@ -204,7 +203,7 @@ public class ServerTests
         using (var host = new GameHost(null, "--server 127.0.0.1:" + port))
         {
             host.Run("wait 4");
-            Assert.Contains("Text_Money \"5K\"", host.Run("show " + TopBar));
+            Assert.Contains("Text_Money \"5K\"", host.Run("show " + GameHost.TopBar));
             Assert.False(File.Exists(Path.Combine(host.DataDir, "AccountInfo.ini")));
             using (var server = new ServerProcess(TempFile(), port))
             {

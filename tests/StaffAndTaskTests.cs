@@ -5,7 +5,6 @@ using Xunit;
 public class StaffAndTaskTests
 {
     const string Shortcut = "Canvas_AlwaysUI/UI/MainUI(Clone)/Bottom/Left/Task_Shortcut";
-    const string Money = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel/Money/Text_Money";
     const string BuildButton = "Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/btn_build/Button_build";
 
     [Fact]
@@ -44,21 +43,21 @@ public class StaffAndTaskTests
             dataDir = host.DataDir;
             host.FinishTutorial();
             Assert.Contains("TaskTarget \"Sofa lv2 0/1\"", host.Run("show " + Shortcut));
-            string coins = host.Run("show " + Money);
+            long coins = host.Coins();
             host.Run("click " + Shortcut);
             host.Run("wait 2");
             Assert.Contains("ObjName \"Sofa\"", host.Run("show Canvas_AlwaysUI/UI/BuildingPop(Clone)"));
-            Assert.Equal(coins, host.Run("show " + Money));
+            Assert.Equal(coins, host.Coins());
             host.Run("click " + BuildButton);
             host.Run("wait 1");
             host.Run("click " + BuildButton);
             host.Run("wait 3");
             Assert.Contains("Text_Reward \"Claim 500\"", host.Run("show " + Shortcut));
-            string before = host.Run("show " + Money);
+            long before = host.Coins();
             host.Run("click " + Shortcut);
             host.Run("wait 4");
             Assert.Contains("TaskTarget \"Truck calls 0/3\"", host.Run("show " + Shortcut));
-            Assert.NotEqual(before, host.Run("show " + Money));
+            Assert.NotEqual(before, host.Coins());
             host.Run("wait 50");
             Assert.Matches("Truck calls [1-3]/3", host.Run("show " + Shortcut));
             host.Quit();
@@ -74,15 +73,19 @@ public class StaffAndTaskTests
     public void TaskListShowsProgressGoesToEachTypeAndClaims()
     {
         const string Rows = "Canvas_AlwaysUI/PromptUI/TaskPop(Clone)/View/TaskView/Viewport/Content/";
-        const string TaskButton = "click Canvas_AlwaysUI/UI/MainUI(Clone)/Right/Btn_Task";
         const string Confirm = "Canvas_AlwaysUI/UI/BuildConfirm(Clone)";
         using (var host = new GameHost())
         {
+            void OpenTaskList()
+            {
+                host.Run("click Canvas_AlwaysUI/UI/MainUI(Clone)/Right/Btn_Task");
+                host.Run("wait 2");
+            }
+
             host.FinishTutorial();
             host.Run("drag 200 100");
             Assert.DoesNotContain("pos=(0, 0, 0)", host.Run("show CameraRoot"));
-            host.Run(TaskButton);
-            host.Run("wait 2");
+            OpenTaskList();
             string list = host.Run("show " + Rows);
             Assert.Contains("Task2/Image_FinishRateBG/Text_FinsihNum \"0/3\"", list);
             Assert.Contains("Task2/Image_Reward sprite=Diamond", list);
@@ -97,13 +100,12 @@ public class StaffAndTaskTests
             host.Run("wait 1");
             host.Run("click " + BuildButton);
             host.Run("wait 2");
-            host.Run(TaskButton);
-            host.Run("wait 2");
+            OpenTaskList();
             Assert.Contains("Task1/Button_Reward", host.Run("show " + Rows + "Task1"));
-            string coins = host.Run("show " + Money);
+            long coins = host.Coins();
             host.Run("click " + Rows + "Task1/Button_Reward");
             host.Run("wait 3");
-            Assert.NotEqual(coins, host.Run("show " + Money));
+            Assert.NotEqual(coins, host.Coins());
             Assert.Contains("Task3/Text_Target \"Upgrade the fire truck to level 2\"", host.Run("show " + Rows));
             // UnlockBuildings: the build dialog of the shower room.
             host.Run("click " + Rows + "Task2/Button_Go");
@@ -111,8 +113,7 @@ public class StaffAndTaskTests
             Assert.Contains("Text_Title \"Shower Room\"", host.Run("show " + Confirm));
             host.Run("click " + Confirm + "/ImageBG/BtnBuild");
             host.Run("wait 5");
-            host.Run(TaskButton);
-            host.Run("wait 2");
+            OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Reward");
             host.Run("wait 3");
             // The canteen costs more than the coins left: the build is refused.
@@ -125,8 +126,7 @@ public class StaffAndTaskTests
             host.Run("click Canvas_AlwaysUI/UI/EventPop(Clone)/View/Button_No");
             host.Run("click " + Confirm + "/BG");
             host.Run("wait 1");
-            host.Run(TaskButton);
-            host.Run("wait 2");
+            OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Go");
             host.Run("wait 2");
             for (int i = 0; i < 3; i++)
@@ -134,8 +134,7 @@ public class StaffAndTaskTests
                 host.Run("click " + BuildButton);
                 host.Run("wait 1");
             }
-            host.Run(TaskButton);
-            host.Run("wait 2");
+            OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Reward");
             host.Run("wait 3");
             list = host.Run("show " + Rows);

@@ -3,13 +3,11 @@ using Xunit;
 
 public class StartTests
 {
-    const string TopBar = "Canvas_AlwaysUI/MiddleUI/GameInfoUI(Clone)/Panel";
-
     [Fact]
     public void FirstStartBuildsTheMapAndARestartFindsTheSaves()
     {
         string dataDir;
-        string coins;
+        long coins;
         using (var host = new GameHost())
         {
             dataDir = host.DataDir;
@@ -18,21 +16,21 @@ public class StartTests
             Assert.Contains("#Building", map);
             Assert.Contains("#BuildLockIcon", map);
             Assert.Contains("#ZoneLock", map);
-            string bar = host.Run("show " + TopBar);
+            string bar = host.Run("show " + GameHost.TopBar);
             Assert.Contains("Text_Money \"5K\"", bar);
             Assert.Contains("Text_Diamond \"0\"", bar);
             Assert.Contains(" /h\"", bar);
             Assert.Contains("Btn_Task", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/Right"));
 
             host.FinishTutorial();
-            coins = host.Run("show " + TopBar + "/Money/Text_Money");
-            Assert.DoesNotContain("\"5K\"", coins);
+            coins = host.Coins();
+            Assert.NotEqual(5000, coins);
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 3");
-            Assert.Equal(coins, host.Run("show " + TopBar + "/Money/Text_Money"));
+            Assert.Equal(coins, host.Coins());
             Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
             Assert.Contains("\"1/3\"", host.Run("show BuildingRoot/5") + host.Run("click BuildingRoot/5/Lounge_1(Clone)") + host.Run("show Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/Image"));
         }
@@ -46,7 +44,7 @@ public class StartTests
             host.FinishTutorial();
             host.Run("wait 30");
             Assert.DoesNotContain("sprite=perhour", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt"));
-            string before = host.Run("show " + TopBar + "/Money/Text_Money");
+            long before = host.Coins();
             string prompt = "";
             for (int i = 0; i < 40 && !prompt.Contains("sprite=perhour"); i++)
             {
@@ -56,7 +54,7 @@ public class StartTests
             Assert.Contains("sprite=perhour", prompt);
             Assert.Contains("\"+ ", prompt);
             host.Run("wait 1");
-            Assert.NotEqual(before, host.Run("show " + TopBar + "/Money/Text_Money"));
+            Assert.NotEqual(before, host.Coins());
         }
     }
 }

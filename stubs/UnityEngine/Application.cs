@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's Application, SystemInfo, Screen and PlayerPrefs: paths beside the program, a fixed screen, prefs in one file.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -13,7 +12,6 @@ namespace UnityEngine
     {
         /// <summary>Where PlayerPrefs and the game's own files go: StubEngine.PersistentDataPath, a host setting.</summary>
         public static string persistentDataPath { get { return StubEngine.PersistentDataPath; } }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
         public static string version { get { return "1.0.0"; } }
         public static RuntimePlatform platform
@@ -76,10 +74,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s") ?? defaultValue; }
         public static void SetString(string key, string value) { Values[key] = new[] { "s", value ?? "" }; }
-        public static int GetInt(string key, int defaultValue = 0) { string v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-        public static void SetInt(string key, int value) { Values[key] = new[] { "i", value.ToString(CultureInfo.InvariantCulture) }; }
-        public static float GetFloat(string key, float defaultValue = 0f) { string v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { Values[key] = new[] { "f", value.ToString("R", CultureInfo.InvariantCulture) }; }
         public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
 

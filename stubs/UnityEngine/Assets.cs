@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         internal byte[] m_Bytes;
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
-        public byte[] bytes { get { return m_Bytes; } }
     }
 
     public sealed class Sprite : Object { }
@@ -18,15 +17,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
-
         internal Material(string name) { this.name = name; }
 
         public Texture mainTexture { get; set; }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
-        public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
+        public void SetFloat(string name, float value) { }
+        public void SetVector(string name, Vector4 value) { }
     }
 
     public sealed class AssetBundle : Object
@@ -79,7 +74,5 @@ namespace UnityEngine
             string[] found = Directory.GetFiles(m_Folder, name + ".*");
             return found.Length > 0 ? found[0] : null;
         }
-
-        public void Unload(bool unloadAllLoadedObjects) { m_Loaded.Clear(); }
     }
 }

@@ -27,13 +27,12 @@ namespace UnityEngine
                                d.x * f.x + d.y * f.y + d.z * f.z);
         }
 
-        public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0f)), transform.forward); }
+        public Ray ScreenPointToRay(Vector3 p) { return new Ray(); }
     }
 
     public sealed class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
     }
 
     public struct AnimatorStateInfo
@@ -42,20 +41,16 @@ namespace UnityEngine
         public float length { get { return 1f; } }
     }
 
-    /// <summary>Parameters are stored; a trigger stays set until read back.</summary>
+    /// <summary>Float parameters are stored; the others are not read back.</summary>
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
-        readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public void SetInteger(string name, int value) { m_Ints[name] = value; }
-        public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        public void SetTrigger(string name) { m_Bools[name] = true; }
+        public void SetInteger(string name, int value) { }
+        public void SetBool(string name, bool value) { }
+        public void SetTrigger(string name) { }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
-        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
 
@@ -63,8 +58,6 @@ namespace UnityEngine
     {
         Material[] m_Materials = { new Material("Default-Material") };
         bool m_Instanced;
-
-        public bool enabled { get; set; } = true;
 
         /// <summary>This renderer's own copies of its materials, made on first use (as Unity's .material does).</summary>
         public Material[] materials
@@ -94,9 +87,8 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public sealed class TextMesh : Component
@@ -106,7 +98,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 

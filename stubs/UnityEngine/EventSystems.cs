@@ -12,21 +12,13 @@ namespace UnityEngine.EventSystems
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-    }
+    public struct RaycastResult { }
 
     public class EventSystem : MonoBehaviour
     {
@@ -47,7 +39,7 @@ namespace UnityEngine.EventSystems
         {
             raycastResults.Clear();
             GameObject hit = StubEngine.s_PointerTarget ?? StubEngine.Background();
-            if (hit != null) raycastResults.Add(new RaycastResult { gameObject = hit });
+            if (hit != null) raycastResults.Add(new RaycastResult());
         }
     }
 }

@@ -18,12 +18,7 @@ namespace UnityEngine
         /// <summary>On a root: survives scene loads.</summary>
         internal bool m_DontDestroy;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asRoot)
         {
             this.name = name;
@@ -99,12 +94,6 @@ namespace UnityEngine
             foreach (Component c in m_Components)
                 if (c is T t) found.Add(t);
             return found.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)

@@ -5,13 +5,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -29,8 +27,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -41,7 +37,7 @@ namespace UnityEngine
             GameObject target = StubEngine.s_WorldTarget;
             if (target == null || !target.activeInHierarchy) return new RaycastHit[0];
             Collider c = target.GetComponent<Collider>() ?? target.AddComponent<BoxCollider>();
-            return new[] { new RaycastHit { collider = c, point = target.transform.position, distance = Vector3.Distance(ray.origin, target.transform.position) } };
+            return new[] { new RaycastHit { collider = c } };
         }
     }
 
@@ -108,7 +104,7 @@ namespace UnityEngine
             {
                 Vector2 at = start + step * Math.Min(i, 4);
                 TouchPhase phase = i == 0 ? TouchPhase.Began : i == 5 ? TouchPhase.Ended : TouchPhase.Moved;
-                SetTouches(new Touch { position = at, deltaPosition = i == 0 || i == 5 ? Vector2.zero : step, phase = phase });
+                SetTouches(new Touch { position = at, phase = phase });
                 Frame(GestureFrame);
             }
             Input.s_Touches.Clear();
@@ -121,10 +117,9 @@ namespace UnityEngine
             for (int i = 0; i <= 5; i++)
             {
                 float half = (200f + d * Math.Min(i, 4) / 4f) / 2f;
-                Vector2 step = new Vector2(i == 0 || i == 5 ? 0f : d / 8f, 0f);
                 TouchPhase phase = i == 0 ? TouchPhase.Began : i == 5 ? TouchPhase.Ended : TouchPhase.Moved;
-                SetTouches(new Touch { fingerId = 0, position = centre - new Vector2(half, 0f), deltaPosition = step * -1f, phase = phase },
-                           new Touch { fingerId = 1, position = centre + new Vector2(half, 0f), deltaPosition = step, phase = phase });
+                SetTouches(new Touch { position = centre - new Vector2(half, 0f), phase = phase },
+                           new Touch { position = centre + new Vector2(half, 0f), phase = phase });
                 Frame(GestureFrame);
             }
             Input.s_Touches.Clear();

@@ -23,16 +23,8 @@ namespace UnityEngine
         public override bool Equals(object o) { return o == null ? m_Destroyed : ReferenceEquals(this, o); }
         public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, false, false, default(Vector3), default(Quaternion)); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, false, default(Vector3), default(Quaternion)); }
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Clone(original, parent, worldPositionStays, false, default(Vector3), default(Quaternion)); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, true, position, rotation); }
+        public static Object Instantiate(Object original) { return Clone(original); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         /// <summary>Destroyed at the end of the frame (or after t seconds of scaled time).</summary>
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -65,7 +57,7 @@ namespace UnityEngine
             return null;
         }
 
-        static Object Clone(Object original, Transform parent, bool worldStays, bool placed, Vector3 position, Quaternion rotation)
+        static Object Clone(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -82,14 +74,9 @@ namespace UnityEngine
             foreach (object made in new List<object>(map.Values))
                 if (made is Component c && !(c is Transform)) FixFields(c, c.GetType(), map);
             Transform t = clone.transform;
-            Vector3 worldPos = placed ? position : source.transform.position;
-            Quaternion worldRot = placed ? rotation : source.transform.rotation;
-            t.Attach(parent);
-            if (placed || parent == null || worldStays)
-            {
-                t.position = worldPos;
-                t.rotation = worldRot;
-            }
+            t.Attach(null);
+            t.position = source.transform.position;
+            t.rotation = source.transform.rotation;
             StubEngine.RefreshTree(clone);
             object result;
             return map.TryGetValue(original, out result) ? (Object)result : clone;

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene loading: an async load whose progress rises over frames and holds at 0.9 until activation is allowed; activation swaps the scene's roots for a blank scene.
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
@@ -11,26 +11,15 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-
     public static class SceneManager
     {
-        static Scene s_Active = new Scene { name = "Boot", buildIndex = 0 };
         static AsyncOperation s_Loading;
-        static Scene s_Next;
 
-        public static Scene GetActiveScene() { return s_Active; }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return Begin(); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Begin(); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return Begin(new Scene { name = sceneName, buildIndex = -1 }); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Begin(new Scene { name = "Scene" + sceneBuildIndex, buildIndex = sceneBuildIndex }); }
-
-        static AsyncOperation Begin(Scene scene)
+        static AsyncOperation Begin()
         {
-            s_Next = scene;
             s_Loading = new AsyncOperation();
             return s_Loading;
         }
@@ -48,7 +37,6 @@ namespace UnityEngine.SceneManagement
             if (!op.allowSceneActivation) return;
             s_Loading = null;
             StubEngine.ClearScene();
-            s_Active = s_Next;
             op.progress = 1f;
             op.isDone = true;
         }

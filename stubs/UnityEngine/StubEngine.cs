@@ -22,7 +22,6 @@ namespace UnityEngine
         public static void Frame(float realSeconds)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = realSeconds;
             Time.deltaTime = realSeconds * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.unscaledTime += realSeconds;
@@ -47,7 +46,6 @@ namespace UnityEngine
         }
 
         public static void Pause(bool paused) { SendAll("OnApplicationPause", paused); }
-        public static void Focus(bool focused) { SendAll("OnApplicationFocus", focused); }
 
         public static void Quit()
         {

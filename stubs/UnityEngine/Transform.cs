@@ -61,8 +61,6 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * new Vector3(1f, 0f, 0f); } }
         public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
@@ -125,8 +123,6 @@ namespace UnityEngine
             return child.m_Transform;
         }
 
-        public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : StubEngine.s_Roots.IndexOf(gameObject); }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null)
@@ -175,8 +171,8 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
-        public enum Axis { Horizontal, Vertical }
+        public enum Edge { Left, Right, Top }
+        public enum Axis { Horizontal }
 
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
@@ -190,9 +186,6 @@ namespace UnityEngine
         }
         public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         /// <summary>Size from the parent's size and the anchors plus sizeDelta; a canvas (or a root) is the screen.</summary>
         public Rect rect
@@ -238,8 +231,7 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 p = m_Parent == null ? new Vector2(Screen.width, Screen.height) : ((RectTransform)m_Parent).Size();
-            if (axis == Axis.Horizontal) m_SizeDelta = new Vector2(size - p.x * (m_AnchorMax.x - m_AnchorMin.x), m_SizeDelta.y);
-            else m_SizeDelta = new Vector2(m_SizeDelta.x, size - p.y * (m_AnchorMax.y - m_AnchorMin.y));
+            m_SizeDelta = new Vector2(size - p.x * (m_AnchorMax.x - m_AnchorMin.x), m_SizeDelta.y);
         }
 
         internal override void CopyValues(Transform from)

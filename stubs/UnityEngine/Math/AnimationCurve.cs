@@ -7,20 +7,11 @@ namespace UnityEngine
     {
         Keyframe[] m_Keys;
 
+        /// <summary>Keeps a copy of the keys, sorted by time.</summary>
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
-        }
-
-        /// <summary>A copy of the keys, sorted by time.</summary>
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set
-            {
-                m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-            }
+            m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
         }
 
         /// <summary>The value at time: linear between neighbouring keys, the end value outside them, 0 with no keys.</summary>

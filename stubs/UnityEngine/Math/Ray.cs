@@ -1,15 +1,5 @@
-// Stand-in for the Unity engine's Ray: an origin and a unit direction.
+// Stand-in for the Unity engine's Ray: it holds nothing, as the hit test (Physics.RaycastAll) does not follow it.
 namespace UnityEngine
 {
-    public struct Ray
-    {
-        public Vector3 origin;
-        public Vector3 direction;
-
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-    }
+    public struct Ray { }
 }

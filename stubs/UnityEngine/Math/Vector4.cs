@@ -1,13 +1,8 @@
-// Stand-in for the Unity engine's Vector4: four floats, as handed to a material.
+// Stand-in for the Unity engine's Vector4, as handed to a material (which does not keep it).
 namespace UnityEngine
 {
     public struct Vector4
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public Vector4(float x, float y, float z, float w) { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI graphics (Graphic, MaskableGraphic, Text, Image): values stored, nothing drawn.
+// Stand-in for Unity's UI graphics (Graphic, Text, Image): values stored, nothing drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -10,16 +10,12 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = string.Empty;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         private float m_FillAmount = 1f;
 
