@@ -57,16 +57,24 @@ namespace UnityEngine
             Release(target);
         }
 
-        /// <summary>Pointer down only (held); Input shows a held touch until Release.</summary>
-        public static void Press(GameObject target)
+        /// <summary>Points at the target: the hit test reports it, and the pointer goes to it (UI) or to the screen-covering handler (world).</summary>
+        static GameObject Aim(GameObject target, out Vector2 at)
         {
-            s_Pressed = target;
             bool ui = IsUI(target);
             GameObject receiver = ui ? target : Background();
             s_WorldTarget = ui ? null : target;
             s_PointerTarget = receiver;
-            Vector2 at = ScreenPoint(target, ui);
+            at = ScreenPoint(target, ui);
             Input.mousePosition = at;
+            return receiver;
+        }
+
+        /// <summary>Pointer down only (held); Input shows a held touch until Release.</summary>
+        public static void Press(GameObject target)
+        {
+            s_Pressed = target;
+            Vector2 at;
+            GameObject receiver = Aim(target, out at);
             Input.s_Touches.Clear();
             Input.s_Touches.Add(new Touch { position = at, phase = TouchPhase.Stationary });
             s_Handlers.Clear();
@@ -78,12 +86,8 @@ namespace UnityEngine
         /// <summary>Pointer up, then a click if the target is the pressed one.</summary>
         public static void Release(GameObject target)
         {
-            bool ui = IsUI(target);
-            GameObject receiver = ui ? target : Background();
-            s_WorldTarget = ui ? null : target;
-            s_PointerTarget = receiver;
-            Vector2 at = ScreenPoint(target, ui);
-            Input.mousePosition = at;
+            Vector2 at;
+            GameObject receiver = Aim(target, out at);
             GameObject upTo = s_Pressed == target && s_Handlers.Count > 0 ? s_Handlers[0] : receiver;
             Execute<IPointerUpHandler>(upTo, at, h => h.OnPointerUp);
             if (s_Pressed == target && s_Handlers.Count > 1 && s_Handlers[1] != null && s_Handlers[1] == HandlerOf(receiver, typeof(IPointerClickHandler)))
