@@ -304,6 +304,7 @@ public class CGameController
                 #endregion
 
                 #region--初始化游戏时间
+                CGameTimeManger.GameTimeManger.LoadGameTime();
                 CGameTimeManger.GameTimeManger.InitGameTime(0);
                 #endregion
 

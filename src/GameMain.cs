@@ -2,7 +2,7 @@
  * The boot scene's component. It builds what the boot scene holds (cameras, the always-on canvas,
  * the designer's GameConstant values), loads the tables, starts the controller, and each frame
  * drives the controller, the scene loader and the network dispatcher. On pause and quit it saves
- * the game and stamps the offline time that CLocalPlayerData reads at the next start.
+ * the game and its clock and stamps the offline time that CLocalPlayerData reads at the next start.
  */
 using System;
 using System.Collections;
@@ -135,6 +135,7 @@ public class GameMain : MonoBehaviour
     void SaveGame()
     {
         CGameController.GetInstance().SaveGameData();
+        CGameTimeManger.GameTimeManger.SaveGameTime();
         StateStorage.SaveData(string.Format("{0}OfflineTime", CGameController.GetInstance().GetPlayerID()), GameCommon.ConvertDataTimeToLong(DateTime.Now));
     }
 

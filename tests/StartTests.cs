@@ -37,24 +37,33 @@ public class StartTests
     }
 
     [Fact]
-    public void TheGameClockPaysTheIncomeEachHour()
+    public void TheGameClockPaysEachHourAndGoesOnFromItsSavedTimeAfterARestart()
     {
+        const string Prompt = "show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt";
+        string dataDir;
         using (var host = new GameHost())
         {
+            dataDir = host.DataDir;
             host.FinishTutorial();
             host.Run("wait 30");
-            Assert.DoesNotContain("sprite=perhour", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt"));
-            long before = host.Coins();
+            Assert.DoesNotContain("sprite=perhour", host.Run(Prompt));
+            host.Quit();
+        }
+        using (var host = new GameHost(dataDir))
+        {
+            host.Run("wait 3");
+            // The clock goes on from about 8:50, so the hour ends long before a whole game hour (about 62 s) has passed.
             string prompt = "";
+            long before = 0;
             for (int i = 0; i < 40 && !prompt.Contains("sprite=perhour"); i++)
             {
-                host.Run("wait 0.5");
-                prompt = host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt");
+                before = host.Coins();
+                prompt = host.Run("wait 0.5", Prompt);
             }
             Assert.Contains("sprite=perhour", prompt);
-            Assert.Contains("\"+ ", prompt);
+            Assert.Contains("\"+ 870\"", prompt);
             host.Run("wait 1");
-            Assert.NotEqual(before, host.Coins());
+            Assert.InRange(host.Coins() - before, 860, 1180);
         }
     }
 }
