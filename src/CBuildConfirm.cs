@@ -51,7 +51,10 @@ public class CBuildConfirm : CBaseUI
         MoveBgTransform.DOLocalMoveY(0.0f, 0.1f).OnComplete(() =>
         {
             XPointEvent.AutoAddListener(BgImageObject, OnCloseUIEvent);
-            XPointEvent.AutoAddListener(BuildButtonImage.gameObject, OnBuildBuildingEvent);
+            if (CPlayerController.GetInstance().PlayerData.PlayerCoin - CurBuildMoney >= 0)
+            {
+                XPointEvent.AutoAddListener(BuildButtonImage.gameObject, OnBuildBuildingEvent);
+            }
             UIAnimationState = true;
         });   
     }

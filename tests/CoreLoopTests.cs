@@ -56,7 +56,7 @@ public class CoreLoopTests
     }
 
     [Fact]
-    public void AnUnlockWithTooFewCoinsOpensTheCoinOffer()
+    public void AnUnlockWithTooFewCoinsDoesNothing()
     {
         using (var host = new GameHost())
         {
@@ -67,9 +67,9 @@ public class CoreLoopTests
             Assert.Contains("NeedMoney \"8K\"", host.Run("show Canvas_AlwaysUI/UI/BuildConfirm(Clone)"));
             host.Run("click Canvas_AlwaysUI/UI/BuildConfirm(Clone)/ImageBG/BtnBuild");
             host.Run("wait 1");
-            Assert.Contains("TitleName \"Short of coins\"", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
+            Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
             Assert.Contains("#BuildLockIcon", host.Run("show BuildingRoot/8"));
-            Assert.True(host.Coins() >= before);
+            Assert.InRange(host.Coins() - before, 0, 400);
         }
     }
 

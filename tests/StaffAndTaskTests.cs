@@ -57,7 +57,7 @@ public class StaffAndTaskTests
             host.Run("click " + Shortcut);
             host.Run("wait 4");
             Assert.Contains("TaskTarget \"Truck calls 0/3\"", host.Run("show " + Shortcut));
-            Assert.NotEqual(before, host.Coins());
+            Assert.InRange(host.Coins() - before, 500, 900);
             host.Run("wait 50");
             Assert.Matches("Truck calls [1-3]/3", host.Run("show " + Shortcut));
             host.Quit();
@@ -105,7 +105,7 @@ public class StaffAndTaskTests
             long coins = host.Coins();
             host.Run("click " + Rows + "Task1/Button_Reward");
             host.Run("wait 3");
-            Assert.NotEqual(coins, host.Coins());
+            Assert.InRange(host.Coins() - coins, 500, 900);
             Assert.Contains("Task3/Text_Target \"Upgrade the fire truck to level 2\"", host.Run("show " + Rows));
             // UnlockBuildings: the build dialog of the shower room.
             host.Run("click " + Rows + "Task2/Button_Go");
@@ -116,17 +116,6 @@ public class StaffAndTaskTests
             OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Reward");
             host.Run("wait 3");
-            // The canteen costs more than the coins left: the build is refused.
-            host.Run("click " + Rows + "Task3/Button_Go");
-            host.Run("wait 2");
-            host.Run("click " + Confirm + "/ImageBG/BtnBuild");
-            host.Run("wait 1");
-            Assert.Contains("TitleName \"Short of coins\"", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
-            Assert.Contains("Text_Title \"Canteen\"", host.Run("show " + Confirm));
-            host.Run("click Canvas_AlwaysUI/UI/EventPop(Clone)/View/Button_No");
-            host.Run("click " + Confirm + "/BG");
-            host.Run("wait 1");
-            OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Go");
             host.Run("wait 2");
             for (int i = 0; i < 3; i++)
