@@ -259,8 +259,6 @@ public class CGameMapManager
         // Must be found before FountainMoneyAnimation runs at the end of this method, or the
         // animation exits at once.
         MoneyTransform = CurFloorObject.transform.Find("fountain_jt/money");
-        // The tap routing (GameEventController) pays the fountain for objects tagged "Money".
-        if (MoneyTransform != null) MoneyTransform.tag = "Money";
 
         //note :创建障碍
         if(!string.IsNullOrEmpty(CurMapData.ObstaclePrefab))

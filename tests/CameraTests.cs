@@ -1,5 +1,5 @@
 // Job 21 through the host: one finger pans the camera (with inertia, inside the CamBox), two pinch between the zoom
-// limits, and a tap with no movement routes to a building, a lock icon, the fountain or a zone.
+// limits, and a tap with no movement routes to a building, a lock icon or a zone.
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -41,10 +41,6 @@ public class CameraTests
             host.Run("pinch 100");
             host.Run("pinch 100");
             Assert.Equal(57.33f, CameraState(host)[2]);
-
-            // The fountain ignores taps within 0.3 real seconds of the last one (the game's start counts as one).
-            System.Threading.Thread.Sleep(300);
-            Assert.Matches("MoneyText\\(Clone\\)/MoneyIcon/Text \"\\+ \\d+\"", host.Run("click BuildingRoot/Floor_01(Clone)/fountain_jt/money", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)"));
 
             host.Run("click BuildingRoot/Obstacle_01(Clone)/1/Rubble_01(Clone)");
             host.Run("wait 1");

@@ -39,7 +39,7 @@ namespace UnityEngine
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 
         /// <summary>The file of that name (with any extension) as a TextAsset; for other types, a blank placeholder (the same one each time).
-        /// A file "name.prefab" lists, a path a line, the children that prefab holds ready-made (rows the code fills, not makes).</summary>
+        /// A file "name.prefab" lists, a path a line, the children that prefab holds ready-made (rows the code fills, not makes), a tag after '#'.</summary>
         public Object LoadAsset(string name, Type type)
         {
             string key = (type == typeof(Object) ? "GameObject" : type.Name) + ":" + name;
@@ -50,7 +50,11 @@ namespace UnityEngine
             {
                 GameObject made = GameObject.MakeAsset(name);
                 foreach (string line in File.ReadAllLines(prefab))
-                    if (line.Trim().Length > 0) made.transform.Find(line.Trim());
+                {
+                    string[] pathAndTag = line.Split('#');
+                    Transform child = pathAndTag[0].Trim().Length > 0 ? made.transform.Find(pathAndTag[0].Trim()) : null;
+                    if (child != null && pathAndTag.Length > 1) child.tag = pathAndTag[1].Trim();
+                }
                 m_Loaded[key] = made;
                 return made;
             }
