@@ -580,8 +580,8 @@ public class CShopUI : CBaseUI
 
         target.Find("Attribute_GongSu/Text_Num").GetComponent<Text>().text = "1S";
 
-        int curCriDamage = (int)(CardData.CritcalDamMul + CardData.AddCritcalDamMul * (CurrentLv - addlv)) * curDamage;
-        int NextCriDamage = (int)(CardData.CritcalDamMul + CardData.AddCritcalDamMul * CurrentLv) * NextDamage;
+        int curCriDamage = (int)((CardData.CritcalDamMul + CardData.AddCritcalDamMul * (CurrentLv - addlv)) * curDamage);
+        int NextCriDamage = (int)((CardData.CritcalDamMul + CardData.AddCritcalDamMul * CurrentLv) * NextDamage);
         target.Find("Attribute_BaoJiShanHai/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curCriDamage, NextCriDamage - curCriDamage);
 
         ushort curStrength = CurrentLv < addlv ? (ushort)0 : (ushort)(CardData.Strength + CardData.AddStrength * (CurrentLv-addlv));
