@@ -2,10 +2,8 @@
  * Hands received network messages to their handlers. Handlers are registered per message id.
  * The socket's receive thread only queues messages (PushMessage); the game's main thread calls
  * DispatchMessages once a frame, which runs the handler of every queued message in arrival order.
- * A message with no handler is logged and dropped; an exception in a handler is logged and the
- * remaining messages still run.
+ * A message with no handler is logged and dropped.
  */
-using System;
 using System.Collections.Generic;
 using USocket.Messages;
 using UnityEngine;
@@ -74,14 +72,7 @@ public class CMsgDispatcher
                 continue;
             }
 
-            try
-            {
-                handler(msg.MsgType, msg);
-            }
-            catch (Exception e)
-            {
-                Debug.Log("CMsgDispatcher: handler of message " + msg.MsgType + " failed: " + e);
-            }
+            handler(msg.MsgType, msg);
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
- * A countdown that CTimerManager steps each frame: once its time has run out it calls back with the
- * arguments it was given and ends. CTimerPersecondCall and CTimerCirculateCall (TimeManager.cs)
+ * A countdown that CTimerManager steps once a second: once its time has run out it calls back with
+ * the arguments it was given and ends. CTimerPersecondCall and CTimerCirculateCall (TimeManager.cs)
  * build on it. A timer flagged for deletion ends at its next step without calling back.
  */
 public class SingleTimeBase

@@ -7,7 +7,6 @@
  * too, so both ends share the framing. Reading past the end of a body throws
  * EndOfStreamException.
  */
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -16,11 +15,6 @@ namespace USocket.Messages
 {
     public class UMessage
     {
-        /// <summary>
-        /// Largest frame accepted from a stream (type, base type and body), a guard against garbage.
-        /// </summary>
-        public const int MaxFrameLength = 1 << 20;
-
         private uint nMsgType;
         private List<byte> Body = new List<byte>();
         private int nReadPos;
@@ -51,10 +45,6 @@ namespace USocket.Messages
         public void Add(string value)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
-            if (bytes.Length > ushort.MaxValue)
-            {
-                throw new ArgumentException("UMessage string longer than 65535 bytes");
-            }
             AddRaw((ulong)bytes.Length, 2);
             Body.AddRange(bytes);
         }
@@ -91,7 +81,7 @@ namespace USocket.Messages
 
         /// <summary>
         /// Reads one frame from a stream. Returns null when the stream ends cleanly before a frame;
-        /// throws EndOfStreamException when it ends inside one and IOException on a bad length.
+        /// throws EndOfStreamException when it ends inside one.
         /// </summary>
         public static UMessage ReadFrame(Stream stream)
         {
@@ -101,10 +91,6 @@ namespace USocket.Messages
                 return null;
             }
             uint len = (uint)GetRaw(head, 0, 4);
-            if (len < 5 || len > MaxFrameLength)
-            {
-                throw new IOException("UMessage frame length " + len + " is invalid");
-            }
             byte[] frame = new byte[len];
             ReadFully(stream, frame, false);
 

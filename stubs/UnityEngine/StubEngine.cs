@@ -24,7 +24,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = realSeconds * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += realSeconds;
             Time.realtimeSinceStartup += realSeconds;
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (mb.m_Live && !mb.m_Started && !mb.m_Destroyed)

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         /// <summary>The real seconds the host's frames have covered.</summary>
         public static float realtimeSinceStartup { get; internal set; }
