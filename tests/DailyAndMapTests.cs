@@ -106,7 +106,7 @@ public class DailyAndMapTests
             long before = host.Coins();
             host.Run("click " + LoginPerDay + "/Button_NoAdv");
             host.Run("wait 4");
-            Assert.NotEqual(before, host.Coins());
+            AssertNear(1000, host.Coins() - before);
             host.Quit();
         }
         LastLoginYesterday(dataDir, 3);

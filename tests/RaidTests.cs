@@ -134,9 +134,10 @@ public class RaidTests
             Assert.Contains(Won + "/ImageRewardBG/RewardContent(Clone)/ImageRewardIcon sprite=CashIcon", shown);
             Assert.Contains("Text_Num \"X2K\"", shown);
             Assert.Contains("ImageRewardIcon sprite=Icon_Medal", shown);
-            string coins = host.Run("show " + GameHost.TopBar + "/Money/Text_Money");
-            CloseWonDialog(host);
-            Assert.NotEqual(coins, host.Run("show " + GameHost.TopBar + "/Money/Text_Money"));
+            // The top bar comes back with the tap and the reward is paid 2 s later; the staff or the clock's hour may pay meanwhile.
+            MatchCollection bar = Regex.Matches(host.Run("click " + Won + "/ButtonOk", "show " + GameHost.TopBar, "wait 2.2", "show " + GameHost.TopBar), "Text_Money (\"[^\"]*\")");
+            Assert.InRange(GameHost.Amount(bar[1].Groups[1].Value) - GameHost.Amount(bar[0].Groups[1].Value), 2000, 3200);
+            host.Run("wait 3");
             Assert.Contains("Medal/Text \"1\"", host.Run("show " + Medal));
 
             OpenRaid(host, 1);

@@ -24,7 +24,8 @@ public class StartTests
 
             host.FinishTutorial();
             coins = host.Coins();
-            Assert.NotEqual(5000, coins);
+            // The sofa's upgrade (200) and the first login reward (500), and what the staff earn meanwhile.
+            Assert.InRange(coins, 5300, 6100);
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
