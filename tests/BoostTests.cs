@@ -108,14 +108,14 @@ public class BoostTests
             bool coins = dialog.Contains("TitleName \"Thank-you gift\"");
             Assert.Contains(coins ? "Text_Money \"+635\"" : "Text_Money \"+5\"", dialog);
             Assert.Contains(coins ? "ImageIcon sprite=Money_2" : "ImageIcon sprite=Diamond", dialog);
-            long money = host.Coins();
+            long money = host.SettledCoins();
             host.Run("click " + EventPop + "/Button_Adv");
             host.Run("wait 4");
             if (coins)
             {
-                // The game hour may pay its 870 in the same seconds.
-                long paid = (host.Coins() - money) % 870;
-                Assert.InRange(paid, 625, 645);
+                // Resting firemen (120 each), a truck back (300) and the game hour (870) may pay in the same seconds.
+                long paid = host.SettledCoins() - money;
+                Assert.True(GameHost.ChangedBy(paid, 635, 120, 120, 120, 120, 300, 870), paid.ToString());
             }
             else
             {

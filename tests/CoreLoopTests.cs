@@ -80,11 +80,14 @@ public class CoreLoopTests
         {
             host.FinishTutorial();
             string income = host.Income();
-            long before = host.Coins();
             host.Run("click BuildingRoot/5/Lounge_1(Clone)");
             host.Run("wait 2");
+            long before = host.SettledCoins();
             host.Run("click " + Panel + "/ObjInfo/btn_build/Button_build");
             host.Run("wait 1");
+            // Resting firemen earn 140 each from the upgraded sofa; a truck back (300) and the game hour (870) may pay in the same seconds.
+            long change = host.SettledCoins() - before;
+            Assert.True(GameHost.ChangedBy(change, -200, 140, 140, 140, 140, 300, 870), change.ToString());
             Assert.Contains("Text \"2/3\"", host.Run("show " + Panel + "/ObjInfo/Image"));
             host.Run("click " + Panel + "/ObjInfo/btn_build/Button_build");
             host.Run("wait 1");
@@ -92,7 +95,6 @@ public class CoreLoopTests
             Assert.Contains("Sofa_2(Clone)", lounge);
             Assert.DoesNotContain("Sofa_1(Clone)", lounge);
             Assert.Contains("\"This item has reached the top level of this station.\"", host.Run("show " + Guide));
-            Assert.InRange(before - host.Coins(), 200, 410);
             Assert.NotEqual(income, host.Income());
         }
     }

@@ -76,6 +76,25 @@ public sealed class GameHost : IDisposable
         return (long)Math.Round(Amount(Run("show " + TopBar + "/Money/Text_Money")));
     }
 
+    /// <summary>The coins once the top bar has stopped counting (it counts for 0.4 s after each payment).</summary>
+    public long SettledCoins()
+    {
+        long last, coins = Coins();
+        do
+        {
+            last = coins;
+            Run("wait 0.4");
+            coins = Coins();
+        } while (coins != last);
+        return coins;
+    }
+
+    /// <summary>Whether a change of coins is the amount plus some of the payouts that may come meanwhile (each at most once), give or take the top bar's rounding.</summary>
+    public static bool ChangedBy(long change, long amount, params long[] payouts)
+    {
+        return Enumerable.Range(0, 1 << payouts.Length).Any(set => Math.Abs(change - amount - payouts.Where((p, i) => (set >> i & 1) == 1).Sum()) <= 10);
+    }
+
     /// <summary>What the top bar's income shows.</summary>
     public string Income()
     {

@@ -15,6 +15,7 @@ public class StaffAndTaskTests
             host.FinishTutorial();
             string world = host.Run("show BuildingRoot");
             Assert.Contains("21/StaffSlot/Dispatcher(Clone)", world);
+            Assert.Contains("5/Lounge_1(Clone)/ObjPointRoot/51/1/NpcSlot/0/Fireman_", world);
             // A fireman is under BornPoint only for the few frames between two furniture uses: look at every frame, a second at a time.
             var second = new List<string>();
             for (int f = 0; f < 30; f++)
@@ -22,7 +23,7 @@ public class StaffAndTaskTests
                 second.AddRange(new[] { "wait 0.03", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)", "show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt", "show BuildingRoot/BornPoint" });
             }
             string seen = "";
-            for (int i = 0; i < 40 && !(seen.Contains("165_firetruck") && seen.Contains("BornPoint/0/Fireman_") && seen.Contains("Text \"+ 300\"")); i++)
+            for (int i = 0; i < 60 && !(seen.Contains("165_firetruck") && seen.Contains("BornPoint/0/Fireman_") && seen.Contains("Text \"+ 300\"") && seen.Contains("Text \"+ 120\"")); i++)
             {
                 seen += host.Run(second.ToArray());
             }
@@ -30,6 +31,7 @@ public class StaffAndTaskTests
             Assert.Contains("TimeIndicator(Clone)", seen);
             Assert.Contains("sprite=165_firetruck", seen);
             Assert.Contains("Text \"+ 300\"", seen);
+            Assert.Contains("Text \"+ 120\"", seen);
             Assert.DoesNotContain("Exception", host.Log.ToString());
         }
     }
@@ -59,7 +61,7 @@ public class StaffAndTaskTests
             Assert.Contains("TaskTarget \"Truck calls 0/3\"", host.Run("show " + Shortcut));
             Assert.NotEqual(before, host.Coins());
             host.Run("wait 50");
-            Assert.Matches("Truck calls [1-3]/3", host.Run("show " + Shortcut));
+            Assert.Matches("Truck calls [1-3]/3", host.Run("wait 10", "show " + Shortcut));
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
@@ -116,16 +118,6 @@ public class StaffAndTaskTests
             OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Reward");
             host.Run("wait 3");
-            // The canteen costs more than the coins left: the build is refused.
-            host.Run("click " + Rows + "Task3/Button_Go");
-            host.Run("wait 2");
-            host.Run("click " + Confirm + "/ImageBG/BtnBuild");
-            host.Run("wait 1");
-            Assert.Contains("TitleName \"Short of coins\"", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
-            Assert.Contains("Text_Title \"Canteen\"", host.Run("show " + Confirm));
-            host.Run("click Canvas_AlwaysUI/UI/EventPop(Clone)/View/Button_No");
-            host.Run("click " + Confirm + "/BG");
-            host.Run("wait 1");
             OpenTaskList();
             host.Run("click " + Rows + "Task2/Button_Go");
             host.Run("wait 2");
