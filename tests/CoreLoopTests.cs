@@ -61,7 +61,7 @@ public class CoreLoopTests
         using (var host = new GameHost())
         {
             host.FinishTutorial();
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click BuildingRoot/8/EffectLock");
             host.Run("wait 1");
             Assert.Contains("NeedMoney \"8K\"", host.Run("show Canvas_AlwaysUI/UI/BuildConfirm(Clone)"));
@@ -69,7 +69,7 @@ public class CoreLoopTests
             host.Run("wait 1");
             Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/EventPop(Clone)"));
             Assert.Contains("#BuildLockIcon", host.Run("show BuildingRoot/8"));
-            Assert.InRange(host.Coins() - before, 0, 400);
+            GameHost.AssertChangedBy(host.SettledCoins() - before, 0, GameHost.Meanwhile());
         }
     }
 
@@ -80,11 +80,12 @@ public class CoreLoopTests
         {
             host.FinishTutorial();
             string income = host.Income();
-            long before = host.Coins();
             host.Run("click BuildingRoot/5/Lounge_1(Clone)");
             host.Run("wait 2");
+            long before = host.SettledCoins();
             host.Run("click " + Panel + "/ObjInfo/btn_build/Button_build");
             host.Run("wait 1");
+            GameHost.AssertChangedBy(host.SettledCoins() - before, -200, GameHost.Meanwhile(140));
             Assert.Contains("Text \"2/3\"", host.Run("show " + Panel + "/ObjInfo/Image"));
             host.Run("click " + Panel + "/ObjInfo/btn_build/Button_build");
             host.Run("wait 1");
@@ -92,7 +93,6 @@ public class CoreLoopTests
             Assert.Contains("Sofa_2(Clone)", lounge);
             Assert.DoesNotContain("Sofa_1(Clone)", lounge);
             Assert.Contains("\"This item has reached the top level of this station.\"", host.Run("show " + Guide));
-            Assert.InRange(before - host.Coins(), 200, 410);
             Assert.NotEqual(income, host.Income());
         }
     }

@@ -14,10 +14,10 @@ public class DailyAndMapTests
     const string MapRows = "Canvas_AlwaysUI/UI/MapSelect(Clone)/BG/Gridlayout/ViewPort/Content";
     const string Setting = "Canvas_AlwaysUI/UI/SettingPop(Clone)/Image_BG";
 
-    /// <summary>A change of coins, give or take what a fireman may earn meanwhile.</summary>
+    /// <summary>A change of coins, give or take what the staff and the clock may pay meanwhile.</summary>
     static void AssertNear(double expected, double actual)
     {
-        Assert.InRange(actual, expected - 400, expected + 400);
+        GameHost.AssertChangedBy((long)Math.Round(actual), (long)Math.Round(expected), GameHost.Meanwhile());
     }
 
     /// <summary>A finished first run that has quit; returns its data folder.</summary>
@@ -103,10 +103,10 @@ public class DailyAndMapTests
             string dialog = host.Run("show " + LoginPerDay);
             Assert.Contains("ImageRewardBG/Text_Num \"X1000\"", dialog);
             Assert.Contains("DoublePanel/Bg/Text_Num \"X2K\"", dialog);
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + LoginPerDay + "/Button_NoAdv");
             host.Run("wait 4");
-            AssertNear(1000, host.Coins() - before);
+            AssertNear(1000, host.SettledCoins() - before);
             host.Quit();
         }
         LastLoginYesterday(dataDir, 3);
@@ -134,10 +134,10 @@ public class DailyAndMapTests
             double earned = GameHost.Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
             Assert.True(earned > 0);
             AssertNear(2 * earned, GameHost.Amount(host.Run("show " + Offline + "/BG_Money/MoneyDouble/BG/Text")));
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + Offline + "/BG_Money/Btn_GetAdv");
             host.Run("wait 4");
-            AssertNear(2 * earned, host.Coins() - before);
+            AssertNear(2 * earned, host.SettledCoins() - before);
             Assert.Contains("LoginReward8day", host.Run("show Canvas_AlwaysUI/PromptUI"));
         }
     }
@@ -160,10 +160,10 @@ public class DailyAndMapTests
             Assert.Contains("You were away 0h 30m", host.Run("show " + Offline));
             double earned = GameHost.Amount(host.Run("show " + Offline + "/BG_Money/Money/Text"));
             Assert.True(earned > 0);
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + Offline + "/Button_continue");
             host.Run("wait 4");
-            AssertNear(earned, host.Coins() - before);
+            AssertNear(earned, host.SettledCoins() - before);
             Assert.DoesNotContain("LoginReward", host.Run("show Canvas_AlwaysUI/PromptUI"));
         }
     }
@@ -182,11 +182,11 @@ public class DailyAndMapTests
             Assert.Contains("Text_Time \"01:00\"", dialog);
             Assert.Contains("ObjIcon sprite=Icon_TV", dialog);
             Assert.DoesNotContain("BtnBuild [not interactable]", dialog);
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + Obstacle + "/ImageBG/BtnBuild");
             host.Run("wait 1");
             Assert.Contains("BtnSkipAdv", host.Run("show " + Obstacle));
-            AssertNear(-1000, host.Coins() - before);
+            AssertNear(-1000, host.SettledCoins() - before);
             Assert.Contains("PromptRootPoint/60/TimeIndicator_fill", host.Run("show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)"));
             host.Run("click " + Obstacle + "/BG");
             host.Run("wait 61");
@@ -255,12 +255,12 @@ public class DailyAndMapTests
             Assert.Contains("Text_Name \"City Station\"", list);
             Assert.Contains("Image/Text \"Income +50%\"", list);
             Assert.DoesNotContain("[not interactable]", list);
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + MapRows + "/MapLevel(Clone)[1]/Button_lock");
             host.Run("wait 8");
             Assert.Contains("Floor_02(Clone)", host.Run("show BuildingRoot"));
             Assert.Contains("Lounge_2(Clone)", host.Run("show BuildingRoot/5"));
-            AssertNear(-20000, host.Coins() - before);
+            AssertNear(-20000, host.SettledCoins() - before);
             OpenMapList(host);
             list = host.Run("show " + MapRows);
             Assert.Contains("Text_Status \"Unlocked\"", list);

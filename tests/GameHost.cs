@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using Xunit;
 
 public sealed class GameHost : IDisposable
 {
@@ -74,6 +75,32 @@ public sealed class GameHost : IDisposable
     public long Coins()
     {
         return (long)Math.Round(Amount(Run("show " + TopBar + "/Money/Text_Money")));
+    }
+
+    /// <summary>The coins once the top bar has stopped counting (it counts for 0.4 s after each payment).</summary>
+    public long SettledCoins()
+    {
+        long last, coins = Coins();
+        do
+        {
+            last = coins;
+            Run("wait 0.4");
+            coins = Coins();
+        } while (coins != last);
+        return coins;
+    }
+
+    /// <summary>What may be paid while a test waits: the four firemen resting on the sofa (120 each after the tutorial, 20 more a sofa upgrade), a truck back (300), the game hour (870).</summary>
+    public static long[] Meanwhile(long sofa = 120)
+    {
+        return new[] { sofa, sofa, sofa, sofa, 300, 870 };
+    }
+
+    /// <summary>Asserts that a change of coins is the amount plus some of the payouts (each at most once), give or take the top bar's rounding.</summary>
+    public static void AssertChangedBy(long change, long amount, params long[] payouts)
+    {
+        Assert.True(Enumerable.Range(0, 1 << payouts.Length).Any(set => Math.Abs(change - amount - payouts.Where((p, i) => (set >> i & 1) == 1).Sum()) <= 20),
+            change + " is not " + amount + " and some of " + string.Join(", ", payouts));
     }
 
     /// <summary>What the top bar's income shows.</summary>

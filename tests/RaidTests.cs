@@ -258,10 +258,12 @@ public class RaidTests
             cards = OpenRaid(host, 0);
             Go(host, cards.Take(2));
             CloseWonDialog(host);
+            // A truck back may bring 5 diamonds too.
+            int diamonds = Number(host.Run("show " + GameHost.TopBar), "Text_Diamond");
             OpenRaid(host, 1);
             Assert.Contains("sprite=zs 1", Go(host, cards.Take(2)));
             CloseWonDialog(host);
-            Assert.Contains("Text_Diamond \"10\"", host.Run("show " + GameHost.TopBar));
+            Assert.InRange(Number(host.Run("show " + GameHost.TopBar), "Text_Diamond") - diamonds, 10, 15);
 
             cards = OpenRaid(host, 2);
             Assert.Contains("sprite=Box_Common", Go(host, cards.Take(3)));

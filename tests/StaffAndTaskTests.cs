@@ -15,6 +15,7 @@ public class StaffAndTaskTests
             host.FinishTutorial();
             string world = host.Run("show BuildingRoot");
             Assert.Contains("21/StaffSlot/Dispatcher(Clone)", world);
+            Assert.Contains("5/Lounge_1(Clone)/ObjPointRoot/51/1/NpcSlot/0/Fireman_", world);
             // A fireman is under BornPoint only for the few frames between two furniture uses: look at every frame, a second at a time.
             var second = new List<string>();
             for (int f = 0; f < 30; f++)
@@ -22,7 +23,7 @@ public class StaffAndTaskTests
                 second.AddRange(new[] { "wait 0.03", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)", "show Canvas_AlwaysUI/UI/MainUI(Clone)/IncomePrompt", "show BuildingRoot/BornPoint" });
             }
             string seen = "";
-            for (int i = 0; i < 40 && !(seen.Contains("165_firetruck") && seen.Contains("BornPoint/0/Fireman_") && seen.Contains("Text \"+ 300\"")); i++)
+            for (int i = 0; i < 60 && !(seen.Contains("165_firetruck") && seen.Contains("BornPoint/0/Fireman_") && seen.Contains("Text \"+ 300\"") && seen.Contains("Text \"+ 120\"")); i++)
             {
                 seen += host.Run(second.ToArray());
             }
@@ -30,6 +31,7 @@ public class StaffAndTaskTests
             Assert.Contains("TimeIndicator(Clone)", seen);
             Assert.Contains("sprite=165_firetruck", seen);
             Assert.Contains("Text \"+ 300\"", seen);
+            Assert.Contains("Text \"+ 120\"", seen);
             Assert.DoesNotContain("Exception", host.Log.ToString());
         }
     }
@@ -43,22 +45,22 @@ public class StaffAndTaskTests
             dataDir = host.DataDir;
             host.FinishTutorial();
             Assert.Contains("TaskTarget \"Sofa lv2 0/1\"", host.Run("show " + Shortcut));
-            long coins = host.Coins();
+            long coins = host.SettledCoins();
             host.Run("click " + Shortcut);
             host.Run("wait 2");
             Assert.Contains("ObjName \"Sofa\"", host.Run("show Canvas_AlwaysUI/UI/BuildingPop(Clone)"));
-            Assert.Equal(coins, host.Coins());
+            GameHost.AssertChangedBy(host.SettledCoins() - coins, 0, GameHost.Meanwhile());
             host.Run("click " + BuildButton);
             host.Run("wait 1");
             host.Run("click " + BuildButton);
             host.Run("wait 3");
             Assert.Contains("Text_Reward \"Claim 500\"", host.Run("show " + Shortcut));
-            long before = host.Coins();
+            long before = host.SettledCoins();
             host.Run("click " + Shortcut);
             host.Run("wait 4");
             Assert.Contains("TaskTarget \"Truck calls 0/3\"", host.Run("show " + Shortcut));
-            Assert.InRange(host.Coins() - before, 500, 900);
-            host.Run("wait 50");
+            GameHost.AssertChangedBy(host.SettledCoins() - before, 500, GameHost.Meanwhile(160));
+            host.Run("wait 60");
             Assert.Matches("Truck calls [1-3]/3", host.Run("show " + Shortcut));
             host.Quit();
         }
@@ -102,10 +104,10 @@ public class StaffAndTaskTests
             host.Run("wait 2");
             OpenTaskList();
             Assert.Contains("Task1/Button_Reward", host.Run("show " + Rows + "Task1"));
-            long coins = host.Coins();
+            long coins = host.SettledCoins();
             host.Run("click " + Rows + "Task1/Button_Reward");
             host.Run("wait 3");
-            Assert.InRange(host.Coins() - coins, 500, 900);
+            GameHost.AssertChangedBy(host.SettledCoins() - coins, 500, GameHost.Meanwhile(160));
             Assert.Contains("Task3/Text_Target \"Upgrade the fire truck to level 2\"", host.Run("show " + Rows));
             // UnlockBuildings: the build dialog of the shower room.
             host.Run("click " + Rows + "Task2/Button_Go");

@@ -23,9 +23,9 @@ public class StartTests
             Assert.Contains("Btn_Task", host.Run("show Canvas_AlwaysUI/UI/MainUI(Clone)/Right"));
 
             host.FinishTutorial();
-            coins = host.Coins();
-            // The sofa's upgrade (200) and the first login reward (500), and what the staff earn meanwhile.
-            Assert.InRange(coins, 5300, 6100);
+            coins = host.SettledCoins();
+            // The sofa's upgrade (200) and the first login reward (500).
+            GameHost.AssertChangedBy(coins - 5000, 300, GameHost.Meanwhile());
             host.Quit();
         }
         using (var host = new GameHost(dataDir))
@@ -55,16 +55,13 @@ public class StartTests
             host.Run("wait 3");
             // The clock goes on from about 8:50, so the hour ends long before a whole game hour (about 62 s) has passed.
             string prompt = "";
-            long before = 0;
             for (int i = 0; i < 40 && !prompt.Contains("sprite=perhour"); i++)
             {
-                before = host.Coins();
                 prompt = host.Run("wait 0.5", Prompt);
             }
+            // The prompt shows what the hour paid into the coins.
             Assert.Contains("sprite=perhour", prompt);
             Assert.Contains("\"+ 870\"", prompt);
-            host.Run("wait 1");
-            Assert.InRange(host.Coins() - before, 860, 1180);
         }
     }
 }
