@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using XLua;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public struct CBuildingObjectData
@@ -254,7 +255,7 @@ public class CBuildingDataMgr
 
             int.TryParse(rows[i][11], out NewBuildingData.BuildingType);
             int.TryParse(rows[i][12], out NewBuildingData.Kind);
-            float.TryParse(rows[i][13], out NewBuildingData.InteractiveTime);
+            float.TryParse(rows[i][13], NumberStyles.Float, CultureInfo.InvariantCulture, out NewBuildingData.InteractiveTime);
             NewBuildingData.UnlockObjectPath = rows[i][14];
             NewBuildingData.DesDescribe = rows[i][15];
             // A repeated building id makes Add throw after this row's obstacle links were already

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using XLua;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public class CCardData
@@ -68,17 +69,17 @@ public class CCardDataMgr
             UInt16.TryParse(rows[i][5], out NewCardData.Damage);           
             UInt16.TryParse(rows[i][6], out NewCardData.AddDam);
 
-            float.TryParse(rows[i][7], out NewCardData.CritcalRate);
-            float.TryParse(rows[i][8], out NewCardData.AddCritcalRate);
+            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CritcalRate);
+            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCritcalRate);
 
-            float.TryParse(rows[i][9], out NewCardData.CritcalDamMul);
-            float.TryParse(rows[i][10], out NewCardData.AddCritcalDamMul);
+            float.TryParse(rows[i][9], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CritcalDamMul);
+            float.TryParse(rows[i][10], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCritcalDamMul);
 
             UInt16.TryParse(rows[i][11], out NewCardData.Strength);
             UInt16.TryParse(rows[i][12], out NewCardData.AddStrength);
 
-            float.TryParse(rows[i][13], out NewCardData.Speed);
-            float.TryParse(rows[i][14], out NewCardData.AddSpeed);
+            float.TryParse(rows[i][13], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.Speed);
+            float.TryParse(rows[i][14], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddSpeed);
 
             int Type = 0;
             // An unparsable type leaves PropertyType_None, and a number is cast to the enum
@@ -86,8 +87,8 @@ public class CCardDataMgr
             if (int.TryParse(rows[i][15], out Type))
             { NewCardData.Type = (PropertyType_Enum)Type;}
 
-            float.TryParse(rows[i][16], out NewCardData.AttributeValue);
-            float.TryParse(rows[i][17], out NewCardData.AttributeAddValue);
+            float.TryParse(rows[i][16], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AttributeValue);
+            float.TryParse(rows[i][17], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AttributeAddValue);
 
             NewCardData.Description = rows[i][18];
             // Column 19 is not read.

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using XLua;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public class CEventData
@@ -54,20 +55,23 @@ public class CEventDataMgr
             {
                 NewEventData.RewardType = (EventReward_Type)IntTemp;
             }
-            float.TryParse(rows[i][7], out NewEventData.RewardParam);
-            float.TryParse(rows[i][8], out NewEventData.ConstMoney);
+            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewEventData.RewardParam);
+            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewEventData.ConstMoney);
             NewEventData.PopUIIcon = rows[i][9];
             AddEventData(NewEventData);
         }
 
     }
     /// <summary>
-    /// Type n is filed in slot n-1. A type whose integer value is below 1 or past the array throws
-    /// here, after the dictionary entry was already added.
+    /// Type n is filed in slot n-1. A row whose type has no slot (below 1 or past the array) is left
+    /// out, so the rest of the file still loads.
     /// </summary>
     private void AddEventData(CEventData evdata)
     {
-       
+        if ((int)evdata.Type < 1 || (int)evdata.Type > EventDataTypeList.Length)
+        {
+            return;
+        }
         EventDataDictionary.Add(evdata.ID, evdata);
 
         if (EventDataTypeList[(int)evdata.Type - 1] == null)

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public class CFireRaidData
@@ -44,8 +45,8 @@ public class CFireRaidDataMgr
             byte.TryParse(rows[i][5], out NewFardData.MedalReward);
             // LimitTime is a signed 16-bit value, so a number beyond 32767 parses to 0.
             Int16.TryParse(rows[i][6], out NewFardData.LimitTime);
-            float.TryParse(rows[i][7], out NewFardData.MedalAddHpRate);
-            float.TryParse(rows[i][8], out NewFardData.MedalAddCoinRate);
+            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewFardData.MedalAddHpRate);
+            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewFardData.MedalAddCoinRate);
             RaidDataDictionary.Add(NewFardData.ID, NewFardData);
         }
     }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using XLua;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public class CGuideData
@@ -66,15 +67,15 @@ public class CGuideDataMgr
                     float f = 0.0f;
                     Vector3 Pos = Vector3.zero;
                     string[] PosStr = TempOne[1].Split('*');
-                    if (PosStr.Length >= 1 && float.TryParse(PosStr[0], out f))
+                    if (PosStr.Length >= 1 && float.TryParse(PosStr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                     {
                         Pos.x = f;
                     }
-                    if (PosStr.Length >= 2 && float.TryParse(PosStr[1], out f))
+                    if (PosStr.Length >= 2 && float.TryParse(PosStr[1], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                     {
                         Pos.y = f;
                     }
-                    if (PosStr.Length >= 3 && float.TryParse(PosStr[2], out f))
+                    if (PosStr.Length >= 3 && float.TryParse(PosStr[2], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                     {
                         Pos.z = f;
                     }
@@ -98,11 +99,11 @@ public class CGuideDataMgr
             }
             if (!string.IsNullOrEmpty(rows[i][7]))
             {
-                float.TryParse(rows[i][7], out NewGuideData.ShapeScale);
+                float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewGuideData.ShapeScale);
             }
             if (!string.IsNullOrEmpty(rows[i][8]))
             {
-                float.TryParse(rows[i][8], out NewGuideData.ScaleTime);
+                float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewGuideData.ScaleTime);
             }
             if (!string.IsNullOrEmpty(rows[i][9]))
             {
@@ -110,7 +111,7 @@ public class CGuideDataMgr
             }
             if (!string.IsNullOrEmpty(rows[i][10]))
             {
-                float.TryParse(rows[i][10], out NewGuideData.MoveTime);
+                float.TryParse(rows[i][10], NumberStyles.Float, CultureInfo.InvariantCulture, out NewGuideData.MoveTime);
             }
             if (!string.IsNullOrEmpty(rows[i][11]))
             {

@@ -135,7 +135,10 @@ public class CLocalPlayerData
         if (StateStorage.HasKey(Key))
         {
             CurTaskIdList = StateStorage.LoadData<List<ushort>>(Key);
-            nCurMaxTaskID = (ushort)(CurTaskIdList.Max() + 1);
+            if (CurTaskIdList.Count != 0)
+            {
+                nCurMaxTaskID = (ushort)(CurTaskIdList.Max() + 1);
+            }
         }
         //新手引导
         strGuideKey = string.Format("{0}GuideState", PlayerID);
@@ -336,6 +339,7 @@ public class CLocalPlayerData
             if (CGameDataMgr.Instance.MapDataMgr.GetMapData(nCurMapId, out CurMapData, CPlayerController.GetInstance().MapLevel) == false)
             {
                 Debug.LogError(string.Format("当前地图{0}任务初始化失败", nCurMapId));
+                return;
             }
             nCurMaxTaskID = (ushort)CurMapData.TaskStartID;
         }

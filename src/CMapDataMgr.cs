@@ -5,6 +5,7 @@
  */
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CMapDataMgr
@@ -67,12 +68,12 @@ public class CMapDataMgr
                 }
             }
 
-            float.TryParse(readerRet[i][10], out mapData.CostRate);
-            float.TryParse(readerRet[i][11], out mapData.UpCostRate);
+            float.TryParse(readerRet[i][10], NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.CostRate);
+            float.TryParse(readerRet[i][11], NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.UpCostRate);
             int.TryParse(readerRet[i][12], out mapData.TaskStartID);
 
             int.TryParse(readerRet[i][13], out mapData.ObjMaxLevel);
-            float.TryParse(readerRet[i][14], out mapData.MoneyRate);
+            float.TryParse(readerRet[i][14], NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.MoneyRate);
 
             mapData.Describe = readerRet[i][15];
             mapData.RaidPerfab = readerRet[i][16];

@@ -5,6 +5,7 @@
  */
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CMedalData
@@ -31,7 +32,7 @@ public class CMedalDataMgr
 		{
 			medalData = new CMedalData();
 			int.TryParse(readerRet[i][0], out medalData.Number);
-			float.TryParse(readerRet[i][1], out medalData.Addition);
+			float.TryParse(readerRet[i][1], NumberStyles.Float, CultureInfo.InvariantCulture, out medalData.Addition);
 			medalData.Description = readerRet[i][2];
 
 			MedalDataList.Add(medalData);

@@ -7,6 +7,7 @@
  */
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CObjectData
@@ -90,7 +91,7 @@ public class CObjectDataMgr
                 if (str.Length >= 2)
                 {
                     int.TryParse(str[0], out attID);
-                    float.TryParse(str[1], out attValue);
+                    float.TryParse(str[1], NumberStyles.Float, CultureInfo.InvariantCulture, out attValue);
 
                     objData.AttributeDictionary.Add(attID, attValue);
                 }

@@ -7,6 +7,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CQuestionData
@@ -83,8 +84,8 @@ public class CQuestionDataMgr
 			// Mulrate.
 			int.TryParse(readerRet[i][3], out answerRewardData.RewatdValue);
 
-			float.TryParse(readerRet[i][2], out answerRewardData.MoneyMulrate);
-			float.TryParse(readerRet[i][4], out answerRewardData.Mulrate);
+			float.TryParse(readerRet[i][2], NumberStyles.Float, CultureInfo.InvariantCulture, out answerRewardData.MoneyMulrate);
+			float.TryParse(readerRet[i][4], NumberStyles.Float, CultureInfo.InvariantCulture, out answerRewardData.Mulrate);
 
 			AnswerRewardDataList.Add(answerRewardData);
 		}

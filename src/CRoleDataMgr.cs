@@ -5,6 +5,7 @@
  */
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CRoleData
@@ -49,8 +50,8 @@ public class CRoleDataMgr
                 }
             }
 
-            float.TryParse(readerRet[i][3], out roleData.Speed);
-            float.TryParse(readerRet[i][4], out roleData.RunSpeed);
+            float.TryParse(readerRet[i][3], NumberStyles.Float, CultureInfo.InvariantCulture, out roleData.Speed);
+            float.TryParse(readerRet[i][4], NumberStyles.Float, CultureInfo.InvariantCulture, out roleData.RunSpeed);
 
             // A repeated role ID throws and stops the load. An unparsable ID becomes 0 and counts
             // toward that.

@@ -4,6 +4,7 @@
  */
 using System.Collections.Generic;
 using XLua;
+using System.Globalization;
 
 [Hotfix]
 public class CTurntableData
@@ -48,7 +49,7 @@ public class CTurntableDataMgr
 
 			int.TryParse(readerRet[i][0], out turntableData.ID);
 			int.TryParse(readerRet[i][1], out turntableData.Type);
-			float.TryParse(readerRet[i][2], out turntableData.MoneyMul);
+			float.TryParse(readerRet[i][2], NumberStyles.Float, CultureInfo.InvariantCulture, out turntableData.MoneyMul);
 			int.TryParse(readerRet[i][3], out turntableData.Reward);
 			int.TryParse(readerRet[i][6], out turntableData.Probability);
 

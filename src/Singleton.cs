@@ -1,6 +1,7 @@
 /*
  * Provides one shared instance per type, created by reflection, and StringUnit, which appends
- * values to one string as six-character zero-padded fields and reads them back through a cursor.
+ * values to one string as eleven-character zero-padded fields (room for any int and for floats
+ * below 10 million) and reads them back through a cursor.
  * Values must be read back in the same order and with the same types they were written in, because
  * only fixed widths and length prefixes mark where fields begin.
  */
@@ -43,7 +44,7 @@ public class Singleton<T> where T : class {
 
 public class StringUnit {
     string mInfo = "";
-    int mCountLen = 6;
+    int mCountLen = 11;
 
     /// <summary>
     /// Read cursor into mInfo; every Read advances it, and setting Content does not reset it.
@@ -61,8 +62,8 @@ public class StringUnit {
     }
 
     /// <summary>
-    /// A six-character length field comes before the text so ReadString knows how many characters
-    /// to take: "ab" appends "000002ab".
+    /// An eleven-character length field comes before the text so ReadString knows how many
+    /// characters to take: "ab" appends "00000000002ab".
     /// </summary>
     public void Write(string _value) {
         int temp = _value.Length;
@@ -179,7 +180,7 @@ public class StringUnit {
         return _value;
     }
     /// <summary>
-    /// Left-pads with zeros to mCountLen characters, so 42 becomes "000042".
+    /// Left-pads with zeros to mCountLen characters, so 42 becomes "00000000042".
     /// </summary>
     string GetString(int _value) {
         int strLen = _value.ToString().Length;
@@ -192,7 +193,7 @@ public class StringUnit {
         return strCo + _value;
     }
     public string GetString(float _value) {
-        // The F format gives two decimals, so 1.5 becomes "1.50" and then "001.50".
+        // The F format gives two decimals, so 1.5 becomes "1.50" and then "00000001.50".
         string tempStr = string.Format("{0:F}", _value);
         string tempStrCo = "";
         int tempNum = tempStr.Length;

@@ -69,8 +69,8 @@ public class SerializableDictionary<TKey, TValue>
         XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
         XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
         bool wasEmpty = reader.IsEmptyElement;
-        // An empty element such as <dictionary/> leaves the dictionary unchanged.
-        if (wasEmpty || !reader.Read())
+        // An empty element such as <dictionary/> is read past and leaves the dictionary unchanged.
+        if (!reader.Read() || wasEmpty)
             return;
         while (reader.NodeType != XmlNodeType.EndElement)
         {
