@@ -300,9 +300,9 @@ public class CBuildingBase
         Furniture = null;
         if (CurBuildingPlayerDictionary.ContainsKey(PlayerID))
         {
-            GetFurniture(CurBuildingPlayerDictionary[PlayerID], out Furniture);
+            return GetFurniture(CurBuildingPlayerDictionary[PlayerID], out Furniture);
         }
-        return true;
+        return false;
     }
     /// <summary>
     /// 获取当前物件通过出去的玩家ID

@@ -35,7 +35,7 @@ public class CFireman : CPlayerBase
         if (PlayerNavMeshAgent)
         {
             //可修改寻路避障精度
-            PlayerNavMeshAgent.avoidancePriority = Mathf.Clamp(CurAvoidancePriority + 1, 0, 99);
+            PlayerNavMeshAgent.avoidancePriority = Mathf.Clamp(++CurAvoidancePriority, 0, 99);
         }
         CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(BuildingID, out CurBuildingData);
     }
@@ -216,7 +216,7 @@ public class CFireman : CPlayerBase
             }
             if (CurPlayerAction == PlayerActionState.StartAttendance)
             {
-                yield break;
+                break;
             }
         }
 
@@ -398,6 +398,7 @@ public class CFireman : CPlayerBase
             foreach (var Value in ActionQueenList)
             {
                 OutFurnitureList1 = null;
+                FurnitureIndex = 0;
                 CurActionBuilding.GetInteractiveFurnitureList(Value.Key, out OutFurnitureList1);
                 if (OutFurnitureList1.Count == 0)
                 {
@@ -572,7 +573,7 @@ public class CFireman : CPlayerBase
                         else
                         {
                             yield return new WaitForSeconds(0.5f);
-                            FurnitureIndex++;
+                            CurInteractiveFurniture = null;
                             if (PlayerAction == PlayerActionState.StartAttendance)
                             {
                                 bInterrupted = true;

@@ -595,7 +595,7 @@ public class CGameController
         if (bDisconnectReconnection)
             return;
 
-        if (GameState == GameState_Enum.GameState_Game && !NetWorkClient.GetInstance().IsSocketConnected)
+        if (GameState == GameState_Enum.GameState_Game && NetWorkClient.GetInstance().IsSocketConnected)
         {
             //向后台发送合法性检测消息
             USocket.Messages.UMessage msg = new USocket.Messages.UMessage(0);

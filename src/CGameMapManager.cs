@@ -342,7 +342,7 @@ public class CGameMapManager
         // Starts the endless fountain swing and the coroutine that adds a coin each second.
         FountainMoneyAnimation();
         GameMain.SC(SpawnFountainMoneyLogic());
-        return false;
+        return true;
     }
 
     public void DestoryObstacle(int ID)

@@ -3,8 +3,8 @@
  * seconds have passed. InitGameTime must run before Update does anything: it sets the interval,
  * adds the offline time to the current hour and minute, and sets the daylight value. Each minute
  * raises CurLightTime, which is the time of day in hours. One light callback gets that value about
- * every ten game minutes. One income callback fires on every game hour. The time is kept as
- * hour*100+minute through StateStorage.
+ * every ten game minutes. One income callback fires on every game hour, and the time event's
+ * listeners get the new time each minute. The time is kept as hour*100+minute through StateStorage.
  */
 using System;
 using UnityEngine;
@@ -29,7 +29,7 @@ public class CGameTimeManger
     private float CurLightTime;
     /// <summary>
     /// Fires the light callback on the first tick whose minute reaches CurLightUpdateCount*10. It
-    /// is reset to 1 on each new hour.
+    /// is set past the start minute by InitGameTime and reset to 1 on each new hour.
     /// </summary>
     private int CurLightUpdateCount;
     private UnityAction<float> CurLightUpdateAction;
@@ -71,6 +71,7 @@ public class CGameTimeManger
         ConvertSecondsToLoaclGameTime(OfflineTime, out CurHour, out CurMinute);
         CurGameStartTime = Time.realtimeSinceStartup;
         CurLightTime = (CurHour * 60 + CurMinute) *CurLightTimeInterval;
+        CurLightUpdateCount = CurMinute / 10 + 1;
     }
 
     /// <summary> 秒转换为游戏本地区域时间 </summary>
@@ -151,6 +152,8 @@ public class CGameTimeManger
             if (CurFixedIncomeUpdateAction != null)
                 CurFixedIncomeUpdateAction();
         }
+
+        GameTimeUpdateEvent.Invoke(CurHour, CurMinute);
 
     }
 

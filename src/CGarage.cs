@@ -330,7 +330,7 @@ public class CGarage : CBuildingBase
             // 消防局的这里需要判定钻石的获取情况
             if (CurBuildingType == BuildingType_Enum.GarageType)
             {
-                if (CurLocalPlayerData.GetAttributeValue(PropertyType_Enum.FireTruckRewardType) >= UnityEngine.Random.Range(0, 100 + 1) * 0.01f)
+                if (CurLocalPlayerData.GetAttributeValue(PropertyType_Enum.FireTruckRewardType) >= UnityEngine.Random.Range(1, 100 + 1) * 0.01f)
                 {
                     CurLocalPlayerData.ChangePlayerDiamond(GameConstant.GetInstance.FireTruckRewardDiamond);
                     MainUI.AddGameIncomePrompt(GameConstant.GetInstance.FireTruckRewardDiamond, CurrencyType.Diamond, CurrencyPromptType.FireTruck);

@@ -5,6 +5,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.AI;
+using System.Globalization;
 
 [Hotfix(HotfixFlag.Stateless)]
 public class CPlayerBase
@@ -170,15 +171,15 @@ public class CPlayerBase
         switch (AnimatorData[1])
         {
             case "bool":
-                bool.TryParse(AnimatorData[2], out BoolValue);
+                if (AnimatorData.Length > 2) bool.TryParse(AnimatorData[2], out BoolValue);
                 PlayAnimation(AnimatorData[0], BoolValue);
                 break;
             case "integer":
-                int.TryParse(AnimatorData[2], out IntegerValue);
+                if (AnimatorData.Length > 2) int.TryParse(AnimatorData[2], out IntegerValue);
                 PlayAnimation(AnimatorData[0], IntegerValue);
                 break;
             case "float":
-                float.TryParse(AnimatorData[2], out FloatValue);
+                if (AnimatorData.Length > 2) float.TryParse(AnimatorData[2], NumberStyles.Float, CultureInfo.InvariantCulture, out FloatValue);
                 PlayAnimation(AnimatorData[0], FloatValue);
                 break;
             case "trigger":
@@ -236,7 +237,7 @@ public class CPlayerBase
         {
             return;
         }
-        Transform Apparelransform = PlayerObject.transform.Find("hat");
+        Transform Apparelransform = PlayerObject.transform.Find(ApparelName);
         if (Apparelransform == null)
         {
             return;

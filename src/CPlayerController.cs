@@ -601,6 +601,7 @@ public class CPlayerController
         TurntableMarkAvtion = null;
         AnswerTimeAction = null;
         LocalPlayerData.DestoryPlayerData();
+        bInitMapLevelState = false;
         CurObstacleUnLockDictionary.Clear();
         CurObstacleList.Clear();
     }
@@ -692,6 +693,10 @@ public class CPlayerController
         if (CurDuplicateLogicIEnumerator != null)
         {
             GameMain.ST(CurDuplicateLogicIEnumerator);
+            if (DuplicateTimerPersecondCall != null)
+            {
+                DuplicateTimerPersecondCall.SetDeleteFlag(true);
+            }
         }
         //执行火灾的逻辑处理
         CurDuplicateLogicIEnumerator = DuplicateLogic(TempFireRaidConfigData.LimitTime, FiremanDataList, ResetState);
@@ -1161,9 +1166,11 @@ public class CPlayerController
     public void SaveLoginRewardData()
     {
         System.DateTime TempDateTime = System.DateTime.Now;
+        LoginRewardTime = TempDateTime.Date;
+        ++LoginRewardCount;
         StateStorage.SaveData<string>(string.Format(LoginRewardKey, PlayerData.PlayerID),
                 string.Format("{0}-{1}-{2} {3}:{4}:{5}|{6}", TempDateTime.Year, TempDateTime.Month, TempDateTime.Day,
-                0, 0, 0, LoginRewardCount + 1));
+                0, 0, 0, LoginRewardCount));
     }
 
     /// <summary>

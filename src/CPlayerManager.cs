@@ -4,7 +4,7 @@
  * per call at a random spawn point. The second spawns at once at a given Transform. Both give out
  * IDs from one static counter. Spawned players live in AliveDictionary and are ticked every frame.
  * Removed players move to DeathDictionary after being deactivated, and the shutdown method
- * destroys both sets.
+ * destroys and empties both sets.
  */
 using System;
 using System.Collections.Generic;
@@ -239,6 +239,8 @@ public class CPlayerManager
         {
             item.Value.DestoryPlayer();
         }
+        AliveDictionary.Clear();
+        DeathDictionary.Clear();
         SpawnPlayeDictionary.Clear();
         PlayerTopUI = null;
     }
