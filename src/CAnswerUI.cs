@@ -493,7 +493,7 @@ public class CAnswerUI : CBaseUI
         foreach (var RewardData in CurQuestionRewardDictionary)
         {
             if (RewardData.Key != 4)
-                InformationUI.PlayCurrencyEffect(10, 20, (CurrencyType)(RewardData.Key - 1), (int)(RewardData.Value * CurMulrate), null);
+                InformationUI.PlayCurrencyEffect(10, 20, (CurrencyType)(RewardData.Key - 1), (long)(RewardData.Value * CurMulrate), null);
             else
                 PlayerController.PlayerTurntableCouponsCount += (int)(RewardData.Value * CurMulrate) ;
         }

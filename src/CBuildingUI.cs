@@ -195,11 +195,13 @@ public class CBuildingUI : CBaseUI {
             if (CurOldFurniture.CurLevel == 0) {
                 GameObject.Destroy (CurPreCreatedObject);
             } else {
+                int MaterialIndex = 0;
                 foreach (MeshRenderer _MeshRenderer in CurPreCreatedObject.GetComponentsInChildren<MeshRenderer>()) {
                     if (_MeshRenderer.name.Equals ("shadow.002")) {
                         _MeshRenderer.gameObject.SetActive (true);
                     } else {
-                        _MeshRenderer.materials = CurPreCreatedMaterialList.ToArray ();
+                        _MeshRenderer.materials = CurPreCreatedMaterialList.GetRange (MaterialIndex, _MeshRenderer.materials.Length).ToArray ();
+                        MaterialIndex += _MeshRenderer.materials.Length;
                     }
                 }
             }
@@ -225,13 +227,12 @@ public class CBuildingUI : CBaseUI {
         }
 
         CurPreCreatedObject.SetActive (!LockState);
+        CurPreCreatedMaterialList.Clear ();
         foreach (MeshRenderer _MeshRenderer in CurPreCreatedObject.GetComponentsInChildren<MeshRenderer>()) {
             if (_MeshRenderer.name.Equals ("shadow.002")) {
                 _MeshRenderer.gameObject.SetActive (CurFurniture.CurLevel != 0);
             } else {
-                if (CurPreCreatedMaterialList.Count == 0) {
-                    CurPreCreatedMaterialList.AddRange (_MeshRenderer.materials);
-                }
+                CurPreCreatedMaterialList.AddRange (_MeshRenderer.materials);
                 Material[] _Material = new Material[_MeshRenderer.materials.Length];
                 for (int i = 0; i < _MeshRenderer.materials.Length; i++) {
                     _Material[i] = _AssetBundle.LoadAsset<Material>(CurFurniture.CurLevel == 0 ? "Blending" : "Objflicker");
@@ -472,9 +473,11 @@ public class CBuildingUI : CBaseUI {
                 Color ErrorColor = GameConstant.GetInstance.ColorDataList[2].color;
                 Color SuccColor = GameConstant.GetInstance.ColorDataList[3].color;
                 ObjectTransform.Find("btn_build/Button_build").GetComponent<Image>().color = (Money - UpgradeCost) >= 0 ? SuccColor : ErrorColor;
+            } else if (_CurrencyType == CurrencyType.Diamond) {
+                UpgradeCost = _ObjectData.Diamond;
             } else {
-                UpgradeCost = _ObjectData.Money;
-                UpgradeCost = Mathf.CeilToInt(UpgradeCost * (1 + CGameMapManager.GetInstance().CurMapData.CostRate + CurBuilding.GetBuildingUpgradeCostPercentage()));
+                UpgradeCost = Mathf.CeilToInt(_ObjectData.Money * CurObjectUpCostPowerDictionary[Pair.Key]);
+                UpgradeCost = Mathf.CeilToInt(UpgradeCost * (1 + CGameMapManager.GetInstance().CurMapData.CostRate + CurBuilding.GetBuildingUpgradeCostPercentage()) * (1 - CPlayerController.GetInstance().PlayerData.GetAttributeValue(PropertyType_Enum.BuildingConsumptionType)));
             }
             bool CurrencyState = (Money - UpgradeCost) >= 0;
             RefreshFurnitureUI(Pair.Value, _Furniture, CurrencyState, _CurrencyType);

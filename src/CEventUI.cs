@@ -110,7 +110,7 @@ public class CEventUI : CBaseUI
                
                 EventTransform.DOLocalMoveY(0, 0.5f).SetEase(Ease.InOutBack).OnComplete(() =>
                 {
-                    UIAnimationState = false;
+                    UIAnimationState = true;
                 });
                 RootMainUI.transform.SetAsLastSibling();
             }
@@ -227,7 +227,7 @@ public class CEventUI : CBaseUI
                 CurProtect = CurrencyType.Diamond;
             }
             (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(
-                30, 50, CurProtect, (int)CurValue);
+                30, 50, CurProtect, CurValue);
         }
         AudioManager.Instance.PlaySound(1001);
 

@@ -167,6 +167,8 @@ public class CGameSceneManger
             LoadingProgressUI.transform.SetParent(GameMain.PromptUIPointTransform,false);
         }
 
+        // Each load fills the bar from the start.
+        fAsyncLoadProgress = 0;
         // Shows the app version on the loading screen each time it opens.
         LoadingProgressUI.transform.Find("ImageBG/Text_Level").GetComponent<Text>().text = "v" + Application.version;
         LoadingProgressUI.SetActive(true);

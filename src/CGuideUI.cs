@@ -192,7 +192,12 @@ public class CGuideUI : CBaseUI
                 {
                     CurGameUI = GameUIMgr.GetGameUIObject((GameUIEnum)CurUIEnum);
                 }
-                yield return new WaitUntil(()=> { return CurGameUI.GameUIAnimationState; });
+                yield return new WaitUntil(()=> {
+                    if (CurGameUI == null && GameUIMgr.IsGameUIObject((GameUIEnum)CurUIEnum))
+                    {
+                        CurGameUI = GameUIMgr.GetGameUIObject((GameUIEnum)CurUIEnum);
+                    }
+                    return CurGameUI != null && CurGameUI.GameUIAnimationState; });
                 yield return new WaitForSeconds(0.6f);
                 if (CurGuideData.UIEnum > 100)
                 {
@@ -245,10 +250,13 @@ public class CGuideUI : CBaseUI
                 }
                
                 CurTargetRectTransform = GameUIMgr.GetGameUIObject(GameUIEnum.MainUI).GetUIComponentRectTransform("GuideSceneImage");
-                BoxCollider CurBoxCollider = CurGameObject.GetComponent<BoxCollider>();
-                CPlayerController.GetInstance().RefreshCameraPostion(CurBoxCollider.transform.position, 0.3f, true);
-                yield return new WaitForSeconds(0.5f);
-                CurGuide.Guide(UICanvas, CurTargetRectTransform, (TranslateType)CurGuideData.MoveType, CurGuideData.MoveTime, CurGuideData.ShapeScale, CurGuideData.ScaleTime, CurBoxCollider);
+                if (CurGameObject != null)
+                {
+                    BoxCollider CurBoxCollider = CurGameObject.GetComponent<BoxCollider>();
+                    CPlayerController.GetInstance().RefreshCameraPostion(CurBoxCollider.transform.position, 0.3f, true);
+                    yield return new WaitForSeconds(0.5f);
+                    CurGuide.Guide(UICanvas, CurTargetRectTransform, (TranslateType)CurGuideData.MoveType, CurGuideData.MoveTime, CurGuideData.ShapeScale, CurGuideData.ScaleTime, CurBoxCollider);
+                }
             }
             #endregion
             #region 当UIEnum为 -3 时处理的操作

@@ -90,12 +90,12 @@ public class CInformationUI : CBaseUI
 	/// <summary>
 	/// 开始播放货币特效
 	/// </summary>
-	public void PlayCurrencyEffect(int MinNum,int MaxNum,CurrencyType Type,int Value,Transform StartTransform = null)
+	public void PlayCurrencyEffect(int MinNum,int MaxNum,CurrencyType Type,long Value,Transform StartTransform = null)
 	{
 		GameMain.SC(PlayMoneyEffect(MinNum,MaxNum,StartTransform, Type, Value));
 	}
 	//播放货币特效
-	private System.Collections.IEnumerator PlayMoneyEffect(int MinNum,int MaxNum,Transform StartTransform,CurrencyType Type, int Value)
+	private System.Collections.IEnumerator PlayMoneyEffect(int MinNum,int MaxNum,Transform StartTransform,CurrencyType Type, long Value)
 	{
 
 		string strPrafe = "Money";
@@ -144,7 +144,7 @@ public class CInformationUI : CBaseUI
 		CLocalPlayerData LocalPlayer = CPlayerController.GetInstance().PlayerData;
 		if (Type == CurrencyType.Diamond)
 		{
-			LocalPlayer.ChangePlayerDiamond(Value);
+			LocalPlayer.ChangePlayerDiamond((int)Value);
 		}
 		else
 		{

@@ -663,7 +663,7 @@ public class CMainUI : CBaseUI {
         CurTransform.DOLocalMoveX(0, 0.5f).SetEase(Ease.InOutBack).OnComplete(() => {
           CurEventData.DoubleMoneyMark = false;
           if (EventType == EventType_Enum.EventType_Random) {
-            CurEventData.DoubleMoneyMark = (CPlayerController.GetInstance().PlayerData.GetAttributeValue(PropertyType_Enum.DoubleMoneyType) >= UnityEngine.Random.Range(0, 101) * 0.01f);
+            CurEventData.DoubleMoneyMark = (CPlayerController.GetInstance().PlayerData.GetAttributeValue(PropertyType_Enum.DoubleMoneyType) >= UnityEngine.Random.Range(1, 101) * 0.01f);
             if (CurEventData.DoubleMoneyMark) {
               CurEventData.EventObject.transform.GetChild(0).gameObject.SetActive(true);
             }

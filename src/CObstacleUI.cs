@@ -231,6 +231,11 @@ public class CObstacleUI : CBaseUI
 
         //开始障碍物倒计时
         CPlayerController.GetInstance().AddObstacleTimeData(CurObstacleData.ID, CurObstacleData.NeedTime * 60);
+        CObstacleTimeData TimeData;
+        if (CPlayerController.GetInstance().GetObstacleTimeData(CurObstacleData.ID, out TimeData))
+        {
+            TimeData.RemainingTimeAction = ObstacleTimeCallBack;
+        }
 
         CurObstacleAdvButton.gameObject.SetActive(true);
 

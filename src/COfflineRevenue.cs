@@ -161,7 +161,7 @@ public class COfflineRevenue : CBaseUI
         CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.OffLineRevenueUI);
 
         //播放特效
-        (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(30, 50, CurrencyType.Gold, (int)CurOfflineGameRevenue);
+        (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(30, 50, CurrencyType.Gold, CurOfflineGameRevenue);
 
         //检测是否要显示登入奖励
         if (CPlayerController.GetInstance().IsLoginRewardUIActive() == true)

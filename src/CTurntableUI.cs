@@ -283,7 +283,7 @@ public  class CTurntableUI : CBaseUI
                     {
                         case 1:
                             reward = (long)(CurOnlineEarnings * _TurntableDataMgr.TurntableDataList[RandIndex].MoneyMul + _TurntableDataMgr.TurntableDataList[RandIndex].Reward);
-                            InformationUI.PlayCurrencyEffect(30, 50, CurrencyType.Gold, (int)reward);
+                            InformationUI.PlayCurrencyEffect(30, 50, CurrencyType.Gold, reward);
                             break;
                         case 2:
                             reward = _TurntableDataMgr.TurntableDataList[RandIndex].Reward;

@@ -73,7 +73,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
                 offset = Vector3.zero;
                 // A gesture still in progress is forced to finish: the end handler gets a null
                 // sender, then OnPointerUp resets the position and hides the drag visuals.
-                if (EventState != JoySitckEvent.JoySitck_None && EventState != JoySitckEvent.JoySitck_EndDrag)
+                if (EventState != JoySitckEvent.JoySitck_None && EventState != JoySitckEvent.JoySitck_EndDrag && EventState != JoySitckEvent.JoySitck_Up)
                 {
                     this.CallEndHandler(null);
                     this.OnPointerUp(null);
@@ -411,8 +411,8 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         this.EventState = JoySitckEvent.JoySitck_BeginDrag;
         if (this.beginHandler != null)
         {
-            // OnDrag has not yet run for this gesture, so the offset sent here is whatever was
-            // stored last.
+            // OnDrag has not yet run for this gesture, so the offset sent here is the zero that the
+            // last release left.
             this.beginHandler(this, new JoyStickArgs(offset.normalized, potScale));
         }
     }
@@ -425,9 +425,9 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
 
     void CallEndHandler(object JoyStickObject)
     {
-        // This guard makes the end event fire at most once per gesture, and it is also skipped
-        // during cooldown.
-        if (EventState == JoySitckEvent.JoySitck_EndDrag || IsDragEvent() == false)
+        // This guard makes the end event fire at most once per gesture; a cooldown set during the
+        // drag still lets the gesture end.
+        if (EventState == JoySitckEvent.JoySitck_EndDrag)
         {
             return;
         }
@@ -476,13 +476,15 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
             this.JoyStickScrollRect.horizontal = true;
             this.JoyStickScrollRect.vertical = true;
 
-            // The pointer's screen position is compared directly with the stick's localPosition;
-            // the clamp keeps the whole circle inside the target rect, so with a radius of 98 and
-            // a width of 400, x = 30 becomes 98 and x = 380 becomes 302.
-            if (this.JoyStickMoveState && Vector3.Distance(Input.mousePosition, this.transform.localPosition) > this.radius)
+            // The pointer is taken into the space of the stick's parent and compared with the
+            // stick's localPosition; the clamp keeps the whole circle inside the target rect, so
+            // with a radius of 98 and a rect from 0 to 400, x = 30 becomes 98 and x = 380 becomes 302.
+            Vector2 parentPost = Vector2.zero;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(this.transform.parent as RectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out parentPost);
+            if (this.JoyStickMoveState && Vector3.Distance(parentPost, this.transform.localPosition) > this.radius)
             {
-                JoyStickLocalPosition.x = Mathf.Clamp(Input.mousePosition.x, this.radius, targetRetTransform.rect.width - radius);
-                JoyStickLocalPosition.y = Mathf.Clamp(Input.mousePosition.y, this.radius, targetRetTransform.rect.height - radius);
+                JoyStickLocalPosition.x = Mathf.Clamp(parentPost.x, targetRetTransform.rect.xMin + this.radius, targetRetTransform.rect.xMax - radius);
+                JoyStickLocalPosition.y = Mathf.Clamp(parentPost.y, targetRetTransform.rect.yMin + this.radius, targetRetTransform.rect.yMax - radius);
                 this.transform.localPosition = JoyStickLocalPosition;
             }
             this.RefreshJoyStickUI(true);
@@ -513,10 +515,12 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
                 this.upHandler(this, new JoyStickArgs(this.offset.normalized, this.potScale));
             }
         }
-        // The position reset and the hiding of the visuals happen on every release, including the
-        // forced one from JoyStickEnable.
+        // The position reset, the hiding of the visuals and the clearing of the direction happen on
+        // every release, including the forced one from JoyStickEnable.
         this.ResetJoyStickPostion();
         this.RefreshJoyStickUI(false);
+        this.offset = Vector3.zero;
+        this.potScale = 0f;
     }
 
     /// <summary>
