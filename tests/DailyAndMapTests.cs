@@ -261,6 +261,13 @@ public class DailyAndMapTests
             Assert.Contains("Floor_02(Clone)", host.Run("show BuildingRoot"));
             Assert.Contains("Lounge_2(Clone)", host.Run("show BuildingRoot/5"));
             AssertNear(-20000, host.SettledCoins() - before);
+            // The old map's firemen went with it: no call's emoji is left over one of them (a fireman's own lasts a frame).
+            var seconds = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 240; i++)
+            {
+                seconds.AddRange(new[] { "wait 1", "show Canvas_AlwaysUI/UI/PlayerTopUI(Clone)/PromptRootPoint" });
+            }
+            Assert.DoesNotContain("Emoji_head", host.Run(seconds.ToArray()));
             OpenMapList(host);
             list = host.Run("show " + MapRows);
             Assert.Contains("Text_Status \"Unlocked\"", list);

@@ -63,7 +63,10 @@ public class ScenePartsTests : IDisposable
         StubEngine.Frame(1f / 30f);
         Assert.Equal((hour + minute / 60f) / 24f, light.intensity, 3);
         float start = hour + minute / 60f;
+        int startMinutes = hour * 60 + minute;
         Frames(120f / 30f, clock.Update);
+        // The listener is told each game minute, not only when it registered.
+        Assert.InRange((hour * 60 + minute - startMinutes + 1440) % 1440, 119, 121);
         float now = start + 2f;
         if (now >= 24f) now = now - 24f;
         Assert.InRange(light.intensity, (now - 11f / 60f) / 24f, (now + 2f / 60f) / 24f);
@@ -186,6 +189,12 @@ public class ScenePartsTests : IDisposable
         stick.OnEndDrag(data);
         StubEngine.Release(touch);
         Assert.Equal("down begin cancel", string.Join(" ", events));
+
+        // A stick that may move stays put when pressed on itself.
+        stick.JoyStickMoveState = true;
+        StubEngine.Press(touch);
+        Assert.Equal(Vector3.zero, stick.transform.localPosition);
+        StubEngine.Release(touch);
     }
 
     [Fact]
@@ -214,6 +223,21 @@ public class ScenePartsTests : IDisposable
         StubEngine.Release(touch);
         Assert.Equal("JoySitck_LongPress", string.Join(" ", events));
 
+        // A cooldown set during a drag still lets the release end it, and no move follows.
+        events.Clear();
+        int moves = 0;
+        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_MoveDrag, (o, e) => moves++);
+        stick.RefreshJoyStickCoolingTime(0f);
+        StubEngine.Press(touch);
+        stick.OnBeginDrag(data);
+        stick.RefreshJoyStickCoolingTime(0.5f);
+        stick.OnEndDrag(data);
+        StubEngine.Release(touch);
+        moves = 0;
+        Frames(0.2f);
+        Assert.Equal("JoySitck_Down JoySitck_BeginDrag JoySitck_EndDrag", string.Join(" ", events));
+        Assert.Equal(0, moves);
+
         // A press outside the touch button (on the cancel button's spot) starts nothing.
         events.Clear();
         stick.RefreshJoyStickCoolingTime(0f);
@@ -221,6 +245,52 @@ public class ScenePartsTests : IDisposable
         StubEngine.Press(cancel);
         StubEngine.Release(cancel);
         Assert.Empty(events);
+    }
+
+    class Wearer : CPlayerBase
+    {
+        public Wearer(GameObject body) : base(null)
+        {
+            PlayerObject = body;
+            PlayerAnimator = body.AddComponent<Animator>();
+        }
+    }
+
+    [Fact]
+    public void AFiremanPlaysATwoPartActionAndWearsTheNamedApparel()
+    {
+        GameObject body = Place("Fireman");
+        GameObject hat = Place("hat", body.transform);
+        GameObject cap = Place("cap", body.transform);
+        Wearer fireman = new Wearer(body);
+        body.GetComponent<Animator>().SetFloat("Spd", 2f);
+        fireman.PlayInteractionAction("Spd|float");
+        Assert.Equal(0f, body.GetComponent<Animator>().GetFloat("Spd"));
+        fireman.SetPlayerApparel("cap", false);
+        Assert.False(cap.activeSelf);
+        Assert.True(hat.activeSelf);
+    }
+
+    [Fact]
+    public void TablesReadTheSameUnderACommaDecimalLocale()
+    {
+        System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            CFireRaidDataMgr raids = new CFireRaidDataMgr();
+            raids.LoadFireRaidDataFile();
+            Assert.Equal(0.05f, raids.GetFireRaidData(1).MedalAddHpRate);
+            CMedalDataMgr medals = new CMedalDataMgr();
+            medals.LoadMedalDataFile();
+            List<CMedalData> tiers;
+            medals.GetMedalDataList(out tiers);
+            Assert.Equal(0.02f, tiers[0].Addition);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = saved;
+        }
     }
 
     class RecordingState : CFSMState
@@ -274,6 +344,7 @@ public class ScenePartsTests : IDisposable
         writer.Write("");
         writer.Write(new Vector2(1.25f, -3f));
         writer.Write(new Vector3(10f, 0f, 999.99f));
+        writer.Write(new Vector3(1500.5f, -250f, 3f));
         writer.Write(new Color(0.5f, 0.25f, 1f, 0f));
 
         StringUnit reader = new StringUnit { Content = writer.Content };
@@ -286,6 +357,7 @@ public class ScenePartsTests : IDisposable
         Assert.Equal("", reader.ReadString());
         Assert.Equal(new Vector2(1.25f, -3f), reader.ReadVector2());
         Assert.Equal(new Vector3(10f, 0f, 999.99f), reader.ReadVector3());
+        Assert.Equal(new Vector3(1500.5f, -250f, 3f), reader.ReadVector3());
         Assert.Equal(new Color(0.5f, 0.25f, 1f, 0f), reader.ReadColor());
     }
 

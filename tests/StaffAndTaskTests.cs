@@ -37,6 +37,24 @@ public class StaffAndTaskTests
     }
 
     [Fact]
+    public void ASavedEmptyTaskListStillLoadsTheGame()
+    {
+        string dataDir;
+        using (var host = new GameHost())
+        {
+            dataDir = host.DataDir;
+            host.FinishTutorial();
+            host.Quit();
+        }
+        GameHost.SetPref(dataDir, "{id}Taks1", "ArrayOfUnsignedShort", "");
+        using (var host = new GameHost(dataDir))
+        {
+            host.Run("wait 6");
+            Assert.Contains("Lounge_1(Clone) #Building", host.Run("show BuildingRoot/5"));
+        }
+    }
+
+    [Fact]
     public void TaskGoUpgradeClaimBringsTheNextTaskSaved()
     {
         string dataDir;
