@@ -192,12 +192,14 @@ public class CGuideUI : CBaseUI
                 {
                     CurGameUI = GameUIMgr.GetGameUIObject((GameUIEnum)CurUIEnum);
                 }
-                yield return new WaitUntil(()=> {
+                yield return new WaitUntil(() =>
+                {
                     if (CurGameUI == null && GameUIMgr.IsGameUIObject((GameUIEnum)CurUIEnum))
                     {
                         CurGameUI = GameUIMgr.GetGameUIObject((GameUIEnum)CurUIEnum);
                     }
-                    return CurGameUI != null && CurGameUI.GameUIAnimationState; });
+                    return CurGameUI != null && CurGameUI.GameUIAnimationState;
+                });
                 yield return new WaitForSeconds(0.6f);
                 if (CurGuideData.UIEnum > 100)
                 {

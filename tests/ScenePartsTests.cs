@@ -1,6 +1,7 @@
 // Job 24: the parts only a scene or a caller places, placed here in-process as a scene would and run on the engine stand-in's frames.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.AI;
@@ -233,7 +234,6 @@ public class ScenePartsTests : IDisposable
         stick.RefreshJoyStickCoolingTime(0.5f);
         stick.OnEndDrag(data);
         StubEngine.Release(touch);
-        moves = 0;
         Frames(0.2f);
         Assert.Equal("JoySitck_Down JoySitck_BeginDrag JoySitck_EndDrag", string.Join(" ", events));
         Assert.Equal(0, moves);
@@ -274,10 +274,10 @@ public class ScenePartsTests : IDisposable
     [Fact]
     public void TablesReadTheSameUnderACommaDecimalLocale()
     {
-        System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.CurrentCulture;
+        CultureInfo saved = CultureInfo.CurrentCulture;
         try
         {
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             CFireRaidDataMgr raids = new CFireRaidDataMgr();
             raids.LoadFireRaidDataFile();
             Assert.Equal(0.05f, raids.GetFireRaidData(1).MedalAddHpRate);
@@ -289,7 +289,7 @@ public class ScenePartsTests : IDisposable
         }
         finally
         {
-            System.Globalization.CultureInfo.CurrentCulture = saved;
+            CultureInfo.CurrentCulture = saved;
         }
     }
 
