@@ -144,9 +144,9 @@ public class CBaseUI
                     if (buildingTask != null)
                     {
                         Vector3 OutPostion = new Vector3(0, 0, 0);
-                        if(GameMapManager.GetUnlockBuildingPostion(buildingTask.ID, out OutPostion))                                            
+                        if(GameMapManager.GetUnlockBuildingPosition(buildingTask.ID, out OutPostion))                                            
                         {
-                            PlayerController.RefreshCameraPostion(OutPostion, 0.3f, true);
+                            PlayerController.RefreshCameraPosition(OutPostion, 0.3f, true);
                             CurGameEventController.OnBuildConfirmClickEvent(buildingTask.ID, CurTaskAction);
                             return true;
                         }
@@ -160,7 +160,7 @@ public class CBaseUI
                         CBuildingBase CurBuildingBase = null;
                         if (GameMapManager.GetBuilding(BuildingDatalist[0].ID, out CurBuildingBase))
                         {
-                            PlayerController.RefreshCameraPostion(CurBuildingBase.GetBuindingObject().transform.position, 0.3f, true);
+                            PlayerController.RefreshCameraPosition(CurBuildingBase.GetBuildingObject().transform.position, 0.3f, true);
                         }
                     }
                 }

@@ -142,7 +142,7 @@ public class CBuildingBase
     /// <summary>
     /// 获取当前建筑物体
     /// </summary>
-    public GameObject GetBuindingObject()
+    public GameObject GetBuildingObject()
     {
         if (CurBuildingObject == null)
         {
@@ -227,9 +227,9 @@ public class CBuildingBase
     /// 创建当前建筑
     /// </summary>
     /// <param name="BuildingId">建筑ID</param>
-    /// <param name="BuildingRootTransfrom">父节点transform</param>
+    /// <param name="BuildingRootTransform">父节点transform</param>
     /// <param name="FirstCreateState">是否需要出生</param>
-    public bool LoadBuilding(int BuildingId, Transform BuildingRootTransfrom, bool FirstCreateState = false)
+    public bool LoadBuilding(int BuildingId, Transform BuildingRootTransform, bool FirstCreateState = false)
     {
         CBuildingPathManager BuildingPathMgr = null;
 
@@ -238,7 +238,7 @@ public class CBuildingBase
             DebugLog.LogError(string.Format("建筑ID={0}数据配置错误!!!", BuildingId));
             return false;
         }
-        Transform ParentTransform = BuildingRootTransfrom.Find(BuildingId.ToString());
+        Transform ParentTransform = BuildingRootTransform.Find(BuildingId.ToString());
         if (ParentTransform == null)
         {
             DebugLog.LogError(string.Format("建筑ID={0}父节点查找不到!!!", BuildingId));
@@ -256,7 +256,7 @@ public class CBuildingBase
         CurBuildingObject.transform.SetParent(ParentTransform.transform, false);
 
         // 拿到门口注册路径脚本位置
-        BuildingPathMgr = CBuildingPathManager.GetInstrance();
+        BuildingPathMgr = CBuildingPathManager.GetInstance();
         BuildingPathMgr.RegisterBuildingPath(CurBuildingData.ID, CurBuildingObject.transform.Find("EnterTriggerPoint"));
         foreach (var item in CurBuildingData.DefaultObjectIDList)
         {
@@ -369,7 +369,7 @@ public class CBuildingBase
         CFurniture Furniture = null;
         Transform WayPointTransform = null;
         CObjectData OutObjectData = null;
-        CBuildingPathManager BuildingPathMgr = CBuildingPathManager.GetInstrance();
+        CBuildingPathManager BuildingPathMgr = CBuildingPathManager.GetInstance();
         CPlayerManager PlayerMgr = CPlayerManager.GetInstance();
         CObjectDataMgr ObjectDataMgr = CGameDataMgr.Instance.ObjectDataMgr;
 
@@ -421,7 +421,7 @@ public class CBuildingBase
     /// 刷新NavMeshAgent
     /// </summary>
     /// <param name="WorkState">开启/关闭</param>
-    protected void RefershNavMeshAgent(bool WorkState = true)
+    protected void RefreshNavMeshAgent(bool WorkState = true)
     {
         CPlayerBase Player = null;
         CPlayerManager PlayerMgr = CPlayerManager.GetInstance();
@@ -529,7 +529,7 @@ public class CBuildingBase
     /// <summary>
     /// 获取建筑所有默认物件
     /// </summary>
-    public void GetAllDefaultFurnituer(ref ConstructData CurConstructData)
+    public void GetAllDefaultFurniture(ref ConstructData CurConstructData)
     {
         foreach (var item in FurnitureDictionary.Values.ToList<CFurniture>().FindAll(delegate (CFurniture Value)
         {
@@ -585,7 +585,7 @@ public class CBuildingBase
     /// <summary>
     /// 销毁建筑
     /// </summary>
-    public virtual void DestoryBuilding()
+    public virtual void DestroyBuilding()
     {
         FurnitureDictionary.Clear();
         CurPreCreatedFurnitureIDSet.Clear();

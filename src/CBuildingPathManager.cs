@@ -1,9 +1,9 @@
 /*
  * Singleton that holds outdoor and indoor spawn-point transforms taken from the loaded scene, plus
- * a map from building ID to a target transform. RegisterSpawnPontTransformList must run before
+ * a map from building ID to a target transform. RegisterSpawnPointTransformList must run before
  * GetRandSpawnPointTransform can return anything but null. RegisterBuildingPath fills the map that
  * RegisterPlayerBuildingPathNavMeshAgent reads to set an agent's destination.
- * DestoryBuildingPahtManager empties all three collections.
+ * DestroyBuildingPathManager empties all three collections.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,7 +27,7 @@ public class CBuildingPathManager
     {
     }
 
-    public static CBuildingPathManager GetInstrance()
+    public static CBuildingPathManager GetInstance()
     {
         return BuildingPathManager;
     }
@@ -46,9 +46,9 @@ public class CBuildingPathManager
         return InsideState ? SpawnPointInsideMapTransformList[RandIndexValue] : SpawnPointTransformList[RandIndexValue];
     }
 
-    public void RegisterSpawnPontTransformList()
+    public void RegisterSpawnPointTransformList()
     {
-        // The lists are only appended to, so calling this twice without DestoryBuildingPahtManager
+        // The lists are only appended to, so calling this twice without DestroyBuildingPathManager
         // adds every point again.
         Transform SceneBuildingRoot = GameObject.Find("BuildingRoot").transform;
         foreach (Transform SceneBuildingRoot_Child in SceneBuildingRoot.Find("BornPoint"))
@@ -116,7 +116,7 @@ public class CBuildingPathManager
     /// <summary>
     /// Clears every collection; spawn points must be registered again before use.
     /// </summary>
-    public void DestoryBuildingPahtManager()
+    public void DestroyBuildingPathManager()
     {
         BuildingPathDictionary.Clear();
         SpawnPointTransformList.Clear();

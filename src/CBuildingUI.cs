@@ -565,7 +565,7 @@ public class CBuildingUI : CBaseUI {
         AudioManager.Instance.PlaySound(1000);
 
         //自动移动到物品位置
-        CPlayerController.GetInstance ().RefreshCameraPostion (Furniture.ParentRootTransform.position, 0.3f, true);
+        CPlayerController.GetInstance ().RefreshCameraPosition (Furniture.ParentRootTransform.position, 0.3f, true);
         RefreshFurniture (Furniture);
         CurSelectObject = CurBuildingDictionary.ContainsKey (ID) ? CurBuildingDictionary[ID] : null;
         XPointEvent.AutoAddListener (ObjectTransform.Find ("btn_build/Button_build").gameObject, OnBuildingClickEvent, Furniture);

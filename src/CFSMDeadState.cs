@@ -9,7 +9,7 @@ using XLua;
 [Hotfix(HotfixFlag.Stateless)]
 public class CFSMDeadState : CFSMStateTemplate<CPlayerBase>
 {
-    private IEnumerator DalayDestoryEnumerator;
+    private IEnumerator DelayDestroyEnumerator;
 
     public CFSMDeadState(PlayerState_Enum State, CPlayerBase Player) : base(State, Player)
     {

@@ -44,22 +44,22 @@ public class CFireman : CPlayerBase
     /// 获取触发点Transform
     /// </summary>
     /// <returns></returns>
-    private Transform GetTriggetPointTransform()
+    private Transform GetTriggerPointTransform()
     {
         Transform TriggerPointTransform = CurInteractiveFurniture.ParentRootTransform.Find("TriggerPoint");
         if (TriggerPointTransform.childCount > 0)
         {
             int TriggerIndex = CurInteractiveFurniture.InteractivePalyerIDSet.Count - 1;
-            Transform TargrtPointTransform = null;
+            Transform TargetPointTransform = null;
             if (TriggerIndex >= 0 && TriggerIndex < TriggerPointTransform.childCount)
             {
-                TargrtPointTransform = TriggerPointTransform.GetChild(TriggerIndex);
+                TargetPointTransform = TriggerPointTransform.GetChild(TriggerIndex);
             }
-            if (TargrtPointTransform == null)
+            if (TargetPointTransform == null)
             {
-                TargrtPointTransform = TriggerPointTransform.GetChild(0);
+                TargetPointTransform = TriggerPointTransform.GetChild(0);
             }
-            return TargrtPointTransform;
+            return TargetPointTransform;
         }
         return TriggerPointTransform;
     }
@@ -231,7 +231,7 @@ public class CFireman : CPlayerBase
     /// 随机建筑交互行为逻辑
     /// </summary>
     /// <returns></returns>
-    private IEnumerator RandonInteractiveBuildingBehaviourLogic()
+    private IEnumerator RandomInteractiveBuildingBehaviourLogic()
     {
 
         CGameMapManager GameMapManager = CGameMapManager.GetInstance();
@@ -311,7 +311,7 @@ public class CFireman : CPlayerBase
                 CurPlayerAction = PlayerActionState.Casual;
             }
 
-            yield return RandonInteractiveBuildingBehaviourLogic();
+            yield return RandomInteractiveBuildingBehaviourLogic();
             if (PlayerAction == PlayerActionState.StartAttendance)
             {
                 continue;
@@ -319,7 +319,7 @@ public class CFireman : CPlayerBase
 
             int FurnitureIndex = 0;
             int ID = CurActionBuilding.BuildingData.ID;
-            Transform QueuePointTransform = CurActionBuilding.GetBuindingObject().transform.Find("QueuePoint");
+            Transform QueuePointTransform = CurActionBuilding.GetBuildingObject().transform.Find("QueuePoint");
             if (QueuePointTransform != null && QueuePointTransform.Find("QueuePonintChild") != null)
             {
                 if (CurPlayerAction != PlayerActionState.ReturnEquipment)
@@ -499,7 +499,7 @@ public class CFireman : CPlayerBase
                                     bInterrupted = true;
                                     break;
                                 }
-                                Transform PatrolPoint = CurActionBuilding.GetBuindingObject().transform.Find("PatrolPoint");
+                                Transform PatrolPoint = CurActionBuilding.GetBuildingObject().transform.Find("PatrolPoint");
                                 if (PatrolPoint != null)
                                 {
                                     //巡逻直到开始上班
@@ -583,7 +583,7 @@ public class CFireman : CPlayerBase
                         }
                         CurInteractiveID = CurInteractiveFurniture.ID;
                         //前往触发点
-                        Transform SlotTransform = GetTriggetPointTransform();
+                        Transform SlotTransform = GetTriggerPointTransform();
                         StartPlayerMove(CurPlayerAction != PlayerActionState.Casual ? true : false);
                         SetNavMeshAgent(SlotTransform.position);
 
@@ -608,7 +608,7 @@ public class CFireman : CPlayerBase
                                 }
                             }
                             PlayInteractionAction(ObjectData.StartAction);
-                            Transform PreViousParentTransform = PlayerObject.transform.parent;
+                            Transform PreviousParentTransform = PlayerObject.transform.parent;
                             Vector3 Prevision = PlayerObject.transform.position;
                             PlayerObject.transform.SetParent(PlayerSlotTransform, true);
                             PlayerObject.transform.localPosition = Vector3.zero;
@@ -624,10 +624,10 @@ public class CFireman : CPlayerBase
                             {
                                 RelatedFireman.PlayInteractionAction(ObjectData.RelatedRoleStartAction);
                             }
-                            float _antionTime = (CurBuildingData.InteractiveTime - CurActionBuilding.GetBuildingInteractionTime()) * CurActionBuilding.GetBuildingInteractionTimePercentage();
+                            float _actionTime = (CurBuildingData.InteractiveTime - CurActionBuilding.GetBuildingInteractionTime()) * CurActionBuilding.GetBuildingInteractionTimePercentage();
                             if (ObjectData.bTimeUI)
                             {
-                                PlayerTopUI.AddPlayerTimeIconUI(_antionTime, this);
+                                PlayerTopUI.AddPlayerTimeIconUI(_actionTime, this);
                             }
 
                             if (ObjectData.EventType == (int)InteractiveEventType_Enum.ShowerEventType)
@@ -652,10 +652,10 @@ public class CFireman : CPlayerBase
                             else
                             {
 
-                                while (_antionTime > 0)
+                                while (_actionTime > 0)
                                 {
                                     yield return new WaitForSeconds(0.1f);
-                                    _antionTime -= 0.1f;
+                                    _actionTime -= 0.1f;
                                     if (PlayerAction == PlayerActionState.StartAttendance)
                                     {
                                         break;
@@ -671,7 +671,7 @@ public class CFireman : CPlayerBase
                             }
 
                             //判断位置是否正确，如不正确纠正位置
-                            PlayerObject.transform.SetParent(PreViousParentTransform, false);
+                            PlayerObject.transform.SetParent(PreviousParentTransform, false);
                             PlayerObject.transform.position = Prevision;
                             PlayerNavMeshAgent.enabled = true;
                             PlayerNavMeshAgent.Warp(Prevision);
@@ -686,7 +686,7 @@ public class CFireman : CPlayerBase
                                         long CurMoney = localPlayerData.PlayerCoin;
                                         long TotalMoney = CurActionBuilding.CalculationBuildingTotalMoney();
                                         localPlayerData.ChangePlayerCoin(TotalMoney);
-                                        PlayerTopUI.AddMoneyIconUI(localPlayerData.PlayerCoin - CurMoney, GetPlayerPostion());
+                                        PlayerTopUI.AddMoneyIconUI(localPlayerData.PlayerCoin - CurMoney, GetPlayerPosition());
                                     }
                                     break;
                                 case InteractiveEventType_Enum.ActionEventType:
@@ -765,9 +765,9 @@ public class CFireman : CPlayerBase
     /// <summary>
     /// 销毁玩家
     /// </summary>
-    public override void DestoryPlayer()
+    public override void DestroyPlayer()
     {
-        base.DestoryPlayer();
+        base.DestroyPlayer();
         AssignBuildingAgentAction = null;
     }
 }

@@ -71,7 +71,7 @@ public class CGameController
         CMsgDispatcher.GetInstance().RegMsgDictionary(126, HandleBackPlayerDisconnectionMsg);
 
         CMsgDispatcher.GetInstance().RegMsgDictionary(18, HandleLeaveGameLevelMsg);
-        CMsgDispatcher.GetInstance().RegMsgDictionary(216, HandleReceiveMapDatalMsg);
+        CMsgDispatcher.GetInstance().RegMsgDictionary(216, HandleReceiveMapDataMsg);
     }
 
     //消息网络相关
@@ -203,7 +203,7 @@ public class CGameController
         return true;
     }
 
-    private bool HandleReceiveMapDatalMsg(uint type, UMessage msg)
+    private bool HandleReceiveMapDataMsg(uint type, UMessage msg)
     {
         msg.ReadUInt();
 
@@ -224,7 +224,7 @@ public class CGameController
 
 
     //本地控制
-    public void Initializtion()
+    public void Initialization()
     {
         if (nVisitorAccountId != 0)
         {
@@ -269,7 +269,7 @@ public class CGameController
         {
             case GameState_Enum.GameState_Login:
 
-                player_ctrl.DestoryPlayerData();
+                player_ctrl.DestroyPlayerData();
                 player_ctrl.LoadGamePlayerData();
                 player_ctrl.PlayerData.ReadPlayerLocalData();
 
@@ -376,7 +376,7 @@ public class CGameController
         }
 
         if(GameState >= GameState_Enum.GameState_Game)
-             DeatoryGameData();
+             DestroyGameData();
       
         SetGameState(gameState);
         LoadSceneFinishCallBack(gameState, -1);
@@ -386,7 +386,7 @@ public class CGameController
     {
         CPlayerController player_ctrl = CPlayerController.GetInstance();
 
-        DeatoryGameData();
+        DestroyGameData();
         player_ctrl.LoadGamePlayerData();
         player_ctrl.PlayerData.ReadPlayerLocalData();
         player_ctrl.PlayerData.OfflineTime = 0;
@@ -604,7 +604,7 @@ public class CGameController
         }
     }
 
-    public void CheckConnectSeverState()
+    public void CheckConnectServerState()
     {
         if (bDisconnectReconnection)
             return;
@@ -671,14 +671,14 @@ public class CGameController
 
     
     //退出战斗
-    public void RequestGameEixtBattle()
+    public void RequestGameExitBattle()
     {
         USocket.Messages.UMessage msg = new USocket.Messages.UMessage(124u);
         msg.Add(GetPlayerID());
         SendMsgToGameServer(msg);
     }
 
-    public void DeatoryGameData()
+    public void DestroyGameData()
     {
         //销毁所有正在运行的协程
         GameMain.Instance.StopAllCoroutines();
@@ -686,15 +686,15 @@ public class CGameController
         DOTween.Clear();
         //销毁定时器管理器
         CTimerManager.Instance.Clear();
-        CGameMapManager.GetInstance().DestoryGame();
-        CPlayerManager.GetInstance().DestoryPalyerManager();
+        CGameMapManager.GetInstance().DestroyGame();
+        CPlayerManager.GetInstance().DestroyPlayerManager();
         //玩家数据
-        CPlayerController.GetInstance().DestoryPlayerData();
+        CPlayerController.GetInstance().DestroyPlayerData();
         CGameUIManager.GetInstance().DestoryGameUIManager();
-        CPlayerManager.GetInstance().DestoryPalyerManager();
+        CPlayerManager.GetInstance().DestroyPlayerManager();
         //时间管理器销毁
-        CGameTimeManger.GameTimeManger.DestoryGameTimeManager();
-        CBuildingPathManager.GetInstrance().DestoryBuildingPahtManager();
+        CGameTimeManger.GameTimeManger.DestroyGameTimeManager();
+        CBuildingPathManager.GetInstance().DestroyBuildingPathManager();
 
     }
 
@@ -737,10 +737,10 @@ public class CGameController
 
         CGameMapManager map_mgr = CGameMapManager.GetInstance();
         List<ConstructData> AllBuilding = new  List<ConstructData>();
-        map_mgr.GetAllBuildingFurnituer(out AllBuilding);
-        foreach (ConstructData datdata in AllBuilding)
+        map_mgr.GetAllBuildingFurniture(out AllBuilding);
+        foreach (ConstructData constructData in AllBuilding)
         {
-            RequestSaveBuildingDataMsg(datdata);
+            RequestSaveBuildingDataMsg(constructData);
         }
     }
 }

@@ -4,7 +4,7 @@
  * CurMapData first, then places the floor, obstacles, owned buildings, lock icons and shared
  * effects under the scene's BuildingRoot. It also starts the fountain that earns coins.
  * BuildingDictionary is the shared state behind the save, task, revenue and furniture queries, and
- * its keys are the list saved under the "{playerId}**{mapId}" key. DestoryGame clears that state
+ * its keys are the list saved under the "{playerId}**{mapId}" key. DestroyGame clears that state
  * before another map is loaded.
  */
 using UnityEngine;
@@ -164,7 +164,7 @@ public class CGameMapManager
     /// Puts the config's lock prefab under the building node's "EffectLock" child and tags that
     /// child "BuildLockIcon"; the building node must exist under BuildingRoot, named by its ID.
     /// </summary>
-    private bool LoadLockBuildingIocn(int BuildingId)
+    private bool LoadLockBuildingIcon(int BuildingId)
     {       
         Transform BuildingParentTransform = BuildingObjectRoot.transform.Find(BuildingId.ToString());
         if (BuildingParentTransform == null)
@@ -200,7 +200,7 @@ public class CGameMapManager
     /// </summary>
     public void LoadGameBuilding(int BuildingID, bool FirstCreateState = false)
     {
-        // Destroying the whole "EffectLock" node also makes later GetUnlockBuildingPostion calls
+        // Destroying the whole "EffectLock" node also makes later GetUnlockBuildingPosition calls
         // for this ID return false.
         Transform LockTransform = BuildingObjectRoot.transform.Find(string.Format("{0}/EffectLock", BuildingID));
         if (LockTransform)
@@ -248,7 +248,7 @@ public class CGameMapManager
             BuildingObjectRoot = GameObject.Find("BuildingRoot");
         }
 
-        CBuildingPathManager.GetInstrance().RegisterSpawnPontTransformList();
+        CBuildingPathManager.GetInstance().RegisterSpawnPointTransformList();
 
         AssetBundle mapBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
 
@@ -283,7 +283,7 @@ public class CGameMapManager
             }
             else
             {
-                LoadLockBuildingIocn(BuildingCfgId);
+                LoadLockBuildingIcon(BuildingCfgId);
             }
         }
 
@@ -345,7 +345,7 @@ public class CGameMapManager
         return true;
     }
 
-    public void DestoryObstacle(int ID)
+    public void DestroyObstacle(int ID)
     {
         // Destroys the model but keeps the dictionary entry; once Unity has destroyed the object
         // its null comparison is true, so GetObstacle then reports false.
@@ -427,9 +427,9 @@ public class CGameMapManager
     /// Position of a locked building's "EffectLock" node; false once the building is unlocked,
     /// because LoadGameBuilding destroys that node.
     /// </summary>
-    public bool GetUnlockBuildingPostion(int Id, out Vector3 Postion)
+    public bool GetUnlockBuildingPosition(int Id, out Vector3 Position)
     {
-        Postion = Vector3.zero;
+        Position = Vector3.zero;
         if (BuildingObjectRoot == null)
         {
             return false;
@@ -443,7 +443,7 @@ public class CGameMapManager
             return false;           
         }
 
-        Postion = BuildingTransform.position;  
+        Position = BuildingTransform.position;  
         return true;
     }
 
@@ -535,7 +535,7 @@ public class CGameMapManager
             CurTotalRevenue += BuildingValue.Value.CalculationBuildingTotalMoney();
         }
 
-        // The listener gets every recalculated total; DestoryGame removes it.
+        // The listener gets every recalculated total; DestroyGame removes it.
         if (GameRevenueUpdateAction != null)
         {
             GameRevenueUpdateAction(CurTotalRevenue);
@@ -589,12 +589,12 @@ public class CGameMapManager
             AllBuildingInfo = StateStorage.LoadData<List<int>>(CurMapKey);
         }
 
-        CBuildingData CurOutBuidData = null;
-        CBuildingDataMgr BuidingDataMgr = CGameDataMgr.Instance.BuildingDataMgr;
+        CBuildingData CurOutBuildData = null;
+        CBuildingDataMgr BuildingDataMgr = CGameDataMgr.Instance.BuildingDataMgr;
 
         // IDs with no building config are dropped, so GetBuildingObject below never returns null
         // for the remaining IDs.
-        AllBuildingInfo = AllBuildingInfo.FindAll(Value => BuidingDataMgr.GetBuidingData(Value, out CurOutBuidData));
+        AllBuildingInfo = AllBuildingInfo.FindAll(Value => BuildingDataMgr.GetBuidingData(Value, out CurOutBuildData));
 
         foreach (int cstid in AllBuildingInfo)
         {
@@ -632,14 +632,14 @@ public class CGameMapManager
     /// 获取所有建筑家具
     /// </summary>
     /// <param name="ConstructDataList"></param>
-    public void GetAllBuildingFurnituer(out List<ConstructData> ConstructDataList)
+    public void GetAllBuildingFurniture(out List<ConstructData> ConstructDataList)
     {
         ConstructDataList = new List<ConstructData>();
         foreach (KeyValuePair<int, CBuildingBase> Value in BuildingDictionary)
         {
             ConstructData CurConstructData = new ConstructData();
 
-            Value.Value.GetAllDefaultFurnituer(ref CurConstructData);
+            Value.Value.GetAllDefaultFurniture(ref CurConstructData);
 
             // The byte cast keeps only the low 8 bits, so only IDs from 0 to 255 come through
             // unchanged.
@@ -729,7 +729,7 @@ public class CGameMapManager
         }
     }
 
-    public void ReceiveFountainMoney(Vector3 Postion)
+    public void ReceiveFountainMoney(Vector3 Position)
     {
         // Taps within 0.3 seconds of the last accepted tap are ignored, so a quick double tap pays
         // only once.
@@ -743,20 +743,20 @@ public class CGameMapManager
         // Pays at least 1 coin: an emptied fountain tapped again after 0.3 seconds still gives 1,
         // and a full one gives 200.
         long ReceiveMoney = (long)Mathf.Clamp(FountainMoney, 1f, 200f);
-        (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.PlayerTopUI) as CPlayerTopUI).AddMoneyInfoUI(ReceiveMoney, Postion, "MoneyText", true);
+        (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.PlayerTopUI) as CPlayerTopUI).AddMoneyInfoUI(ReceiveMoney, Position, "MoneyText", true);
         FountainMoney = 0;
 
         AssetBundle FountainMoneyHook = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
         // A coin model appears 3 units above the tap point, spins a full turn in 0.4 s, rises 0.6
         // in 0.3 s, drops back in 0.1 s and is destroyed.
         GameObject FountainMoneyObject = GameMain.instantiate(FountainMoneyHook.LoadAsset("money")) as GameObject;
-        Vector3 MoneyPostion = Postion + new Vector3(0, 3f, 0);
+        Vector3 MoneyPosition = Position + new Vector3(0, 3f, 0);
         FountainMoneyObject.transform.SetParent(BuildingObjectRoot.transform, false);
-        FountainMoneyObject.transform.position = MoneyPostion;
+        FountainMoneyObject.transform.position = MoneyPosition;
         FountainMoneyObject.transform.DORotate(new Vector3(0, 360, 0), 0.4f, RotateMode.WorldAxisAdd);
-        FountainMoneyObject.transform.DOMoveY(MoneyPostion.y + 0.6f, 0.3f).OnComplete(()=>
+        FountainMoneyObject.transform.DOMoveY(MoneyPosition.y + 0.6f, 0.3f).OnComplete(()=>
         {
-            FountainMoneyObject.transform.DOMoveY(MoneyPostion.y, 0.1f).OnComplete(()=>
+            FountainMoneyObject.transform.DOMoveY(MoneyPosition.y, 0.1f).OnComplete(()=>
             {
                 GameObject.Destroy(FountainMoneyObject);
             });
@@ -769,7 +769,7 @@ public class CGameMapManager
     /// <summary>
     /// 清空所有资源
     /// </summary>
-    public void DestoryGame()
+    public void DestroyGame()
     {
         // Drops the cached buildings, obstacles, smoke effect, obstacle root and revenue listener
         // so the next LoadMapData and LoadGameMap start fresh; the upgrade effect, floor and

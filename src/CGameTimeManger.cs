@@ -68,14 +68,14 @@ public class CGameTimeManger
         CurTimeInterval = GameConstant.GetInstance.TimeInterval;
         // Offsets from whatever CurHour and CurMinute hold now, so a LoadGameTime called earlier
         // makes the offline time count from the saved time.
-        ConvertSecondsToLoaclGameTime(OfflineTime, out CurHour, out CurMinute);
+        ConvertSecondsToLocalGameTime(OfflineTime, out CurHour, out CurMinute);
         CurGameStartTime = Time.realtimeSinceStartup;
         CurLightTime = (CurHour * 60 + CurMinute) *CurLightTimeInterval;
         CurLightUpdateCount = CurMinute / 10 + 1;
     }
 
     /// <summary> 秒转换为游戏本地区域时间 </summary>
-    public void ConvertSecondsToLoaclGameTime(UInt64 Seconds, out int Hour, out int Minute)
+    public void ConvertSecondsToLocalGameTime(UInt64 Seconds, out int Hour, out int Minute)
     {
         // Seconds are turned into game minutes and added to the current time. For example, 8:50
         // plus 20 minutes gives hour (8 + 70/60) % 24 = 9 and minute 70 % 60 = 10.
@@ -158,7 +158,7 @@ public class CGameTimeManger
     }
 
     /// <summary> 光照强度反馈 </summary>
-    public void RegisteredUpdateLightActoin(UnityAction<float> LightActiona)
+    public void RegisteredUpdateLightAction(UnityAction<float> LightActiona)
     {
         // Only one light callback is kept. Registering a new one replaces the old one and sends it
         // the current daylight value at once.
@@ -186,7 +186,7 @@ public class CGameTimeManger
         CurMinute = HourAndMinuteLocal % 100;
     }
     /// <summary> 摧毁游戏时间管理器 </summary>
-    public void DestoryGameTimeManager()
+    public void DestroyGameTimeManager()
     {
         // Saves before the callbacks are dropped, so the time at shutdown is kept for the next
         // LoadGameTime.

@@ -38,7 +38,7 @@ public class CGarage : CBuildingBase
     /// <summary>
     /// 记录火车所在点位的消防人
     /// </summary>
-    private Dictionary<int, HashSet<uint>> CurPlayerFiremanDictioary = new Dictionary<int, HashSet<uint>>();
+    private Dictionary<int, HashSet<uint>> CurPlayerFiremanDictionary = new Dictionary<int, HashSet<uint>>();
     /// <summary>
     /// 消防局行为逻辑
     /// </summary>
@@ -102,11 +102,11 @@ public class CGarage : CBuildingBase
     /// </summary>
     protected override void AddBuildingPlayerData(uint PlayerID, int FurnitureID)
     {
-        if (!CurPlayerFiremanDictioary.ContainsKey(FurnitureID))
+        if (!CurPlayerFiremanDictionary.ContainsKey(FurnitureID))
         {
-            CurPlayerFiremanDictioary.Add(FurnitureID, new HashSet<uint>());
+            CurPlayerFiremanDictionary.Add(FurnitureID, new HashSet<uint>());
         }
-        CurPlayerFiremanDictioary[FurnitureID].Add(PlayerID);
+        CurPlayerFiremanDictionary[FurnitureID].Add(PlayerID);
     }
     /// <summary>
     /// 获取消防局的调度部人员
@@ -117,7 +117,7 @@ public class CGarage : CBuildingBase
         PlayerIDList = new List<uint>();
         if (ID < 0)
         {
-            foreach (var item in CurPlayerFiremanDictioary)
+            foreach (var item in CurPlayerFiremanDictionary)
             {
                 PlayerIDList.AddRange(item.Value);
             }
@@ -125,9 +125,9 @@ public class CGarage : CBuildingBase
             return;
         }
 
-        if (CurPlayerFiremanDictioary.ContainsKey(ID))
+        if (CurPlayerFiremanDictionary.ContainsKey(ID))
         {
-            PlayerIDList.AddRange(CurPlayerFiremanDictioary[ID]);
+            PlayerIDList.AddRange(CurPlayerFiremanDictionary[ID]);
             return;
         }
 
@@ -368,9 +368,9 @@ public class CGarage : CBuildingBase
     /// <summary>
     /// 销毁消防车建筑
     /// </summary>
-    public override void DestoryBuilding()
+    public override void DestroyBuilding()
     {
-        base.DestoryBuilding();
+        base.DestroyBuilding();
         if (this.CurGarageBehavioralLogicIEnumerator != null)
         {
             GameMain.ST(CurGarageBehavioralLogicIEnumerator);

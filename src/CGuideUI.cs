@@ -247,7 +247,7 @@ public class CGuideUI : CBaseUI
                     Int32.TryParse(CurGuideData.UIPath,out index);
                     if (CGameMapManager.GetInstance().GetBuilding(index, out CurBuilding))
                     {
-                        CurGameObject = CurBuilding.GetBuindingObject();
+                        CurGameObject = CurBuilding.GetBuildingObject();
                     }
                 }
                
@@ -255,7 +255,7 @@ public class CGuideUI : CBaseUI
                 if (CurGameObject != null)
                 {
                     BoxCollider CurBoxCollider = CurGameObject.GetComponent<BoxCollider>();
-                    CPlayerController.GetInstance().RefreshCameraPostion(CurBoxCollider.transform.position, 0.3f, true);
+                    CPlayerController.GetInstance().RefreshCameraPosition(CurBoxCollider.transform.position, 0.3f, true);
                     yield return new WaitForSeconds(0.5f);
                     CurGuide.Guide(UICanvas, CurTargetRectTransform, (TranslateType)CurGuideData.MoveType, CurGuideData.MoveTime, CurGuideData.ShapeScale, CurGuideData.ScaleTime, CurBoxCollider);
                 }

@@ -227,9 +227,9 @@ public class CHotlineRoom : CBuildingBase
         }
     }
 
-    public override void DestoryBuilding()
+    public override void DestroyBuilding()
     {
-        base.DestoryBuilding();
+        base.DestroyBuilding();
 
         if (CommanderTimeIEnumerator != null)
         {

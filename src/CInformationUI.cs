@@ -184,11 +184,11 @@ public class CInformationUI : CBaseUI
 			CBaseUI MainUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.MainUI);
 			return MainUI.IsActiveState();
 		});
-		Vector3 TargetPostion = GameFunction.WorldToLocalPointInRectangle(this.MedalText.transform, this.UICamera, UICanvas, UICamera);
+		Vector3 TargetPosition = GameFunction.WorldToLocalPointInRectangle(this.MedalText.transform, this.UICamera, UICanvas, UICamera);
 		GameObject CurMedalObject = base.InstantiateUI("Medal", "PromptUI");
 		yield return new WaitForSeconds(1);
 		float CurDelayTime = UnityEngine.Random.Range(0.5f, 1.5f);
-		CurMedalObject.transform.DOLocalMove(TargetPostion, CurDelayTime, false);
+		CurMedalObject.transform.DOLocalMove(TargetPosition, CurDelayTime, false);
 		CurMedalObject.transform.DOScale(Vector3.zero, CurDelayTime);
 		CurMedalObject.transform.DOLocalRotate(new Vector3(0, 0, 800), CurDelayTime, RotateMode.WorldAxisAdd);
 		yield return new WaitForSeconds(CurDelayTime);

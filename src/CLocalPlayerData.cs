@@ -538,7 +538,7 @@ public class CLocalPlayerData
         }
     }
 
-    public void DestoryPlayerData()
+    public void DestroyPlayerData()
     {
         PlayerCoinAction = null;
         PlayerDiamondAction = null;

@@ -194,7 +194,7 @@ public class CMainUI : CBaseUI {
     CTimerManager.Instance.RegisterTimer(this.CurTurntableCirculateTimer);
     CPlayerController mPlayerData = CPlayerController.GetInstance();
     mPlayerData.TurntableCountdownAction += this.RefreshTurntableCountText;
-    CPlayerController.GetInstance().TurntableMarkAvtion = this.RefeshTurntableMark;
+    CPlayerController.GetInstance().TurntableMarkAction = this.RefeshTurntableMark;
 
     //问答;
     XPointEvent.AutoAddListener(RootMainUI.transform.Find("Button_Answer/Btn_Image").gameObject, this.OnAnswerButtonEvent, null);

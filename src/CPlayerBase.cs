@@ -26,7 +26,7 @@ public class CPlayerBase
     {
         RoleData = playerData;
         PlayerNavMeshAgent = null;
-        AssignBuildingAgentAction = CBuildingPathManager.GetInstrance().RegisterPlayerBuildingPathNavMeshAgent;
+        AssignBuildingAgentAction = CBuildingPathManager.GetInstance().RegisterPlayerBuildingPathNavMeshAgent;
     }
     public virtual void CreatePlayer(Transform SpawnPointTransform, int BuildingID = -1)
     {
@@ -37,7 +37,7 @@ public class CPlayerBase
         PlayerNavMeshAgent.Warp(SpawnPointTransform.position);
         PlayerAnimator = PlayerObject.GetComponent<Animator>();
     }
-    public Vector3 GetPlayerPostion()
+    public Vector3 GetPlayerPosition()
     {
         if(null == PlayerObject)
         {
@@ -57,7 +57,7 @@ public class CPlayerBase
         }
         AssignBuildingAgentAction(BuildingID, PlayerNavMeshAgent, TargetIndex);
     }
-    public virtual void InitPalyerData()
+    public virtual void InitPlayerData()
     {
 
     }
@@ -237,12 +237,12 @@ public class CPlayerBase
         {
             return;
         }
-        Transform Apparelransform = PlayerObject.transform.Find(ApparelName);
-        if (Apparelransform == null)
+        Transform ApparelTransform = PlayerObject.transform.Find(ApparelName);
+        if (ApparelTransform == null)
         {
             return;
         }
-        Apparelransform.gameObject.SetActive(ActiveState);
+        ApparelTransform.gameObject.SetActive(ActiveState);
     }
     public void SetPlayerMainTexture(string TextureName)
     {
@@ -254,7 +254,7 @@ public class CPlayerBase
         AssetBundle DataAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
         BodyTransform.GetComponent<Renderer>().material.mainTexture = DataAssetBundle.LoadAsset<Texture>(TextureName);
     }
-    public virtual void DestoryPlayer()
+    public virtual void DestroyPlayer()
     {
         if (null != BehaviourLogicIenumerator)
         {

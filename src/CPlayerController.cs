@@ -28,7 +28,7 @@ public class CPlayerController
     /// </summary>
     private string LoginRewardKey = "__LogineReward__{0}";
 
-    private string MapLevekKey = "__MapLevel__{0}";
+    private string MapLevelKey = "__MapLevel__{0}";
 
     /// <summary>
     /// 登录奖励时间
@@ -203,7 +203,7 @@ public class CPlayerController
     /// <summary>
     /// 火灾状态
     /// </summary>
-    private UnityAction<bool> CurDuplicateStateAvtion;
+    private UnityAction<bool> CurDuplicateStateAction;
 
     /// <summary>
     /// 转盘倒计时时间点
@@ -213,7 +213,7 @@ public class CPlayerController
     /// <summary>
     /// 转盘标志事件
     /// </summary>
-    private UnityAction CurTurntableMarkAvtion;
+    private UnityAction CurTurntableMarkAction;
 
     /// <summary>
     /// 回答倒计时
@@ -265,9 +265,9 @@ public class CPlayerController
         {
             if (!bInitMapLevelState)
             {
-                if (StateStorage.HasKey(string.Format(MapLevekKey, PlayerData.PlayerID)))
+                if (StateStorage.HasKey(string.Format(MapLevelKey, PlayerData.PlayerID)))
                 {
-                    CurMapLevel = StateStorage.LoadData<int>(string.Format(MapLevekKey, PlayerData.PlayerID));
+                    CurMapLevel = StateStorage.LoadData<int>(string.Format(MapLevelKey, PlayerData.PlayerID));
                 }
                 else
                 {
@@ -280,7 +280,7 @@ public class CPlayerController
         set
         {
             CurMapLevel = value;
-            StateStorage.SaveData<int>(string.Format(MapLevekKey, PlayerData.PlayerID), CurMapLevel);
+            StateStorage.SaveData<int>(string.Format(MapLevelKey, PlayerData.PlayerID), CurMapLevel);
         }
     }
 
@@ -328,9 +328,9 @@ public class CPlayerController
         set
         {
             TurntableCouponsCount = value;
-            if (TurntableMarkAvtion != null)
+            if (TurntableMarkAction != null)
             {
-                TurntableMarkAvtion();
+                TurntableMarkAction();
             }
             StateStorage.SaveData<int>(string.Format("_TurntableCouponsCount{0}_", PlayerData.PlayerID), TurntableCouponsCount);
         }
@@ -355,18 +355,18 @@ public class CPlayerController
     /// <summary>
     ///  转盘标志事件
     /// </summary>
-    public UnityAction TurntableMarkAvtion
+    public UnityAction TurntableMarkAction
     {
         get
         {
-            return CurTurntableMarkAvtion;
+            return CurTurntableMarkAction;
         }
         set
         {
-            CurTurntableMarkAvtion = value;
-            if (CurTurntableMarkAvtion != null)
+            CurTurntableMarkAction = value;
+            if (CurTurntableMarkAction != null)
             {
-                CurTurntableMarkAvtion();
+                CurTurntableMarkAction();
             }
         }
     }
@@ -487,15 +487,15 @@ public class CPlayerController
     /// <summary>
     /// 火灾状态
     /// </summary>
-    public UnityAction<bool> DuplicateStateAvtion
+    public UnityAction<bool> DuplicateStateAction
     {
         get
         {
-            return CurDuplicateStateAvtion;
+            return CurDuplicateStateAction;
         }
         set
         {
-            CurDuplicateStateAvtion = value;
+            CurDuplicateStateAction = value;
         }
     }
 
@@ -551,32 +551,32 @@ public class CPlayerController
     /// <summary>
     /// 刷新摄像机位置
     /// </summary>
-    /// <param name="TargetPostion">目标位置</param>
-    public void RefreshCameraPostion(Vector3 TargetPostion, float Time = 0.3f, bool MoveState = true)
+    /// <param name="TargetPosition">目标位置</param>
+    public void RefreshCameraPosition(Vector3 TargetPosition, float Time = 0.3f, bool MoveState = true)
     {
         //计算出摄像机的新位置
         float TempNumber = GameMain.MainCamera.position.y;
-        TargetPostion = TempNumber / Mathf.Cos(TempNumber * Mathf.Deg2Rad) * -GameMain.MainCamera.forward + TargetPostion + GameConstant.GetInstance.CameraOffset;
-        TargetPostion.y = TempNumber;
+        TargetPosition = TempNumber / Mathf.Cos(TempNumber * Mathf.Deg2Rad) * -GameMain.MainCamera.forward + TargetPosition + GameConstant.GetInstance.CameraOffset;
+        TargetPosition.y = TempNumber;
         CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.PlayerTopUI);
         if (MoveState)
         {
             bCameraMoveState = true;
-            GameMain.MainCamera.DOMove(TargetPostion, Time, false).OnComplete(() =>
+            GameMain.MainCamera.DOMove(TargetPosition, Time, false).OnComplete(() =>
             {
                 bCameraMoveState = false;
             });
         }
         else
         {
-            GameMain.MainCamera.position = TargetPostion;
+            GameMain.MainCamera.position = TargetPosition;
         }
     }
 
     /// <summary>
     /// 销毁玩家数据表
     /// </summary>
-    public void DestoryPlayerData()
+    public void DestroyPlayerData()
     {
         CurFireFighterList.Clear();
         CurDuplicateDataDictionary.Clear();
@@ -595,12 +595,12 @@ public class CPlayerController
         RefreshRaidHpAction = null;
         CurDuplicateResultAction = null;
         CurDuplicateAction = null;
-        CurDuplicateStateAvtion = null;
+        CurDuplicateStateAction = null;
 
         TurntableCountdownAction = null;
-        TurntableMarkAvtion = null;
+        TurntableMarkAction = null;
         AnswerTimeAction = null;
-        LocalPlayerData.DestoryPlayerData();
+        LocalPlayerData.DestroyPlayerData();
         bInitMapLevelState = false;
         CurObstacleUnLockDictionary.Clear();
         CurObstacleList.Clear();
@@ -613,14 +613,14 @@ public class CPlayerController
     /// <summary>
     /// 销毁火灾副本
     /// </summary>
-    public void DestoryDuplicate(bool ResetState = true)
+    public void DestroyDuplicate(bool ResetState = true)
     {
         if (ResetState)
         {
             CurMainCamera = null;
-            if (DuplicateStateAvtion != null)
+            if (DuplicateStateAction != null)
             {
-                DuplicateStateAvtion(false);
+                DuplicateStateAction(false);
             }
             DuplicateFireEffectObject.SetActive(false);
         }
@@ -664,9 +664,9 @@ public class CPlayerController
         }
         if (!ResetState)
         {
-            if (DuplicateStateAvtion != null)
+            if (DuplicateStateAction != null)
             {
-                DuplicateStateAvtion(true);
+                DuplicateStateAction(true);
             }
             if (DuplicateAction != null)
             {
@@ -681,7 +681,7 @@ public class CPlayerController
         AssetBundle TempAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
 
         //加载动态火警副本
-        DestoryDuplicate(false);
+        DestroyDuplicate(false);
         DuplicateDynamicObject = GameMain.instantiate(TempAssetBundle.LoadAsset("firetruck")) as GameObject;
         CurMainCamera = DuplicateDynamicObject.transform.Find("Camera").GetComponent<Camera>();
 
@@ -786,7 +786,7 @@ public class CPlayerController
     /// <returns></returns>
     private IEnumerator DuplicateLogic(float RaidTime, List<byte> FiremanDataList, bool ResetState = false)
     {
-        SWS.splineMove FiretrueckSplineMove = null;
+        SWS.splineMove FiretruckSplineMove = null;
         //移除旧消防员角色对象
         foreach (KeyValuePair<CCardData, Transform> Temp in CurDuplicateDataDictionary)
         {
@@ -815,15 +815,15 @@ public class CPlayerController
                     Temp.SetActive(true);
                 }
 
-                FiretrueckSplineMove = DuplicateFiretruck.GetComponent<SWS.splineMove>();
+                FiretruckSplineMove = DuplicateFiretruck.GetComponent<SWS.splineMove>();
 
-                FiretrueckSplineMove.SetPath(DuplicateObject.transform.Find("WayPoint/fire").GetComponent<SWS.PathManager>());
+                FiretruckSplineMove.SetPath(DuplicateObject.transform.Find("WayPoint/fire").GetComponent<SWS.PathManager>());
                 AudioManager.Instance.PlaySound(1004, true);
-                Vector3 OffsetPostion = DuplicateCamera.position - FiretrueckSplineMove.transform.position;
+                Vector3 OffsetPosition = DuplicateCamera.position - FiretruckSplineMove.transform.position;
                 yield return new WaitUntil(() =>
                 {
-                    DuplicateCamera.position = OffsetPostion + FiretrueckSplineMove.transform.position;
-                    return FiretrueckSplineMove.currentPoint == FiretrueckSplineMove.pathContainer.GetWaypointCount() - 1;
+                    DuplicateCamera.position = OffsetPosition + FiretruckSplineMove.transform.position;
+                    return FiretruckSplineMove.currentPoint == FiretruckSplineMove.pathContainer.GetWaypointCount() - 1;
                 });
 
                 foreach (GameObject Temp in SmokeObjectList)
@@ -926,9 +926,9 @@ public class CPlayerController
             }
         }
 
-        if (FiretrueckSplineMove != null)
+        if (FiretruckSplineMove != null)
         {
-            FiretrueckSplineMove.Stop();
+            FiretruckSplineMove.Stop();
         }
 
         Time.timeScale = 1.0f;
@@ -1184,7 +1184,7 @@ public class CPlayerController
             return;
         }
         CurObstacleList.Add(ObstacleID);
-        CGameMapManager.GetInstance().DestoryObstacle(ObstacleID);
+        CGameMapManager.GetInstance().DestroyObstacle(ObstacleID);
         StateStorage.SaveData<List<int>>(string.Format("===Obstacle{0}==", CGameController.GetInstance().GetPlayerID()), CurObstacleList);
     }
 

@@ -20,7 +20,7 @@ public class CPlayerManager
 {
     /// <summary>
     /// Static counter shared by both spawn paths. The first ID given out is 1, and the counter is
-    /// not reset by DestoryPalyerManager.
+    /// not reset by DestroyPlayerManager.
     /// </summary>
     private static uint PlayerID = 0;
 
@@ -28,7 +28,7 @@ public class CPlayerManager
     /// Queue of pending spawns, keyed by player data, with the building ID as the value. -1 is the
     /// default.
     /// </summary>
-    private Dictionary<CPlayerData, int> SpawnPlayeDictionary = new Dictionary<CPlayerData, int>();
+    private Dictionary<CPlayerData, int> SpawnPlayerDictionary = new Dictionary<CPlayerData, int>();
     private Dictionary<uint, CPlayerBase> AliveDictionary = new Dictionary<uint, CPlayerBase>();
     private Dictionary<uint, CPlayerBase> DeathDictionary = new Dictionary<uint, CPlayerBase>();
 
@@ -127,7 +127,7 @@ public class CPlayerManager
         }
 
         //生成人物
-        SpawnPlayeDictionary.Add(NewPlayerData, BuildingID);
+        SpawnPlayerDictionary.Add(NewPlayerData, BuildingID);
 
         // The ID is returned at once, even though the player only enters AliveDictionary when the
         // timer spawns it later.
@@ -154,7 +154,7 @@ public class CPlayerManager
     /// <summary> 生成回调 </summary>
     private void SpawnPlayerTimeCallBack(params object[] args)
     {
-        int PlayerCount = SpawnPlayeDictionary.Count;
+        int PlayerCount = SpawnPlayerDictionary.Count;
         // The timer flags itself for deletion when this call takes the last queued entry, or when
         // none is left. Queuing another spawn starts it again.
         if (PlayerCount <= 1)
@@ -165,14 +165,14 @@ public class CPlayerManager
         CPlayerBase NewAliveCPlayerBase = null;
         // Takes whichever entry the dictionary enumerates first, so exactly one player spawns per
         // one-second call.
-        var SpawnPlayerData = SpawnPlayeDictionary.First();
+        var SpawnPlayerData = SpawnPlayerDictionary.First();
         CPlayerData PlayerData = SpawnPlayerData.Key;
         GetPlayer(PlayerData, out NewAliveCPlayerBase);
 
         if (NewAliveCPlayerBase != null)
         {
             //生成角色
-            CBuildingPathManager pathManager = CBuildingPathManager.GetInstrance();
+            CBuildingPathManager pathManager = CBuildingPathManager.GetInstance();
             NewAliveCPlayerBase.CreatePlayer(pathManager.GetRandSpawnPointTransform(false), SpawnPlayerData.Value);
             //放入存活Map中
             AliveDictionary.Add(NewAliveCPlayerBase.PlayerData.PlayerID, NewAliveCPlayerBase);
@@ -180,7 +180,7 @@ public class CPlayerManager
 
         // The entry is removed even when no player object was built for it, so a role type that is
         // not handled cannot block the queue.
-        SpawnPlayeDictionary.Remove(PlayerData);
+        SpawnPlayerDictionary.Remove(PlayerData);
     }
 
     /// <summary> 根据ID移除人物   </summary>
@@ -188,7 +188,7 @@ public class CPlayerManager
     {
         if (AliveDictionary.ContainsKey(PlayerID))
         {
-            // Deactivates the player and keeps it in DeathDictionary, so DestoryPalyerManager can
+            // Deactivates the player and keeps it in DeathDictionary, so DestroyPlayerManager can
             // destroy it later. It returns true even for an unknown ID.
             AliveDictionary[PlayerID].SetPlayerActiveState(false);
             DeathDictionary.Add(PlayerID, AliveDictionary[PlayerID]);
@@ -198,13 +198,13 @@ public class CPlayerManager
     }
 
     /// <summary> 摧毁指定玩家    </summary>
-    public bool DestoryPlayer(uint PlayerID)
+    public bool DestroyPlayer(uint PlayerID)
     {
         if (AliveDictionary.ContainsKey(PlayerID))
         {
             // Only alive players are destroyed here. A player already moved by RemovePlayer is not
             // found, and true is still returned.
-            AliveDictionary[PlayerID].DestoryPlayer();
+            AliveDictionary[PlayerID].DestroyPlayer();
             AliveDictionary.Remove(PlayerID);
         }
         return true;
@@ -221,7 +221,7 @@ public class CPlayerManager
     }
 
     /// <summary> 摧毁玩家管理器 </summary>
-    public void DestoryPalyerManager()
+    public void DestroyPlayerManager()
     {
 
         // Flags the timer so it stops firing, then drops the reference, so the next SpawnPlayer
@@ -233,15 +233,15 @@ public class CPlayerManager
 
         foreach (var item in AliveDictionary)
         {
-            item.Value.DestoryPlayer();
+            item.Value.DestroyPlayer();
         }
         foreach (var item in DeathDictionary)
         {
-            item.Value.DestoryPlayer();
+            item.Value.DestroyPlayer();
         }
         AliveDictionary.Clear();
         DeathDictionary.Clear();
-        SpawnPlayeDictionary.Clear();
+        SpawnPlayerDictionary.Clear();
         PlayerTopUI = null;
     }
 }

@@ -106,7 +106,7 @@ public class CPlayerTopUI : CBaseUI
         CurMoneyParticleSystem.Stop();
 
         CPlayerController MainController = CPlayerController.GetInstance();
-        MainController.DuplicateStateAvtion = new UnityEngine.Events.UnityAction<bool>(RefreshPromptUIActive);
+        MainController.DuplicateStateAction = new UnityEngine.Events.UnityAction<bool>(RefreshPromptUIActive);
         MainController.RefreshObstacleTimeUI();
     }
 
@@ -129,7 +129,7 @@ public class CPlayerTopUI : CBaseUI
         var IconObject = GameMain.instantiate(AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle).LoadAsset("TimeIndicator")) as GameObject;
         IconObject.transform.SetParent(PromptRootPoint.transform, false);
         PlayerIconList.Add(new CPlayerIconInfo(Time, PlayerIconType.TimeType, Player, IconObject));
-        RefreshPlayerUIPostion(Player.GetPlayerPostion(), IconObject.transform);
+        RefreshPlayerUIPostion(Player.GetPlayerPosition(), IconObject.transform);
     }
 
     public void RemovePlayerTimeIconUI(CPlayerBase Player)
@@ -171,31 +171,31 @@ public class CPlayerTopUI : CBaseUI
         EmojiInfo.transform.Find("BG/Happy").GetComponent<Image>().sprite = 
                EmojiBundle.LoadAsset<Sprite>(CurEmojiType[Random.Range(0, CurEmojiType.Count)].IconName);
         PlayerIconList.Add(new CPlayerIconInfo(Time, PlayerIconType.IconType, CurPlayer, EmojiInfo));
-        RefreshPlayerUIPostion(CurPlayer.GetPlayerPostion(), EmojiInfo.transform);
+        RefreshPlayerUIPostion(CurPlayer.GetPlayerPosition(), EmojiInfo.transform);
     }
 
-    public void AddMoneyIconUI(long Money, Vector3 Postion)
+    public void AddMoneyIconUI(long Money, Vector3 Position)
     {
-        AddMoneyInfoUI(Money, Postion, "Attribute_money");
-        CurMoneyParticleSystem.transform.position = Postion;
+        AddMoneyInfoUI(Money, Position, "Attribute_money");
+        CurMoneyParticleSystem.transform.position = Position;
         CurMoneyParticleSystem.Play();
     }
 
-    public void AddMoneyInfoUI(long Money, Vector3 Postion ,string PrefabName, bool RefreshState = false)
+    public void AddMoneyInfoUI(long Money, Vector3 Position ,string PrefabName, bool RefreshState = false)
     {
         AssetBundle AnimationBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         var MoneyIconObject = GameMain.instantiate(AnimationBundle.LoadAsset(PrefabName)) as GameObject;
         MoneyIconObject.transform.SetParent(PromptRootPoint.transform, false);
         var IconTranform = MoneyIconObject.transform.Find("MoneyIcon");
         IconTranform.Find("Text").GetComponent<Text>().text = string.Format("+ {0}", GameCommon.MoneyConvertUnitToText(Money));
-        RefreshPlayerUIPostion(Postion, MoneyIconObject.transform);
+        RefreshPlayerUIPostion(Position, MoneyIconObject.transform);
 
         float EndValue = IconTranform.GetComponent<RectTransform>().localPosition.y + 100f;
         if (RefreshState)
         {
             IconTranform.DOLocalMoveY(EndValue, 1).OnUpdate(() =>
             {
-                RefreshPlayerUIPostion(Postion, MoneyIconObject.transform);
+                RefreshPlayerUIPostion(Position, MoneyIconObject.transform);
             })
              .OnComplete(() => UnityEngine.Object.Destroy(MoneyIconObject));
         }
@@ -205,7 +205,7 @@ public class CPlayerTopUI : CBaseUI
         }
     }
 
-    public void AddDamageUI(long Damage, Vector3 Postion ,bool Critical = false)
+    public void AddDamageUI(long Damage, Vector3 Position ,bool Critical = false)
     {
         AssetBundle AnimationBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         var DamageObject = GameMain.instantiate(AnimationBundle.LoadAsset("Damge")) as GameObject;
@@ -217,7 +217,7 @@ public class CPlayerTopUI : CBaseUI
             CurDamageText.color = Color.red;
         }
         CurDamageText.text = GameCommon.MoneyConvertUnitToText(Damage);
-        RefreshPlayerUIPostion(Postion, DamageObject.transform);
+        RefreshPlayerUIPostion(Position, DamageObject.transform);
         
         DamageObject.transform.DOLocalMoveY(DamageObject.transform.localPosition.y + 100f, 1).OnComplete(()=>UnityEngine.Object.Destroy(DamageObject));
     }
@@ -264,10 +264,10 @@ public class CPlayerTopUI : CBaseUI
         RootMainUI.transform.SetAsFirstSibling();
     }
 
-    private void RefreshPlayerUIPostion(Vector3 Postion, Transform IconTransform)
+    private void RefreshPlayerUIPostion(Vector3 Position, Transform IconTransform)
     {
         Camera MainCamera = CPlayerController.GetInstance().GetMainCamera();
-        IconTransform.localPosition = GameFunction.WorldToLocalPointInRectangle(Postion, MainCamera, UICanvas, UICamera);
+        IconTransform.localPosition = GameFunction.WorldToLocalPointInRectangle(Position, MainCamera, UICanvas, UICamera);
         IconTransform.localScale = Vector3.one * (UICanvas.GetComponent<RectTransform>().rect.height / (MainCamera.orthographicSize * 2 * 100));
     }
     public override void Update(float timedelta)
@@ -277,7 +277,7 @@ public class CPlayerTopUI : CBaseUI
         foreach (var IconInfo in PlayerIconList)
         {
             IconInfo.UpdateTime(timedelta);
-            RefreshPlayerUIPostion(IconInfo.CurPlayer.GetPlayerPostion(), IconInfo.CurIconObject.transform);
+            RefreshPlayerUIPostion(IconInfo.CurPlayer.GetPlayerPosition(), IconInfo.CurIconObject.transform);
         }
 
         PlayerIconList.RemoveAll(Value =>

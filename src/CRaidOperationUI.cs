@@ -345,7 +345,7 @@ public class CRaidOperationUI : CBaseUI
         GuideUIClickState = true;
         CGameUIManager GameUIManager = CGameUIManager.GetInstance();
 
-        CPlayerController.GetInstance().DestoryDuplicate(true);
+        CPlayerController.GetInstance().DestroyDuplicate(true);
 
         // 显示主界面
         CInformationUI InfomationUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI;
@@ -402,7 +402,7 @@ public class CRaidOperationUI : CBaseUI
         {
             return;
         }
-        CPlayerController.GetInstance().DestoryDuplicate(true);
+        CPlayerController.GetInstance().DestroyDuplicate(true);
 
         CGameUIManager GameUIManager = CGameUIManager.GetInstance();
 
@@ -430,7 +430,7 @@ public class CRaidOperationUI : CBaseUI
         {
             return;
         }
-        CPlayerController.GetInstance().DestoryDuplicate(true);
+        CPlayerController.GetInstance().DestroyDuplicate(true);
 
         CGameUIManager GameUIManager = CGameUIManager.GetInstance();
 

@@ -269,7 +269,7 @@ public  class CTurntableUI : CBaseUI
                     PlayerController.PlayerTurntableCouponsCount -= GameConstant.GetInstance.TurntableItems;
                 }
                 RefreshTurntableButtonInteractable();
-                PlayerController.TurntableMarkAvtion();
+                PlayerController.TurntableMarkAction();
                 RefreshTurntableCountText(PlayerController.PlayerTurntableCountdown);
                 //判断转盘数据
                 CTurntableDataMgr _TurntableDataMgr = CGameDataMgr.Instance.TurntableDataMgr;

@@ -29,8 +29,8 @@ public class CWorker : CPlayerBase
     /// <summary>
     /// 销毁玩家对象
     /// </summary>
-    public override void DestoryPlayer()
+    public override void DestroyPlayer()
     {
-        base.DestoryPlayer();
+        base.DestroyPlayer();
     }
 }

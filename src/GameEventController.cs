@@ -18,7 +18,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
     /// <summary>
     /// 按下时的坐标
     /// </summary>
-    Vector2 PointerDownPostion = Vector2.zero;
+    Vector2 PointerDownPosition = Vector2.zero;
 
    
 
@@ -75,10 +75,10 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
     /// <summary>
     /// 鼠标是否在UI上 
     /// </summary>
-    public bool CheckMouseOnUI(Vector2 Postion)
+    public bool CheckMouseOnUI(Vector2 Position)
     {
         PointerEventData PointerData = new PointerEventData(EventSystem.current);
-        PointerData.position = Postion;
+        PointerData.position = Position;
         List<RaycastResult> raycastResults = new List<RaycastResult>();
         EventSystem.current.RaycastAll(PointerData, raycastResults);
         if (raycastResults.Count > 1 || raycastResults.Count == 0)
@@ -91,10 +91,10 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
     /// <summary>
     /// 当点击到建筑操作时
     /// </summary>
-    public void OnBuildingClickEvent(int BuildID,int TaksID =0  , UnityEngine.Events.UnityAction TaskAction =null)
+    public void OnBuildingClickEvent(int BuildID,int TaskID =0  , UnityEngine.Events.UnityAction TaskAction =null)
     {
         CBuildingUI UIData = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.BuildingUI) as CBuildingUI;
-        UIData.InitBuildingData(BuildID, TaksID, TaskAction);
+        UIData.InitBuildingData(BuildID, TaskID, TaskAction);
         UIData.ShowUI(true);
         XPointEvent.ExcuteCallBackState =true;
     }
@@ -117,21 +117,21 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
    /// <summary>
    /// 鼠标移动操作,更新数据
    /// </summary>
-   /// <param name="Postion"></param>
-    private void RefreahCameraMoveData(Vector3 Postion)
+   /// <param name="Position"></param>
+    private void RefreshCameraMoveData(Vector3 Position)
     {
 
         if (DragMoveState && Vector3.Magnitude(prevMousePos) != 0)// 移动状态下
         {
-            offSet =  (MainCamera.ScreenToWorldPoint(Postion)  - MainCamera.ScreenToWorldPoint(prevMousePos));
-            prevMousePos = Postion;
+            offSet =  (MainCamera.ScreenToWorldPoint(Position)  - MainCamera.ScreenToWorldPoint(prevMousePos));
+            prevMousePos = Position;
             offSet.z = offSet.y;
             offSet.y = 0;
             Speed = offSet / Time.deltaTime;
         }
         else
         {
-            prevMousePos = Postion;
+            prevMousePos = Position;
         }
     }
 
@@ -152,7 +152,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
                 if (!CheckMouseOnUI(CurTouchOne.position))
                 {
                     DragMoveState = CurTouchOne.phase == TouchPhase.Moved;
-                    RefreahCameraMoveData(CurTouchOne.position);
+                    RefreshCameraMoveData(CurTouchOne.position);
                 }
             }
             else if (Input.touchCount == 2)
@@ -229,7 +229,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        PointerDownPostion = eventData.position;
+        PointerDownPosition = eventData.position;
     }
 
 
@@ -239,7 +239,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
     /// <param name="eventData"></param>
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (Vector2.SqrMagnitude(eventData.position - PointerDownPostion) > 0)
+        if (Vector2.SqrMagnitude(eventData.position - PointerDownPosition) > 0)
         {
             return;
         }
@@ -290,11 +290,11 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
                     {
                         // 点击地块锁 
                         CObstacleUI ObstacleUIData = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.ObstacleUI) as CObstacleUI;
-                        int ObstericalID;
-                        if (int.TryParse(hit.transform.parent.name, out ObstericalID))
+                        int ObstacleID;
+                        if (int.TryParse(hit.transform.parent.name, out ObstacleID))
                         {
                            
-                           ObstacleUIData.InitObstacleData(ObstericalID);
+                           ObstacleUIData.InitObstacleData(ObstacleID);
                         }
                         ObstacleUIData.ShowUI(true);
                       }

@@ -98,7 +98,7 @@ public class GameMain : MonoBehaviour
     void Start()
     {
         CGameDataMgr.Instance.LoadAllCsv();
-        CGameController.GetInstance().Initializtion();
+        CGameController.GetInstance().Initialization();
         if (!string.IsNullOrEmpty(ServerAddress))
         {
             CGameController.GetInstance().RequestLogin();
@@ -112,7 +112,7 @@ public class GameMain : MonoBehaviour
         CGameSceneManger.GetInstance().Update(Time.deltaTime);
         if (!string.IsNullOrEmpty(ServerAddress))
         {
-            CGameController.GetInstance().CheckConnectSeverState();
+            CGameController.GetInstance().CheckConnectServerState();
         }
     }
 

@@ -15,7 +15,7 @@ public class LightManager : MonoBehaviour
     void Start()
     {
         CurLight = GetComponent<Light>();
-        CGameTimeManger.GameTimeManger.RegisteredUpdateLightActoin(UpdateLightIntensity);
+        CGameTimeManger.GameTimeManger.RegisteredUpdateLightAction(UpdateLightIntensity);
     }
 
     void UpdateLightIntensity(float Time)
