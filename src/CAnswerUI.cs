@@ -200,7 +200,7 @@ public class CAnswerUI : CBaseUI
         if (AnswerData != null)
         {
             AssetBundle VaultLibAsset =  AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
-            long Value = AnswerData.RewatdValue;
+            long Value = AnswerData.RewardValue;
             if (AnswerData.Type == 1)
             {
                 Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + Value);
@@ -237,7 +237,7 @@ public class CAnswerUI : CBaseUI
         CGameDataMgr.Instance.QuestionDataMgr.GetQuestionRewardData(CurAnswerNumber + 2, out AnswerData );
         if (AnswerData != null)
         {
-            long Value = AnswerData.RewatdValue;
+            long Value = AnswerData.RewardValue;
             if (AnswerData.Type == 1)
             {
                 Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + Value);
@@ -400,10 +400,10 @@ public class CAnswerUI : CBaseUI
             CGameDataMgr.Instance.QuestionDataMgr.GetQuestionRewardData(CurAnswerNumber + 1, out AnswerData);
             if (AnswerData != null)
             {
-                long Value = AnswerData.RewatdValue;
+                long Value = AnswerData.RewardValue;
                 if (AnswerData.Type == 1)
                 {
-                    Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + AnswerData.RewatdValue);
+                    Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + AnswerData.RewardValue);
                 }
 
                 if (CurQuestionRewardDictionary.ContainsKey(AnswerData.Type))

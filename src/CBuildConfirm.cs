@@ -78,7 +78,7 @@ public class CBuildConfirm : CBaseUI
         CurBuildMoney = -1;
         CBuildingData BuildingData = null;
         CGameMapManager GameMaoManager = CGameMapManager.GetInstance();
-        if (CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(CurSelectBuildingID, out BuildingData))
+        if (CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(CurSelectBuildingID, out BuildingData))
         {
             Text NeedMoney = MoveBgTransform.Find("BtnBuild/Image/NeedMoney").GetComponent<Text>();
             Text BuildInfo = MoveBgTransform.Find("Text_Info").GetComponent<Text>();

@@ -233,7 +233,7 @@ public class CBuildingBase
     {
         CBuildingPathManager BuildingPathMgr = null;
 
-        if (!CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(BuildingId, out CurBuildingData))
+        if (!CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(BuildingId, out CurBuildingData))
         {
             DebugLog.LogError(string.Format("建筑ID={0}数据配置错误!!!", BuildingId));
             return false;

@@ -4,7 +4,7 @@
  * obstacle. Object lists are written as "id#cost#openLevel#obstacle" entries separated by '|'.
  * Each object id is made unique within its building by multiplying it by 100 and adding how many
  * times it has already appeared. Queries by type or kind filter all buildings on every call,
- * GetObstacleID scans the obstacle map, and LoadBuidingDataFile must run before any query.
+ * GetObstacleID scans the obstacle map, and LoadBuildingDataFile must run before any query.
  */
 using System.Collections.Generic;
 using System;
@@ -82,7 +82,7 @@ public class CBuildingDataMgr
     /// because entries with no obstacle are left out.
     /// </summary>
     private readonly Dictionary<int,List<int> > BuildingObstacleDataDictionary = new Dictionary<int, List<int>>();
-    public void LoadBuidingDataFile()
+    public void LoadBuildingDataFile()
     {
         List<string[]> rows;
         CReadCsvBase.ReaderCsvDataFromAB(GameDefine.CsvAssetBundle, "BuidingCsv.txt", out rows);
@@ -263,7 +263,7 @@ public class CBuildingDataMgr
             GameBuildingDataDictionary.Add(NewBuildingData.ID, NewBuildingData);
         }
     }
-    public bool GetBuidingData(int ID, out CBuildingData OutBuildingData)
+    public bool GetBuildingData(int ID, out CBuildingData OutBuildingData)
     {
         OutBuildingData = null;
         if (GameBuildingDataDictionary.ContainsKey(ID))

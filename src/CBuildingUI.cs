@@ -53,7 +53,7 @@ public class CBuildingUI : CBaseUI {
 
     public void InitBuildingData (int BuildingID, int TaskID = 0, UnityEngine.Events.UnityAction TaskAction = null) {
         CurTaskAction = TaskAction;
-        CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData (BuildingID, out CurBuildingData);
+        CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData (BuildingID, out CurBuildingData);
         CGameMapManager.GetInstance ().GetBuilding (BuildingID, out CurBuilding);
         CGameDataMgr.Instance.TaskDataMgr.GetTaskData (TaskID, out CurTaskData);
     }

@@ -19,10 +19,10 @@ public class CCardData
     public string Icon;
     public UInt16 Damage = 0;		 
 	public UInt16 AddDam = 0;
-    public float CritcalRate;
-    public float AddCritcalRate;
-    public float CritcalDamMul;
-    public float AddCritcalDamMul;
+    public float CriticalRate;
+    public float AddCriticalRate;
+    public float CriticalDamMul;
+    public float AddCriticalDamMul;
     public UInt16 Strength = 0;
     public UInt16 AddStrength = 0;
     public float Speed;
@@ -42,7 +42,7 @@ public class CCardDataMgr
     /// Keeps one list per quality, created on first use; a slot stays null if no card has that
     /// quality.
     /// </summary>
-    private readonly List<byte> [] CardQulityList = new List<byte>[(int)CardQulity_Enum.CardQulity_Num];
+    private readonly List<byte> [] CardQualityList = new List<byte>[(int)CardQulity_Enum.CardQulity_Num];
     /// <summary>
     /// Entry n comes from column 1 of data row n+2 of CardLevelCsv.
     /// </summary>
@@ -69,11 +69,11 @@ public class CCardDataMgr
             UInt16.TryParse(rows[i][5], out NewCardData.Damage);           
             UInt16.TryParse(rows[i][6], out NewCardData.AddDam);
 
-            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CritcalRate);
-            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCritcalRate);
+            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CriticalRate);
+            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCriticalRate);
 
-            float.TryParse(rows[i][9], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CritcalDamMul);
-            float.TryParse(rows[i][10], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCritcalDamMul);
+            float.TryParse(rows[i][9], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.CriticalDamMul);
+            float.TryParse(rows[i][10], NumberStyles.Float, CultureInfo.InvariantCulture, out NewCardData.AddCriticalDamMul);
 
             UInt16.TryParse(rows[i][11], out NewCardData.Strength);
             UInt16.TryParse(rows[i][12], out NewCardData.AddStrength);
@@ -98,11 +98,11 @@ public class CCardDataMgr
 
             // Quality 1 goes to slot 0, so quality must run from 1 up to the number of slots; any
             // other value throws here.
-            if (CardQulityList[NewCardData.Quality-1] == null)
+            if (CardQualityList[NewCardData.Quality-1] == null)
             {
-                CardQulityList[NewCardData.Quality - 1] = new List<byte>();
+                CardQualityList[NewCardData.Quality - 1] = new List<byte>();
             }
-            CardQulityList[NewCardData.Quality - 1].Add(NewCardData.ID);
+            CardQualityList[NewCardData.Quality - 1].Add(NewCardData.ID);
         }
 
 
@@ -139,13 +139,13 @@ public class CCardDataMgr
     /// Returns the stored list itself, or null for an out-of-range quality or one with no cards.
     /// The slot read is the enum's integer value.
     /// </summary>
-    public List<byte> GetCardList(CardQulity_Enum qulity)
+    public List<byte> GetCardList(CardQulity_Enum quality)
     {
-        if (qulity<CardQulity_Enum.CardQulity_First || qulity>=CardQulity_Enum.CardQulity_Num)
+        if (quality<CardQulity_Enum.CardQulity_First || quality>=CardQulity_Enum.CardQulity_Num)
         {
             return null;
         }
-        return CardQulityList[(int)qulity];
+        return CardQualityList[(int)quality];
     }
     /// <summary>
     /// Throws when curlv is past the last loaded row; for example, curlv 0 returns the count from

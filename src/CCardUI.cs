@@ -250,11 +250,11 @@ public class CCardUI : CBaseUI
         // 伤害
         des.Find("Attribute_Dam/Text_Num").GetComponent<Text>().text = curDamage.ToString();
         // 暴击率
-        des.Find("Attribute_BaoJiLu/Text_Num").GetComponent<Text>().text = ((curCardData.CritcalRate + curCardData.AddCritcalRate * Lev) *100) + "%";
+        des.Find("Attribute_BaoJiLu/Text_Num").GetComponent<Text>().text = ((curCardData.CriticalRate + curCardData.AddCriticalRate * Lev) *100) + "%";
         // 攻速
         des.Find("Attribute_GongSu/Text_Num").GetComponent<Text>().text = "1S";
         // 暴击伤害
-        des.Find("Attribute_BaoJiShanHai/Text_Num").GetComponent<Text>().text = ((curCardData.CritcalDamMul + curCardData.AddCritcalDamMul * Lev)*curDamage).ToString();
+        des.Find("Attribute_BaoJiShanHai/Text_Num").GetComponent<Text>().text = ((curCardData.CriticalDamMul + curCardData.AddCriticalDamMul * Lev)*curDamage).ToString();
         // 力量
         des.Find("Attribute_LiLiang/Text_Num").GetComponent<Text>().text = (curCardData.Strength + curCardData.AddStrength * Lev).ToString();
         // 速度

@@ -14,7 +14,7 @@ public class CEventData
 {
     public EventType_Enum Type = EventType_Enum.EventType_None;
     public UInt32 ID;
-    public string EventTilte;
+    public string EventTitle;
     public string NpcIcon;
     public string EventText;
     public string AdButtonText;
@@ -46,7 +46,7 @@ public class CEventDataMgr
             {
                 NewEventData.Type = (EventType_Enum)IntTemp;
             }
-            NewEventData.EventTilte = rows[i][2];
+            NewEventData.EventTitle = rows[i][2];
             NewEventData.NpcIcon = rows[i][3];
             NewEventData.EventText = rows[i][4];
             NewEventData.AdButtonText = rows[i][5];

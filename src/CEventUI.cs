@@ -45,7 +45,7 @@ public class CEventUI : CBaseUI
         CLocalPlayerData CurPlayData = CPlayerController.GetInstance().PlayerData;
         // n秒增益类型，需要重新找一次当前的收益
         long CurGameRevenue = CGameMapManager.GetInstance().CalculationGameRevenue();
-        EventTransform.Find("Title/TitleName").GetComponent<Text>().text = CurEventData.EventTilte;
+        EventTransform.Find("Title/TitleName").GetComponent<Text>().text = CurEventData.EventTitle;
         EventTransform.Find("TextInfo").GetComponent<Text>().text = CurEventData.EventText;
 
         EventTransform.Find("Image").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(CurEventData.NpcIcon);

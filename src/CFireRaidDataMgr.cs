@@ -29,25 +29,25 @@ public class CFireRaidDataMgr
         List<string[]> rows;
         CReadCsvBase.ReaderCsvDataFromAB(GameDefine.CsvAssetBundle, "FireRaidCsv.txt", out rows);
         int LineCount = rows.Count;
-        CFireRaidData NewFardData = null;
+        CFireRaidData NewRaidData = null;
 
         for (int i = 2; i < LineCount; ++i)
         {
-            NewFardData = new CFireRaidData();
+            NewRaidData = new CFireRaidData();
             
             // Unparsable or out-of-range numbers become 0, so an id above 255 maps to 0 and can
             // collide on Add, which throws on a repeated id.
-            byte.TryParse(rows[i][0], out NewFardData.ID);
-            byte.TryParse(rows[i][1], out NewFardData.MaxMemberNum);
-            UInt32.TryParse(rows[i][2], out NewFardData.RaidHp);
-            byte.TryParse(rows[i][3], out NewFardData.RewardType);
-            UInt32.TryParse(rows[i][4], out NewFardData.RewardValue);
-            byte.TryParse(rows[i][5], out NewFardData.MedalReward);
+            byte.TryParse(rows[i][0], out NewRaidData.ID);
+            byte.TryParse(rows[i][1], out NewRaidData.MaxMemberNum);
+            UInt32.TryParse(rows[i][2], out NewRaidData.RaidHp);
+            byte.TryParse(rows[i][3], out NewRaidData.RewardType);
+            UInt32.TryParse(rows[i][4], out NewRaidData.RewardValue);
+            byte.TryParse(rows[i][5], out NewRaidData.MedalReward);
             // LimitTime is a signed 16-bit value, so a number beyond 32767 parses to 0.
-            Int16.TryParse(rows[i][6], out NewFardData.LimitTime);
-            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewFardData.MedalAddHpRate);
-            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewFardData.MedalAddCoinRate);
-            RaidDataDictionary.Add(NewFardData.ID, NewFardData);
+            Int16.TryParse(rows[i][6], out NewRaidData.LimitTime);
+            float.TryParse(rows[i][7], NumberStyles.Float, CultureInfo.InvariantCulture, out NewRaidData.MedalAddHpRate);
+            float.TryParse(rows[i][8], NumberStyles.Float, CultureInfo.InvariantCulture, out NewRaidData.MedalAddCoinRate);
+            RaidDataDictionary.Add(NewRaidData.ID, NewRaidData);
         }
     }
     /// <summary>

@@ -517,8 +517,8 @@ public class CFireRaidUI : CBaseUI
             cardLv = goRoleData.nCardLv;
         }
         cardLv -= 1;
-        float NewCritcalRate = goData.CritcalRate + cardLv * goData.AddCritcalRate;
-        float NewCriDam = goData.CritcalDamMul + cardLv * goData.AddCritcalDamMul;
+        float NewCritcalRate = goData.CriticalRate + cardLv * goData.AddCriticalRate;
+        float NewCriDam = goData.CriticalDamMul + cardLv * goData.AddCriticalDamMul;
         return (int)Mathf.Ceil((goData.Damage + cardLv * goData.AddDam) * (1 - NewCritcalRate + NewCritcalRate * NewCriDam));
     }
 

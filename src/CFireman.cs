@@ -37,7 +37,7 @@ public class CFireman : CPlayerBase
             //可修改寻路避障精度
             PlayerNavMeshAgent.avoidancePriority = Mathf.Clamp(++CurAvoidancePriority, 0, 99);
         }
-        CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(BuildingID, out CurBuildingData);
+        CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(BuildingID, out CurBuildingData);
     }
 
     /// <summary>
@@ -691,10 +691,10 @@ public class CFireman : CPlayerBase
                                     break;
                                 case InteractiveEventType_Enum.ActionEventType:
                                     SetPlayerApparel("hat", PlayerAction == PlayerActionState.GetEquipment ? true : false);
-                                    SetPlayerMainTexture(PlayerAction == PlayerActionState.GetEquipment ? RoleData.RolePrefabData.AttendanceTexture : RoleData.RolePrefabData.NomalTexture);
+                                    SetPlayerMainTexture(PlayerAction == PlayerActionState.GetEquipment ? RoleData.RolePrefabData.AttendanceTexture : RoleData.RolePrefabData.NormalTexture);
                                     break;
                                 case InteractiveEventType_Enum.ShowerEventType:
-                                    SetPlayerMainTexture(RoleData.RolePrefabData.NomalTexture);
+                                    SetPlayerMainTexture(RoleData.RolePrefabData.NormalTexture);
                                     CurInteractiveFurniture.ParentRootTransform.Find("EffectWater").gameObject.SetActive(false);
                                     break;
                             }

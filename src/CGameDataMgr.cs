@@ -28,7 +28,7 @@ public class CGameDataMgr
         TipsDataMgr.LoadTipsCsvFile();
         AudioDataMgr.LoadAudioDataFile();
         MapDataMgr.LoadGameMapDataFile();
-        BuildingDataMgr.LoadBuidingDataFile();
+        BuildingDataMgr.LoadBuildingDataFile();
         ObjectDataMgr.LoadObjectDataFile();
         RoleDataMgr.LoadRoleDataFile();
         TaskDataMgr.LoadTaskDataFile();
@@ -39,7 +39,7 @@ public class CGameDataMgr
         RolePrefabDataMgr.LoadRolePrefabDataFile();
         FireRaidDataMgr.LoadFireRaidDataFile();
         MedalDatMgr.LoadMedalDataFile();
-        LoginRwardDataMgr.LoadLoginRewardDataFile();
+        LoginRewardDataMgr.LoadLoginRewardDataFile();
         TurntableDataMgr.LoadTurntableDataFile();
         QuestionDataMgr.LoadAnswerRewardDataFile();
         // The question manager loads two tables, rewards before questions.
@@ -66,7 +66,7 @@ public class CGameDataMgr
     public CRolePrefabDataMgr RolePrefabDataMgr = new CRolePrefabDataMgr();
     public CFireRaidDataMgr FireRaidDataMgr = new CFireRaidDataMgr();
     public CMedalDataMgr MedalDatMgr = new CMedalDataMgr();
-    public CLoginRewardDataMgr LoginRwardDataMgr = new CLoginRewardDataMgr();
+    public CLoginRewardDataMgr LoginRewardDataMgr = new CLoginRewardDataMgr();
     public CTurntableDataMgr TurntableDataMgr = new CTurntableDataMgr();
     public CQuestionDataMgr QuestionDataMgr = new CQuestionDataMgr();
     public CObstacleDataMgr ObstacleDataMgr = new CObstacleDataMgr();

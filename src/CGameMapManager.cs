@@ -124,7 +124,7 @@ public class CGameMapManager
         {
             CBuildingData CurBuildingData = null;
 
-            if(!CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(BuildingID, out CurBuildingData))
+            if(!CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(BuildingID, out CurBuildingData))
             {
                 DebugLog.LogError(string.Format("建筑表ID = {0}查找失败!!!", BuildingID));
                 return BuildingObject;
@@ -182,7 +182,7 @@ public class CGameMapManager
         {
             CBuildingData OutBuildingData = null;
 
-            if (CGameDataMgr.Instance.BuildingDataMgr.GetBuidingData(BuildingId, out OutBuildingData))
+            if (CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(BuildingId, out OutBuildingData))
             {
                 AssetBundle lockBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
                 GameObject LockPropbObject = GameMain.instantiate(lockBundle.LoadAsset<UnityEngine.Object>(OutBuildingData.LockPrefab)) as GameObject;               
@@ -594,7 +594,7 @@ public class CGameMapManager
 
         // IDs with no building config are dropped, so GetBuildingObject below never returns null
         // for the remaining IDs.
-        AllBuildingInfo = AllBuildingInfo.FindAll(Value => BuildingDataMgr.GetBuidingData(Value, out CurOutBuildData));
+        AllBuildingInfo = AllBuildingInfo.FindAll(Value => BuildingDataMgr.GetBuildingData(Value, out CurOutBuildData));
 
         foreach (int cstid in AllBuildingInfo)
         {

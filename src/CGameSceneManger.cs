@@ -153,7 +153,7 @@ public class CGameSceneManger
 
         if (OutMapData != null)
         {
-            GameMain.SC(LoadGameScene(OutMapData.ScenePerfab, mapID, finishAction));
+            GameMain.SC(LoadGameScene(OutMapData.ScenePrefab, mapID, finishAction));
         }
     }
 

@@ -15,7 +15,7 @@ public class CGuideData
 {
     public string UIPath = string.Empty;
     public string PromptText = string.Empty;
-    public Vector3 PromptPostion = Vector3.zero;
+    public Vector3 PromptPosition = Vector3.zero;
     /// <summary>
     /// This is -1 when the cell is empty, but a non-numeric cell gives 0 instead.
     /// </summary>
@@ -80,7 +80,7 @@ public class CGuideDataMgr
                         Pos.z = f;
                     }
                     
-                    NewGuideData.PromptPostion = Pos;
+                    NewGuideData.PromptPosition = Pos;
                 }
             }
             if (!string.IsNullOrEmpty(rows[i][4]))

@@ -177,7 +177,7 @@ public class CGuideUI : CBaseUI
             DialogText.transform.parent.gameObject.SetActive(CurGuideData.UIEnum == -3);
             PromptText.text = CurGuideData.PromptText;
             PromptText.transform.parent.gameObject.SetActive(!string.IsNullOrEmpty(CurGuideData.PromptText));
-            PromptText.transform.parent.localPosition = CurGuideData.PromptPostion;
+            PromptText.transform.parent.localPosition = CurGuideData.PromptPosition;
             #endregion
 
             #region  当UIEnum 为正时 处理的操作

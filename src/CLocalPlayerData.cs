@@ -21,7 +21,7 @@ public class CLocalPlayerData
         fMedalIncomeRate = 0;
         nCurMapId = GameDefine.DefaultMapID;
         CardDataDic = new SerializableDictionary<byte, RoleCardData>();
-        playerPropetyDictionary = new Dictionary<PropertyType_Enum, float>();
+        playerPropertyDictionary = new Dictionary<PropertyType_Enum, float>();
     }
     /// <summary>
     /// 玩家地图数据
@@ -57,7 +57,7 @@ public class CLocalPlayerData
     private UnityAction<long> PlayerCoinAction;
     private UnityAction<long> PlayerDiamondAction;
     private UnityAction<long> PlayerMedalAction;
-    Dictionary<PropertyType_Enum, float> playerPropetyDictionary;
+    Dictionary<PropertyType_Enum, float> playerPropertyDictionary;
 
     public uint PlayerID { get { return nPlayerID; } set { nPlayerID = value; } }
     public string PlayerName { get { return sPlayerName; } set { sPlayerName = value; } }
@@ -203,7 +203,7 @@ public class CLocalPlayerData
         byte TaskLen = MapDatamsg.ReadByte();
         for (int i = 0; i < TaskLen; i++)
         {
-            ushort TaskID = MapDatamsg.ReaduShort();
+            ushort TaskID = MapDatamsg.ReadUShort();
             CurMapData.vCurTaskId.Add(TaskID);
         }
         string Key = string.Format("{0}Taks{1}", PlayerID, PlayerCurMapID);
@@ -224,7 +224,7 @@ public class CLocalPlayerData
             byte WdtLen = MapDatamsg.ReadByte();
             for (int j = 0; j < WdtLen; j++)
             {
-                ushort wdtId = MapDatamsg.ReaduShort();
+                ushort wdtId = MapDatamsg.ReadUShort();
                 CstData.WidgetDataMap[wdtId] = MapDatamsg.ReadByte();
             }
             CurMapData.CstDataMap[CstData.nCstId] = CstData;
@@ -482,11 +482,11 @@ public class CLocalPlayerData
     /// <returns></returns>
     public float GetAttributeValue(PropertyType_Enum Type)
     {
-        if (playerPropetyDictionary.ContainsKey(Type) == false)
+        if (playerPropertyDictionary.ContainsKey(Type) == false)
         {
             return 0;
         }
-        return playerPropetyDictionary[Type];
+        return playerPropertyDictionary[Type];
     }
 
     public void RefreshAttributeData()
@@ -494,7 +494,7 @@ public class CLocalPlayerData
         //全部属性值（基础属性值 + 卡牌强化叠加值）=基础属性值（初始值） + （卡牌当前等级 - 1）* 每级叠加值
         CCardData data;
         RoleCardData roleData = null;
-        playerPropetyDictionary.Clear();
+        playerPropertyDictionary.Clear();
         CCardDataMgr CardManager = CGameDataMgr.Instance.CardDataMgr;
 
         foreach (KeyValuePair<byte, RoleCardData> kvp in CardDataDic)
@@ -504,12 +504,12 @@ public class CLocalPlayerData
             {
                 if (roleData != null && (PropertyType_Enum.BEGIN < data.Type && data.Type < PropertyType_Enum.END))
                 {
-                    if (playerPropetyDictionary.ContainsKey(data.Type) == false)
+                    if (playerPropertyDictionary.ContainsKey(data.Type) == false)
                     {
-                        playerPropetyDictionary.Add(data.Type, 0);
+                        playerPropertyDictionary.Add(data.Type, 0);
                     }
             
-                    playerPropetyDictionary[data.Type] = playerPropetyDictionary[data.Type] +
+                    playerPropertyDictionary[data.Type] = playerPropertyDictionary[data.Type] +
                             (data.AttributeValue + (roleData.nCardLv - 1) * data.AttributeAddValue);
                 }
             }
@@ -543,7 +543,7 @@ public class CLocalPlayerData
         PlayerCoinAction = null;
         PlayerDiamondAction = null;
         PlayerMedalAction = null;
-        playerPropetyDictionary.Clear();
+        playerPropertyDictionary.Clear();
         CurTaskIdList.Clear();
         CardDataDic.Clear();
         CurGuideCompleteList.Clear();

@@ -34,7 +34,7 @@ public class CLoginRewardUI : CBaseUI
 			Transform MainTransform = null;
 			GameObject SelectObject = null;
 			List<CLoginRewardData> RewardDataList;
-			CGameDataMgr.Instance.LoginRwardDataMgr.GetAllLoginRewardData(out RewardDataList);
+			CGameDataMgr.Instance.LoginRewardDataMgr.GetAllLoginRewardData(out RewardDataList);
 			foreach (CLoginRewardData RewardData in RewardDataList)
 			{
 				MainTransform = this.RootMainUI.transform.Find(string.Format("ImageBG/RewardGrid/{0}", index + 1));
@@ -67,7 +67,7 @@ public class CLoginRewardUI : CBaseUI
 		else
 		{
 			CLoginRewardData CurRewardData;
-			CGameDataMgr.Instance.LoginRwardDataMgr.GetLoginRewardData((int)Mathf.Clamp(CPlayerController.GetInstance().LoginRewardTotalCount + 1, (uint)1, (uint)9), out CurRewardData);
+			CGameDataMgr.Instance.LoginRewardDataMgr.GetLoginRewardData((int)Mathf.Clamp(CPlayerController.GetInstance().LoginRewardTotalCount + 1, (uint)1, (uint)9), out CurRewardData);
 			if (CurRewardData != null)
 			{
 				this.RootMainUI.transform.Find("ImageBG/ImageRewardBG/Text_Num").GetComponent<Text>().text = string.Format("X{0}", CurRewardData.RewardNum);
@@ -127,7 +127,7 @@ public class CLoginRewardUI : CBaseUI
 		CLoginRewardData hRewardData = null;
 		CPlayerController hPlayerController = CPlayerController.GetInstance();
 		int index = (int)Mathf.Clamp(hPlayerController.LoginRewardTotalCount + 1, (uint)1, (uint)9);
-		CGameDataMgr.Instance.LoginRwardDataMgr.GetLoginRewardData(index, out hRewardData);
+		CGameDataMgr.Instance.LoginRewardDataMgr.GetLoginRewardData(index, out hRewardData);
 		if (hRewardData != null)
 		{
 			int nRewardNum = (int)hRewardData.RewardNum;

@@ -10,8 +10,8 @@ public class CMapData
 {
     public int ID;
     public int Level;
-    public int LockConditon;
-    public int MedalConditon;
+    public int LockCondition;
+    public int MedalCondition;
 
     public int TaskStartID;
     public int ObjMaxLevel;
@@ -22,9 +22,9 @@ public class CMapData
 
     public string Name;
     public string IconPrefab;
-    public string ScenePerfab;
+    public string ScenePrefab;
     public string FloorPrefab;
-    public string RaidPerfab;
+    public string RaidPrefab;
     public string Describe;
     public string ObstaclePrefab;
     /// <summary>

@@ -33,21 +33,21 @@ public class CMapDataMgr
 
             mapData.Name = readerRet[i][2];
             mapData.IconPrefab = readerRet[i][3];
-            mapData.ScenePerfab = readerRet[i][4];
+            mapData.ScenePrefab = readerRet[i][4];
 
-            int.TryParse(readerRet[i][5], out mapData.MedalConditon);
-            int.TryParse(readerRet[i][6], out mapData.LockConditon);
+            int.TryParse(readerRet[i][5], out mapData.MedalCondition);
+            int.TryParse(readerRet[i][6], out mapData.LockCondition);
 
             mapData.FloorPrefab = readerRet[i][7];
 
-            string[] arryString;
+            string[] arrayString;
             int outValue = 0;
             // Column 8 holds IDs joined by '|'. For example, "101|102|x" adds 101 and 102, because
             // empty and non-numeric pieces are dropped.
-            arryString = readerRet[i][8].Split('|');
-            if (arryString.Length != 0)
+            arrayString = readerRet[i][8].Split('|');
+            if (arrayString.Length != 0)
             {
-                foreach (string item in arryString)
+                foreach (string item in arrayString)
                 {
                     if (!string.IsNullOrEmpty(item) && int.TryParse(item, out outValue))
                     {
@@ -56,10 +56,10 @@ public class CMapDataMgr
                 }
             }
 
-            arryString = readerRet[i][9].Split('|');
-            if (arryString.Length != 0)
+            arrayString = readerRet[i][9].Split('|');
+            if (arrayString.Length != 0)
             {
-                foreach (string item in arryString)
+                foreach (string item in arrayString)
                 {
                     if (!string.IsNullOrEmpty(item) && int.TryParse(item, out outValue))
                     {
@@ -76,7 +76,7 @@ public class CMapDataMgr
             float.TryParse(readerRet[i][14], NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.MoneyRate);
 
             mapData.Describe = readerRet[i][15];
-            mapData.RaidPerfab = readerRet[i][16];
+            mapData.RaidPrefab = readerRet[i][16];
             mapData.ObstaclePrefab = readerRet[i][17];
 
             // Icon names are kept as raw '|' pieces, so "a||b" stores three entries including an

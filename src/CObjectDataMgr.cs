@@ -104,11 +104,11 @@ public class CObjectDataMgr
             // RelatedRoleNumber stay 0.
             if (!string.IsNullOrEmpty(readerRet[i][12]))
             {
-                var arry = readerRet[i][12].Split('|');
-                if (arry.Length >= 2)
+                var array = readerRet[i][12].Split('|');
+                if (array.Length >= 2)
                 {
-                    int.TryParse(arry[0], out objData.RelatedRoleId);
-                    int.TryParse(arry[1], out objData.RelatedRoleNumber);
+                    int.TryParse(array[0], out objData.RelatedRoleId);
+                    int.TryParse(array[1], out objData.RelatedRoleNumber);
                 }
             }
 

@@ -35,19 +35,19 @@ public class CObstacleDataMgr
         CReadCsvBase.ReaderCsvDataFromAB(GameDefine.CsvAssetBundle, "ObstructCsv.txt", out readerRet);
 
         int reaCount = readerRet.Count;
-        CObstacleData obstaclDataacleData = null;
+        CObstacleData obstacleData = null;
         for (int i = 2; i < reaCount; i++)
         {
-            obstaclDataacleData = new CObstacleData();
-            int.TryParse(readerRet[i][0], out obstaclDataacleData.ID);
+            obstacleData = new CObstacleData();
+            int.TryParse(readerRet[i][0], out obstacleData.ID);
 
-            obstaclDataacleData.ObstaclePrefab = readerRet[i][1];
+            obstacleData.ObstaclePrefab = readerRet[i][1];
 
-            int.TryParse(readerRet[i][2], out obstaclDataacleData.PreID);
+            int.TryParse(readerRet[i][2], out obstacleData.PreID);
 
-            int.TryParse(readerRet[i][3], out obstaclDataacleData.NeedMoney);
+            int.TryParse(readerRet[i][3], out obstacleData.NeedMoney);
 
-            int.TryParse(readerRet[i][4], out obstaclDataacleData.NeedTime);
+            int.TryParse(readerRet[i][4], out obstacleData.NeedTime);
 
             // Split always returns at least one piece, so the length check always passes. An empty
             // cell still adds a single empty string to UnlockIconList.
@@ -55,12 +55,12 @@ public class CObstacleDataMgr
 
             if (arrayString.Length != 0)
             {
-                obstaclDataacleData.UnlockIconList.AddRange(arrayString);
+                obstacleData.UnlockIconList.AddRange(arrayString);
             }
 
             // A repeated ID, including two unparsable IDs that both become 0, throws here and ends
             // the load.
-            ObstacleDataDictionary.Add(obstaclDataacleData.ID, obstaclDataacleData);
+            ObstacleDataDictionary.Add(obstacleData.ID, obstacleData);
         }
     }
 

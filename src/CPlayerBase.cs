@@ -31,7 +31,7 @@ public class CPlayerBase
     public virtual void CreatePlayer(Transform SpawnPointTransform, int BuildingID = -1)
     {
         AssetBundle DataAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
-        PlayerObject = GameMain.instantiate(DataAssetBundle.LoadAsset<GameObject>(RoleData.RolePrefabData.PrefabeName)) as GameObject;
+        PlayerObject = GameMain.instantiate(DataAssetBundle.LoadAsset<GameObject>(RoleData.RolePrefabData.PrefabName)) as GameObject;
         PlayerObject.transform.SetParent(SpawnPointTransform, false);
         PlayerNavMeshAgent = PlayerObject.transform.GetComponent<NavMeshAgent>();
         PlayerNavMeshAgent.Warp(SpawnPointTransform.position);

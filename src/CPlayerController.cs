@@ -639,7 +639,7 @@ public class CPlayerController
         CGameMapManager.GetInstance().GetDuplicateParentTransform(out TempDuplicateParentTransform);
         AssetBundle TempAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
         //加载火灾副本配置表
-        DuplicateObject = GameMain.instantiate(TempAssetBundle.LoadAsset(CGameMapManager.GetInstance().CurMapData.RaidPerfab)) as GameObject;
+        DuplicateObject = GameMain.instantiate(TempAssetBundle.LoadAsset(CGameMapManager.GetInstance().CurMapData.RaidPrefab)) as GameObject;
         DuplicateObject.transform.SetParent(TempDuplicateParentTransform, false);
         DuplicateFireEffectObject = DuplicateObject.transform.Find("House/FireEffect").gameObject;
         DuplicateFireEffectObject.SetActive(false);
@@ -749,11 +749,11 @@ public class CPlayerController
                     TempLevelResonanceNumber = 0;
                 }
                 TempTotalDamageNumber = Temp.Key.Damage + TempLevelResonanceNumber * Temp.Key.AddDam;
-                TempCriticalNumber = Temp.Key.CritcalRate + TempLevelResonanceNumber * Temp.Key.AddCritcalRate;
+                TempCriticalNumber = Temp.Key.CriticalRate + TempLevelResonanceNumber * Temp.Key.AddCriticalRate;
                 TempBoolean = Random.Range(0, 1f) <= TempCriticalNumber;
                 if (TempBoolean)//是否暴击
                 {
-                    TempTotalDamageNumber = (long)(TempTotalDamageNumber * (Temp.Key.CritcalDamMul + TempLevelResonanceNumber * Temp.Key.AddCritcalDamMul));
+                    TempTotalDamageNumber = (long)(TempTotalDamageNumber * (Temp.Key.CriticalDamMul + TempLevelResonanceNumber * Temp.Key.AddCriticalDamMul));
                 }
                 //伤害增加干扰值
                 TempTotalDamageNumber = (long)(TempTotalDamageNumber * Random.Range(0.9f, 1.1f));

@@ -25,7 +25,7 @@ public class CAnswerRewardData
 	public int Type;
 	public float MoneyMulrate;
 	public float Mulrate;
-	public int RewatdValue;
+	public int RewardValue;
 }
 
 
@@ -80,9 +80,9 @@ public class CQuestionDataMgr
 
 			int.TryParse(readerRet[i][0], out answerRewardData.Index);
 			int.TryParse(readerRet[i][1], out answerRewardData.Type);
-			// Columns are read out of field order: 2 is MoneyMulrate, 3 is RewatdValue and 4 is
+			// Columns are read out of field order: 2 is MoneyMulrate, 3 is RewardValue and 4 is
 			// Mulrate.
-			int.TryParse(readerRet[i][3], out answerRewardData.RewatdValue);
+			int.TryParse(readerRet[i][3], out answerRewardData.RewardValue);
 
 			float.TryParse(readerRet[i][2], NumberStyles.Float, CultureInfo.InvariantCulture, out answerRewardData.MoneyMulrate);
 			float.TryParse(readerRet[i][4], NumberStyles.Float, CultureInfo.InvariantCulture, out answerRewardData.Mulrate);

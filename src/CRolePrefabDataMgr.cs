@@ -12,9 +12,9 @@ public class CRolePrefabData
     //ID
     public int ID;
     //名称
-    public string PrefabeName;
+    public string PrefabName;
     //平时
-    public string NomalTexture;
+    public string NormalTexture;
     //上班
     public string AttendanceTexture;
     //下班
@@ -40,8 +40,8 @@ public class CRolePrefabDataMgr
             int.TryParse(readerRet[i][0], out rolePrefabData.ID);
             // Column 1 is never read. The prefab name comes from column 2 and the textures from
             // columns 3 to 5.
-            rolePrefabData.PrefabeName = readerRet[i][2];
-            rolePrefabData.NomalTexture = readerRet[i][3];
+            rolePrefabData.PrefabName = readerRet[i][2];
+            rolePrefabData.NormalTexture = readerRet[i][3];
             rolePrefabData.AttendanceTexture = readerRet[i][4];
             rolePrefabData.ShowerTexture = readerRet[i][5];
 
@@ -53,13 +53,13 @@ public class CRolePrefabDataMgr
 
     }
 
-    public bool GetRolePrefabData(int ID, out CRolePrefabData OutRolePrefabeData)
+    public bool GetRolePrefabData(int ID, out CRolePrefabData OutRolePrefabData)
     {
-        OutRolePrefabeData = null;
+        OutRolePrefabData = null;
 
         if (RolePrefabDataDictionary.ContainsKey(ID))
         {
-            OutRolePrefabeData = RolePrefabDataDictionary[ID];
+            OutRolePrefabData = RolePrefabDataDictionary[ID];
             return true;
         }
 

@@ -50,7 +50,7 @@ public class CSceneUpgradeUI : CBaseUI
             var MapLevelObj = InstantiateUI("MapLevel", GridLayoutContent);
 
             //这里设置解锁所需的勋章个数
-            MapLevelObj.transform.Find("Unlock/Text_Num").GetComponent<Text>().text = item.MedalConditon.ToString();
+            MapLevelObj.transform.Find("Unlock/Text_Num").GetComponent<Text>().text = item.MedalCondition.ToString();
 
             //强化的名字
             MapLevelObj.transform.Find("Text_Name").GetComponent<Text>().text = item.Name;
@@ -61,8 +61,8 @@ public class CSceneUpgradeUI : CBaseUI
 
             //设置按钮的文字
             Text CurLockMoneyText = MapLevelObj.transform.Find("Button_lock/GameObject/Text").GetComponent<Text>();
-            CurLockMoneyText.text = item.LockConditon.ToString();
-            MapLevelObj.transform.Find("Lock").gameObject.SetActive(item.LockConditon == -1);
+            CurLockMoneyText.text = item.LockCondition.ToString();
+            MapLevelObj.transform.Find("Lock").gameObject.SetActive(item.LockCondition == -1);
             LayoutRebuilder.ForceRebuildLayoutImmediate(CurLockMoneyText.GetComponent<RectTransform>());
 
             //现金收益倍率
@@ -74,7 +74,7 @@ public class CSceneUpgradeUI : CBaseUI
             var UnlockButtonObj = MapLevelObj.transform.Find("Button_lock").gameObject;
 
 
-            if (item.LockConditon != -1)
+            if (item.LockCondition != -1)
             {
                 UnlockButtonObj.SetActive(PlayerController.MapLevel < item.Level);
 
@@ -86,10 +86,10 @@ public class CSceneUpgradeUI : CBaseUI
 
             if (PlayerController.MapLevel < item.Level)
             {
-                UnlockButtonObj.transform.GetChild(0).name = item.LockConditon.ToString();
-                UnlockButtonObj.GetComponent<Button>().interactable = (PlayerController.PlayerData.PlayerCoin >= item.LockConditon)
+                UnlockButtonObj.transform.GetChild(0).name = item.LockCondition.ToString();
+                UnlockButtonObj.GetComponent<Button>().interactable = (PlayerController.PlayerData.PlayerCoin >= item.LockCondition)
                                                                    && (PlayerController.MapLevel + 1 == item.Level)
-                                                                   && !(PlayerController.PlayerData.MedalCount < item.MedalConditon);
+                                                                   && !(PlayerController.PlayerData.MedalCount < item.MedalCondition);
 
                 XPointEvent.AutoAddListener(UnlockButtonObj, OnSceneUpgradeEvent, UnlockButtonObj);
             }
@@ -144,9 +144,9 @@ public class CSceneUpgradeUI : CBaseUI
             ChildTransform = item.Key.transform.Find("Button_lock");
             if (ChildTransform.gameObject.activeSelf)
             {
-                ChildTransform.GetComponent<Button>().interactable = (Money >= item.Value.LockConditon)
+                ChildTransform.GetComponent<Button>().interactable = (Money >= item.Value.LockCondition)
                                                                    && (item.Value.Level == PlayerController.MapLevel + 1)
-                                                                   && (item.Value.MedalConditon <= PlayerController.PlayerData.MedalCount) ? true : false;
+                                                                   && (item.Value.MedalCondition <= PlayerController.PlayerData.MedalCount) ? true : false;
             }
         }
 

@@ -395,11 +395,11 @@ public class CShopUI : CBaseUI
         return true;
     }
 
-    void RandomSelectCard(byte cardNum, CardQulity_Enum qulity)
+    void RandomSelectCard(byte cardNum, CardQulity_Enum quality)
     {
         int index = 0;
         byte cardId = 0;
-        List<byte> CardIdList = CGameDataMgr.Instance.CardDataMgr.GetCardList(qulity);
+        List<byte> CardIdList = CGameDataMgr.Instance.CardDataMgr.GetCardList(quality);
         for (int i=0;i< cardNum;++i)
         {
             index = Random.Range(0, CardIdList.Count);
@@ -574,14 +574,14 @@ public class CShopUI : CBaseUI
         int NextDamage = CardData.Damage + CardData.AddDam * CurrentLv;
         target.Find("Attribute_Dam/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curDamage,NextDamage-curDamage);
 
-        float curCriRate = CurrentLv < addlv ? 0 : (CardData.CritcalRate + CardData.AddCritcalRate * (CurrentLv-addlv))*100.0f;
-        float NextCriRate = (CardData.CritcalRate + CardData.AddCritcalRate * CurrentLv)*100.0f;
+        float curCriRate = CurrentLv < addlv ? 0 : (CardData.CriticalRate + CardData.AddCriticalRate * (CurrentLv-addlv))*100.0f;
+        float NextCriRate = (CardData.CriticalRate + CardData.AddCriticalRate * CurrentLv)*100.0f;
         target.Find("Attribute_BaoJiLu/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2013, curCriRate, NextCriRate-curCriRate);
 
         target.Find("Attribute_GongSu/Text_Num").GetComponent<Text>().text = "1S";
 
-        int curCriDamage = (int)((CardData.CritcalDamMul + CardData.AddCritcalDamMul * (CurrentLv - addlv)) * curDamage);
-        int NextCriDamage = (int)((CardData.CritcalDamMul + CardData.AddCritcalDamMul * CurrentLv) * NextDamage);
+        int curCriDamage = (int)((CardData.CriticalDamMul + CardData.AddCriticalDamMul * (CurrentLv - addlv)) * curDamage);
+        int NextCriDamage = (int)((CardData.CriticalDamMul + CardData.AddCriticalDamMul * CurrentLv) * NextDamage);
         target.Find("Attribute_BaoJiShanHai/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2012, curCriDamage, NextCriDamage - curCriDamage);
 
         ushort curStrength = CurrentLv < addlv ? (ushort)0 : (ushort)(CardData.Strength + CardData.AddStrength * (CurrentLv-addlv));

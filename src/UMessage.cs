@@ -51,7 +51,7 @@ namespace USocket.Messages
 
         public byte ReadByte() { return (byte)ReadRaw(1); }
         public sbyte ReadSByte() { return (sbyte)(byte)ReadRaw(1); }
-        public ushort ReaduShort() { return (ushort)ReadRaw(2); }
+        public ushort ReadUShort() { return (ushort)ReadRaw(2); }
         public int ReadInt() { return (int)(uint)ReadRaw(4); }
         public uint ReadUInt() { return (uint)ReadRaw(4); }
         public long ReadLong() { return (long)ReadRaw(8); }

@@ -327,7 +327,7 @@ public static class Program
                 int n = msg.ReadByte();
                 for (int i = 0; i < n; i++)
                 {
-                    tasks.Add(msg.ReaduShort());
+                    tasks.Add(msg.ReadUShort());
                 }
                 rec.Tasks = tasks;
                 Console.WriteLine("217 saved player " + rec.Id + " tasks: " + string.Join(",", tasks));
@@ -339,7 +339,7 @@ public static class Program
                 int n = msg.ReadByte();
                 for (int i = 0; i < n; i++)
                 {
-                    ushort wid = msg.ReaduShort();
+                    ushort wid = msg.ReadUShort();
                     widgets[wid] = msg.ReadByte();
                 }
                 rec.Buildings[cstId] = widgets;
