@@ -71,7 +71,7 @@ public class CAnswerUI : CBaseUI
     private List<CQuestionData> CurQuestionDataList;
 
     //存储收益贴图列表
-    private List<string> IocnNameList = new List<string>()
+    private List<string> IconNameList = new List<string>()
     {
         string.Empty,
         "CashIcon",
@@ -109,7 +109,7 @@ public class CAnswerUI : CBaseUI
         CurRemainingAnswerTimeText.text = string.Empty;
 
         CPlayerController.GetInstance().AnswerTimeAction += RefreshAnswerTime;
-        XPointEvent.AutoAddListener(CurAnswerConfirmObject.transform.Find("UiRootBG").gameObject, OnColseAnswerConfirmUIEvent, null);
+        XPointEvent.AutoAddListener(CurAnswerConfirmObject.transform.Find("UiRootBG").gameObject, OnCloseAnswerConfirmUIEvent, null);
         XPointEvent.AutoAddListener(CurAnswerConfirmButton.gameObject, OnParticipateEvent, null);
     }
 
@@ -206,13 +206,13 @@ public class CAnswerUI : CBaseUI
                 Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + Value);
             }
             CurBackgroundTransform.Find("Question/Reward_Num").GetComponent<Text>().text = string.Format("X{0}",GameCommon.MoneyConvertUnitToText(Value));
-            CurBackgroundTransform.Find("Question/RewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IocnNameList[AnswerData.Type]);
+            CurBackgroundTransform.Find("Question/RewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconNameList[AnswerData.Type]);
             CurBackgroundTransform.Find("RewardContent/Image_Bg/Text_Mul").GetComponent<Text>().text = ConstDataMgr.GetTipsText(2029, AnswerData.Mulrate);
             int count = 0;
             Transform RewardBGTransform = CurBackgroundTransform.Find("RewardContent/Image_Bg/RewardContentBG");
             foreach (var RewardData in CurQuestionRewardDictionary)
             {
-                string IconName = IocnNameList[RewardData.Key];
+                string IconName = IconNameList[RewardData.Key];
 
                 GameObject RewardObject = null;
                 if (count < RewardBGTransform.childCount)
@@ -244,7 +244,7 @@ public class CAnswerUI : CBaseUI
             }
 
             AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
-            string IconName = IocnNameList[AnswerData.Type];
+            string IconName = IconNameList[AnswerData.Type];
 
             CurBackgroundTransform.Find("Button/Next/Image/Image").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
             CurBackgroundTransform.Find("Button/Next/Image/Text").GetComponent<Text>().text = string.Format("X{0}", GameCommon.MoneyConvertUnitToText(Value));
@@ -272,7 +272,7 @@ public class CAnswerUI : CBaseUI
         AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         foreach (var RewardData in CurQuestionRewardDictionary)
         {
-            string IconName = IocnNameList[RewardData.Key];
+            string IconName = IconNameList[RewardData.Key];
 
             GameObject RewardObject = InstantiateUI("RewardContent", RewardBGTransform);
             RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
@@ -292,7 +292,7 @@ public class CAnswerUI : CBaseUI
         AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         foreach (var RewardData in CurQuestionRewardDictionary)
         {
-            string IconName = IocnNameList[RewardData.Key];
+            string IconName = IconNameList[RewardData.Key];
 
             GameObject RewardObject = InstantiateUI("RewardContent", RewardBGTransform);
             RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
@@ -305,9 +305,9 @@ public class CAnswerUI : CBaseUI
         XPointEvent.AutoAddListener(AnswerFailedObject.transform.Find("ImageBG/Button_Continue").gameObject, OnContinueEvent, null);
     }
 
-    public void OnSueecssWatchAdEvent(bool SueecssState)
+    public void OnSuccessWatchAdEvent(bool SuccessState)
     {
-        if (SueecssState)
+        if (SuccessState)
         {
             if (AnswerFailedObject)
                 UnityEngine.Object.Destroy(AnswerFailedObject);
@@ -318,7 +318,7 @@ public class CAnswerUI : CBaseUI
         }
         else
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.AnswerUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.AnswerUI);
         }
     }
     
@@ -334,7 +334,7 @@ public class CAnswerUI : CBaseUI
         CurBackgroundTransform.DOLocalMoveY(CurAnswerUIY, 0.3f);
     }
 
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
         if (CurAnswerConfirmObject)
             UnityEngine.Object.Destroy(CurAnswerConfirmObject);
@@ -350,7 +350,7 @@ public class CAnswerUI : CBaseUI
         if (CurTimePersecond != null)
             CurTimePersecond = null;
 
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
     private void OnBackAnswerEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
@@ -437,14 +437,14 @@ public class CAnswerUI : CBaseUI
     }
 
     //关闭答题界面确认
-    private void OnColseAnswerConfirmUIEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
+    private void OnCloseAnswerConfirmUIEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
     {
         if (eventtype != GameEventTriggerType.PointerClick)
             return;
 
         AudioManager.Instance.PlaySound(1000);
 
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.AnswerUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.AnswerUI);
     }
 
     //开始答题事件
@@ -497,7 +497,7 @@ public class CAnswerUI : CBaseUI
             else
                 PlayerController.PlayerTurntableCouponsCount += (int)(RewardData.Value * CurMulrate) ;
         }
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.AnswerUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.AnswerUI);
     }
 
     //继续
@@ -508,7 +508,7 @@ public class CAnswerUI : CBaseUI
 
         AudioManager.Instance.PlaySound(1000);
 
-        CIntergrateADSDK.PlayRewardVideoAd(OnSueecssWatchAdEvent);
+        CIntergrateADSDK.PlayRewardVideoAd(OnSuccessWatchAdEvent);
 
         UMengSDK.EventReport(UMengStatisticsEnum.UMengSE_AnswerAd);
     }
@@ -521,6 +521,6 @@ public class CAnswerUI : CBaseUI
 
         AudioManager.Instance.PlaySound(1000);
 
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.AnswerUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.AnswerUI);
     }
 }

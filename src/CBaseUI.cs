@@ -34,7 +34,7 @@ public class CBaseUI
         {
             UICanvas = GameObject.Find("Canvas_AlwaysUI").GetComponent<Canvas>();
         }
-        CGameUIManager.GetInstance().AddGameUIOjbect(UIEnum, this);
+        CGameUIManager.GetInstance().AddGameUIObject(UIEnum, this);
     }
 
     protected virtual void InitUI(){}
@@ -143,10 +143,10 @@ public class CBaseUI
                     });
                     if (buildingTask != null)
                     {
-                        Vector3 OutPostion = new Vector3(0, 0, 0);
-                        if(GameMapManager.GetUnlockBuildingPosition(buildingTask.ID, out OutPostion))                                            
+                        Vector3 OutPosition = new Vector3(0, 0, 0);
+                        if(GameMapManager.GetUnlockBuildingPosition(buildingTask.ID, out OutPosition))                                            
                         {
-                            PlayerController.RefreshCameraPosition(OutPostion, 0.3f, true);
+                            PlayerController.RefreshCameraPosition(OutPosition, 0.3f, true);
                             CurGameEventController.OnBuildConfirmClickEvent(buildingTask.ID, CurTaskAction);
                             return true;
                         }
@@ -184,7 +184,7 @@ public class CBaseUI
     {
     }
 
-    public virtual void DestoryUI()
+    public virtual void DestroyUI()
     {
         if (RootMainUI)
         {

@@ -63,13 +63,13 @@ public class CBuildConfirm : CBaseUI
     {
         MoveBgTransform.DOLocalMoveY(MoveFormYValue, 0.1f).OnComplete(() => 
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.BuildConfirmUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.BuildConfirmUI);
         });
     }
 
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
 

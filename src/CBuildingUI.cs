@@ -41,7 +41,7 @@ public class CBuildingUI : CBaseUI {
     private Transform ObjectTransform;
     private Transform BuildingTransform;
     private Transform BgTransform;
-    private Transform BgColseEventTransform;
+    private Transform BgCloseEventTransform;
     //当前选中的Object
     private GameObject CurSelectObject = null;
     private GameObject CurPreCreatedObject = null;
@@ -147,7 +147,7 @@ public class CBuildingUI : CBaseUI {
                 }
                 IconImage.color = CurColor;
                 LockImage.color = ActiveState ? GameConstant.GetInstance.ColorDataList[4].color : GameConstant.GetInstance.ColorDataList[1].color;
-                XPointEvent.ExcuteCallBackState = true;
+                XPointEvent.ExecuteCallBackState = true;
             });
 
             CurBuildingDictionary.Add (Data.ID, _CurBuildingObject);
@@ -356,7 +356,7 @@ public class CBuildingUI : CBaseUI {
             float GoldBase = 0.0f;
             float ObjRateBase = 1.0f;
             float TotalMultipleSection = 0;
-            string _Opreation = string.Empty;
+            string _Operation = string.Empty;
             if (Pos == 1) {
                 ObjRateBase = 1 + PlayerData.GetAttributeValue (PropertyType_Enum.ConstructionRevenueType) + PlayerData.MedalIncomeRate + MapData.MoneyRate;
                 GoldBase = ArticlePropertyPair.Value * ObjRateBase;
@@ -371,8 +371,8 @@ public class CBuildingUI : CBaseUI {
                 }
 
                 if (TotalMultipleSection != 0) {
-                    _Opreation = (TotalMultipleSection >= 0) ? "+" : "-";
-                    Tips = _TipsDataMgr.GetTipsText (2003, GoldBase, _Opreation, Mathf.Abs(TotalMultipleSection));
+                    _Operation = (TotalMultipleSection >= 0) ? "+" : "-";
+                    Tips = _TipsDataMgr.GetTipsText (2003, GoldBase, _Operation, Mathf.Abs(TotalMultipleSection));
                     
                 } else {
                     Tips = _TipsDataMgr.GetTipsText (2000, GoldBase);
@@ -491,7 +491,7 @@ public class CBuildingUI : CBaseUI {
         }
         RootMainUI = InstantiateUI ("BuildingPop", "UI");
         BgTransform = RootMainUI.transform.Find ("Bg");
-        BgColseEventTransform = RootMainUI.transform.Find ("Bg_Close");
+        BgCloseEventTransform = RootMainUI.transform.Find ("Bg_Close");
         MoveToYValue = BgTransform.GetComponent<RectTransform> ().rect.height;
         MoveFormYValue = MoveToYValue + BgTransform.localPosition.y;
         BuildingViewTransform = RootMainUI.transform.Find ("Bg/BuildingContent");
@@ -527,7 +527,7 @@ public class CBuildingUI : CBaseUI {
                 TimeState++;
             });
             BgTransform.DOLocalMoveY (MoveFormYValue, 0.3f).OnComplete (() => {
-                XPointEvent.AutoAddListener (BgColseEventTransform.gameObject, OnCloseClickEvent, null);
+                XPointEvent.AutoAddListener (BgCloseEventTransform.gameObject, OnCloseClickEvent, null);
                 if (TimeState == 1) {
                     UIAnimationState = true;
                 }
@@ -550,8 +550,8 @@ public class CBuildingUI : CBaseUI {
         MainCamera.DOOrthoSize (CurCameraFov, GameConstant.GetInstance.FovTime);
     }
 
-    public override void DestoryUI () {
-        base.DestoryUI ();
+    public override void DestroyUI () {
+        base.DestroyUI ();
     }
     /// <summary>
     /// 建筑物选择事件

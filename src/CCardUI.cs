@@ -70,9 +70,9 @@ public class CCardUI : CBaseUI
             cardGo.transform.Find("Image_IconBG/Image_Icon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(item.Value.Icon);
 
             // 更新进度条
-            float CurProgess = (float)(Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * cardGo.transform.Find("Image_Count_Bg").GetComponent<RectTransform>().rect.width;
+            float CurProgress = (float)(Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * cardGo.transform.Find("Image_Count_Bg").GetComponent<RectTransform>().rect.width;
             Vector2 v2size = cardGo.transform.Find("Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta;
-            cardGo.transform.Find("Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(CurProgess, v2size.y);
+            cardGo.transform.Find("Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(CurProgress, v2size.y);
             
             // 更新百分数
             cardGo.transform.Find("Image_Count_Bg/Text_Count").GetComponent<Text>().text = Num.ToString() + "/" + CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev).ToString();
@@ -136,7 +136,7 @@ public class CCardUI : CBaseUI
     {
         CardTransform.DOLocalMoveY(CardViewY, 0.3f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.CardUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.CardUI);
           
         });
     }
@@ -230,9 +230,9 @@ public class CCardUI : CBaseUI
         CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_IconBG/Image_Icon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(curCardData.Icon);
 
         // 更新进度条
-        float CurProgess = (Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg").GetComponent<RectTransform>().rect.width;
+        float CurProgress = (Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg").GetComponent<RectTransform>().rect.width;
         Vector2 v2size = CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta;
-        CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(CurProgess, v2size.y);
+        CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(CurProgress, v2size.y);
 
         // 更新百分数
         CardInfoUI.transform.Find("AttributeContent/CardInfo/Image_Count_Bg/Text_Count").GetComponent<Text>().text = Num.ToString() + "/" + CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev).ToString();

@@ -61,10 +61,10 @@ public class CDoubleIncomeUI : CBaseUI
         CurIncomeTimeText.text = GameCommon.FormatTime(IncomeTime);
     }
     
-    public void RefreshWatchAdCount(int WtachAdCount)
+    public void RefreshWatchAdCount(int WatchAdCount)
     {
-        CurIncomeWatchAdText.text = WtachAdCount + "/" + GameConstant.GetInstance.WatchAdMaxCount;
-        CurIncomeWatchAdImage.fillAmount = WtachAdCount / (GameConstant.GetInstance.WatchAdMaxCount *1.0f);
+        CurIncomeWatchAdText.text = WatchAdCount + "/" + GameConstant.GetInstance.WatchAdMaxCount;
+        CurIncomeWatchAdImage.fillAmount = WatchAdCount / (GameConstant.GetInstance.WatchAdMaxCount *1.0f);
     }
 
     public override void ShowUI(bool activeState = true)
@@ -76,7 +76,7 @@ public class CDoubleIncomeUI : CBaseUI
             ViewTransform.DOLocalMoveY(0, 0.3f).SetEase(Ease.InOutBack).OnComplete(() =>
             {
                 XPointEvent.AutoAddListener(BgTransform.gameObject,OnCloseEvent);
-                XPointEvent.AutoAddListener(ViewTransform.Find("Button").gameObject, OnWathAdEvent);
+                XPointEvent.AutoAddListener(ViewTransform.Find("Button").gameObject, OnWatchAdEvent);
                 UIAnimationState = true;
             });
         }
@@ -90,16 +90,16 @@ public class CDoubleIncomeUI : CBaseUI
     {
         ViewTransform.DOLocalMoveY(fViewY, 0.3f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.DoubleIncomeUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.DoubleIncomeUI);
         });
     }
 
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
-    void OnWathAdEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)
+    void OnWatchAdEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)
     {
         if (eventtype != GameEventTriggerType.PointerClick)
             return;

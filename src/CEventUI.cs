@@ -55,10 +55,10 @@ public class CEventUI : CBaseUI
 
         EventTransform.Find("Text_estimate").gameObject.SetActive(CurEventData.RewardType == EventReward_Type.EventRewatr_Double);
         // 收益类型 
-        Image ReawardImage = EventTransform.Find("Money/ImageIcon").GetComponent<Image>();
+        Image RewardImage = EventTransform.Find("Money/ImageIcon").GetComponent<Image>();
         if (CurEventData.RewardType == EventReward_Type.EventReward_Coin || CurEventData.RewardType == EventReward_Type.EventRewatr_Double)
         {
-            ReawardImage.sprite = UIAssetBundle.LoadAsset<Sprite>("Money_2");
+            RewardImage.sprite = UIAssetBundle.LoadAsset<Sprite>("Money_2");
             if (CurEventData.RewardType == EventReward_Type.EventReward_Coin)
             {
                 CurValue = (long)(CurEventData.RewardParam * CurGameRevenue + CurEventData.ConstMoney);
@@ -70,7 +70,7 @@ public class CEventUI : CBaseUI
         }
         else
         {
-            ReawardImage.sprite = UIAssetBundle.LoadAsset<Sprite>("Diamond");
+            RewardImage.sprite = UIAssetBundle.LoadAsset<Sprite>("Diamond");
         }
 
         EventTransform.Find("Image_Double").gameObject.SetActive(CurEventData.DoubleMoneyMark);
@@ -155,7 +155,7 @@ public class CEventUI : CBaseUI
         ResetEventTimer();
         EventTransform.DOLocalMoveY(EventViewY, 0.3f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.EventUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.EventUI);
         });
     }
 
@@ -205,11 +205,11 @@ public class CEventUI : CBaseUI
     }
 
     // 广告播放完成回调
-    public void OnWatchAdCallBack(bool SueecssState)
+    public void OnWatchAdCallBack(bool SuccessState)
     {
         // 重置事件
         ResetEventTimer();
-        if (SueecssState == false)
+        if (SuccessState == false)
         {
             return;
         }

@@ -44,10 +44,10 @@ public class CFastChargeUI : CBaseUI
         CurSuccessAction += SuccessAction;
     }
 
-    public void RefreshWatchAdCount(int WtachAdCount)
+    public void RefreshWatchAdCount(int WatchAdCount)
     {
-        CurIncomeWatchAdText.text = string.Format("{0}/{1}", WtachAdCount, GameConstant.GetInstance.WatchAdMaxCount);
-        CurIncomeWatchAdImage.fillAmount = WtachAdCount / (GameConstant.GetInstance.WatchAdMaxCount * 1f);
+        CurIncomeWatchAdText.text = string.Format("{0}/{1}", WatchAdCount, GameConstant.GetInstance.WatchAdMaxCount);
+        CurIncomeWatchAdImage.fillAmount = WatchAdCount / (GameConstant.GetInstance.WatchAdMaxCount * 1f);
     }
 
     public override void ShowUI(bool activeState = true)
@@ -59,7 +59,7 @@ public class CFastChargeUI : CBaseUI
             this.ViewTransform.DOLocalMoveY(0, 0.3f).SetEase(Ease.InOutBack).OnComplete(() =>
             {
                 XPointEvent.AutoAddListener(BgTransform.gameObject, OnCloseEvent);
-                XPointEvent.AutoAddListener(ViewTransform.Find("Button").gameObject, OnWathAdEvent);
+                XPointEvent.AutoAddListener(ViewTransform.Find("Button").gameObject, OnWatchAdEvent);
                 UIAnimationState = true;
             });
         }
@@ -70,12 +70,12 @@ public class CFastChargeUI : CBaseUI
     {
         this.ViewTransform.DOLocalMoveY(fViewY, 0.3f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.FastChargeUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.FastChargeUI);
         });
         
     }
 
-    void OnWathAdEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
+    void OnWatchAdEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
     {
         if (eventtype != GameEventTriggerType.PointerClick)
             return;

@@ -193,7 +193,7 @@ public class CFireRaidUI : CBaseUI
 
     void DestroyUIObject()
     {
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.FireRaidUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.FireRaidUI);
         if (RaidHeroSelectUI)
         {
             UnityEngine.Object.Destroy(RaidHeroSelectUI);
@@ -482,7 +482,7 @@ public class CFireRaidUI : CBaseUI
     void onGoToFireRaid(byte RaidId)
     {
         AudioManager.Instance.PlaySound(1000);
-        XPointEvent.ExcuteCallBackState = true;
+        XPointEvent.ExecuteCallBackState = true;
         DestroyUIObject();
 
         UnloadFightRoleModel();
@@ -517,9 +517,9 @@ public class CFireRaidUI : CBaseUI
             cardLv = goRoleData.nCardLv;
         }
         cardLv -= 1;
-        float NewCritcalRate = goData.CriticalRate + cardLv * goData.AddCriticalRate;
+        float NewCriticalRate = goData.CriticalRate + cardLv * goData.AddCriticalRate;
         float NewCriDam = goData.CriticalDamMul + cardLv * goData.AddCriticalDamMul;
-        return (int)Mathf.Ceil((goData.Damage + cardLv * goData.AddDam) * (1 - NewCritcalRate + NewCritcalRate * NewCriDam));
+        return (int)Mathf.Ceil((goData.Damage + cardLv * goData.AddDam) * (1 - NewCriticalRate + NewCriticalRate * NewCriDam));
     }
 
     //计算火焰红点提示

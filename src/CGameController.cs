@@ -690,7 +690,7 @@ public class CGameController
         CPlayerManager.GetInstance().DestroyPlayerManager();
         //玩家数据
         CPlayerController.GetInstance().DestroyPlayerData();
-        CGameUIManager.GetInstance().DestoryGameUIManager();
+        CGameUIManager.GetInstance().DestroyGameUIManager();
         CPlayerManager.GetInstance().DestroyPlayerManager();
         //时间管理器销毁
         CGameTimeManger.GameTimeManger.DestroyGameTimeManager();

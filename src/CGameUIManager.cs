@@ -2,7 +2,7 @@
  * Keeps a lazily created singleton cache of screen objects, keyed by GameUIEnum, so that each
  * screen exists at most once. GetGameUIObject returns the cached screen. For a known enum value
  * with no cached screen, it first constructs the matching class. The cache itself is filled only
- * through AddGameUIOjbect, so a newly built screen must be registered there before the lookup that
+ * through AddGameUIObject, so a newly built screen must be registered there before the lookup that
  * follows. The manager also hides, updates and destroys all cached screens together.
  */
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ public class CGameUIManager
     private static CGameUIManager GameUIManager;
 
     /// <summary>
-    /// Holds one screen object per enum value. Duplicates are refused in AddGameUIOjbect.
+    /// Holds one screen object per enum value. Duplicates are refused in AddGameUIObject.
     /// </summary>
     private Dictionary<GameUIEnum, CBaseUI> GameUIObjectDictionary = new Dictionary<GameUIEnum, CBaseUI>();
     private CGameUIManager()
@@ -40,7 +40,7 @@ public class CGameUIManager
     void CreateGameUIObject(GameUIEnum UIEnum)
     {
         // The constructed object is not stored here. Whether it can be found afterwards depends on
-        // it being added through AddGameUIOjbect.
+        // it being added through AddGameUIObject.
         switch (UIEnum)
         {
             case GameUIEnum.MainUI:
@@ -117,7 +117,7 @@ public class CGameUIManager
     }
 
     /// <summary> 添加游戏界面对象 </summary>
-    public void AddGameUIOjbect(GameUIEnum UIEnum, CBaseUI UIObject)
+    public void AddGameUIObject(GameUIEnum UIEnum, CBaseUI UIObject)
     {
         // A second add for the same enum value logs an error and keeps the first object.
         if (IsGameUIObject(UIEnum))
@@ -129,13 +129,13 @@ public class CGameUIManager
     }
 
     /// <summary> 删除指定游戏界面对象 </summary>
-    public bool DestoryGameUIOjbect(GameUIEnum UIEnum)
+    public bool DestroyGameUIObject(GameUIEnum UIEnum)
     {
         if (IsGameUIObject(UIEnum))
         {
-            // DestoryUI runs only for a cached screen. For an enum value that is not cached, the
+            // DestroyUI runs only for a cached screen. For an enum value that is not cached, the
             // Remove below returns false.
-            GameUIObjectDictionary[UIEnum].DestoryUI(); 
+            GameUIObjectDictionary[UIEnum].DestroyUI(); 
         }
         return GameUIObjectDictionary.Remove(UIEnum);
     }
@@ -173,11 +173,11 @@ public class CGameUIManager
     }
 
     /// <summary> 摧毁界面管理器 </summary>
-    public void DestoryGameUIManager()
+    public void DestroyGameUIManager()
     {
         foreach (var item in GameUIObjectDictionary)
         {
-            item.Value.DestoryUI();
+            item.Value.DestroyUI();
         }
         // Destroys every screen and then empties the cache. The singleton instance itself remains,
         // so later lookups build screens again.

@@ -173,7 +173,7 @@ public class CGuideUI : CBaseUI
             CurCircleGuide.enabled = CurGuideData.Shape == 1;
             CurRectGuide.enabled = CurGuideData.Shape != 1;
             CurMaskImage.color = CurGuideData.Transparent ? new Color(0, 0, 0, 0) : DefaultColor;
-            float DalayTime = Mathf.Max(CurGuideData.MoveTime, CurGuideData.ScaleTime);
+            float DelayTime = Mathf.Max(CurGuideData.MoveTime, CurGuideData.ScaleTime);
             DialogText.transform.parent.gameObject.SetActive(CurGuideData.UIEnum == -3);
             PromptText.text = CurGuideData.PromptText;
             PromptText.transform.parent.gameObject.SetActive(!string.IsNullOrEmpty(CurGuideData.PromptText));
@@ -269,7 +269,7 @@ public class CGuideUI : CBaseUI
                 XPointEvent.AutoAddListener(RootMainUI, (GameEventTriggerType eventtype, object message,UnityEngine.EventSystems.PointerEventData eventData) => {
                     if (eventtype == GameEventTriggerType.PointerClick)
                     {// 点击操作 加速移动时间
-                        DalayTime = 0;
+                        DelayTime = 0;
                     }
                 });
             }
@@ -280,16 +280,16 @@ public class CGuideUI : CBaseUI
             if (!SceneClickGuide)
             {
                 SetFingerDirectionActive(CurGuideData.ShowDirection);
-                while (DalayTime > 0)
+                while (DelayTime > 0)
                 {
                     yield return new WaitForSeconds(0.1f);
-                    DalayTime -= 0.1f;
+                    DelayTime -= 0.1f;
                 }
                 if (CurUIEnum != -3 && CurUIEnum != -4 && CurUIEnum < 100)
                 {
                     CurGuide.RaycastEnable = false;
-                    XPointEvent.ExcuteCallBackState = false;
-                    yield return new WaitUntil(() => { return XPointEvent.ExcuteCallBackState; });
+                    XPointEvent.ExecuteCallBackState = false;
+                    yield return new WaitUntil(() => { return XPointEvent.ExecuteCallBackState; });
                     CurGuide.RaycastEnable = true;
                 }
             }
@@ -304,7 +304,7 @@ public class CGuideUI : CBaseUI
             }
             #endregion
         }
-        GameUIMgr.DestoryGameUIOjbect(GameUIEnum.GuideUI);
+        GameUIMgr.DestroyGameUIObject(GameUIEnum.GuideUI);
         CPlayerController CurPlayerController = CPlayerController.GetInstance();
         CurPlayerController.PlayerData.AddCompleteGuideID(CurGuideID);
        

@@ -29,12 +29,12 @@ public class CInformationUI : CBaseUI
 		this.MedalText = this.RootMainUI.transform.Find("Medal/Text").GetComponent<Text>();
 		//===玩家对象
 		CLocalPlayerData LocalPlayer = CPlayerController.GetInstance().PlayerData;
-		LocalPlayer.AddListenerPlayerCoinAction(ReferedGameMoneyText);
-        LocalPlayer.AddListenerPlayerDiamondAction(ReferedGameDiamondText);
-		LocalPlayer.AddListenerPlayerMedalAction(ReferedGameMedalText);
+		LocalPlayer.AddListenerPlayerCoinAction(RefreshGameMoneyText);
+        LocalPlayer.AddListenerPlayerDiamondAction(RefreshGameDiamondText);
+		LocalPlayer.AddListenerPlayerMedalAction(RefreshGameMedalText);
 		//===统计收入
 		CGameMapManager CurGameManager = CGameMapManager.GetInstance();
-		CurGameManager.GameRevenueUpdateAction += ReferedGameStatisticsText;
+		CurGameManager.GameRevenueUpdateAction += RefreshGameStatisticsText;
 		//===按键事件
 		XPointEvent.AutoAddListener(this.RootMainUI.transform.Find("Medal").gameObject, OnMedalClickEvent, null);
       
@@ -43,7 +43,7 @@ public class CInformationUI : CBaseUI
 	/// <summary>
 	/// 刷新游戏内玩家双币
 	/// </summary>
-	private void ReferedGameMoneyText(long PlayerCoin)
+	private void RefreshGameMoneyText(long PlayerCoin)
 	{
 		if (this.GameMoneyText == null)
 		{
@@ -54,7 +54,7 @@ public class CInformationUI : CBaseUI
     /// <summary>
 	/// 刷新游戏内玩家钻石
 	/// </summary>
-	private void ReferedGameDiamondText(long PlayerDiamond)
+	private void RefreshGameDiamondText(long PlayerDiamond)
 	{
 		if (this.GameDiamondText == null)
 		{
@@ -66,7 +66,7 @@ public class CInformationUI : CBaseUI
 	/// <summary>
 	/// 刷新游戏内玩家统计
 	/// </summary>
-	public void ReferedGameStatisticsText(long Statistics)
+	public void RefreshGameStatisticsText(long Statistics)
 	{
 		if (this.StatisticsText == null)
 		{
@@ -78,7 +78,7 @@ public class CInformationUI : CBaseUI
 	/// <summary>
 	/// 刷新游戏内玩家勋章
 	/// </summary>
-	public void ReferedGameMedalText(long MedalCount)
+	public void RefreshGameMedalText(long MedalCount)
 	{
 		if (this.MedalText == null)
 		{
@@ -98,11 +98,11 @@ public class CInformationUI : CBaseUI
 	private System.Collections.IEnumerator PlayMoneyEffect(int MinNum,int MaxNum,Transform StartTransform,CurrencyType Type, long Value)
 	{
 
-		string strPrafe = "Money";
+		string strPrefab = "Money";
 		Transform EndTransform = this.GameMoneyText.transform;
 		if (Type == CurrencyType.Diamond)
 		{
-			strPrafe = "Diamond";
+			strPrefab = "Diamond";
 			EndTransform = this.GameDiamondText.transform;
 		}
 		AssetBundle bundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
@@ -117,7 +117,7 @@ public class CInformationUI : CBaseUI
 		Vector3 EndPosition = GameFunction.WorldToLocalPointInRectangle(EndTransform, this.UICamera, UICanvas, UICamera);
 		for (int i = 0; i < num; i++)
 		{
-			GameObject MoneyEffectObject = GameMain.instantiate(bundle.LoadAsset<UnityEngine.Object>(strPrafe)) as GameObject;
+			GameObject MoneyEffectObject = GameMain.instantiate(bundle.LoadAsset<UnityEngine.Object>(strPrefab)) as GameObject;
 			MoneyEffectObject.transform.SetParent(MoneyEffectParent, false);
 			MoneyEffectObject.transform.localPosition = ScreenPosition;
 			//效果动画
@@ -205,9 +205,9 @@ public class CInformationUI : CBaseUI
 	}
 
 	//销毁界面
-	public override void DestoryUI()
+	public override void DestroyUI()
 	{
-		base.DestoryUI();
+		base.DestroyUI();
 	}
 	
 	private void OnMedalClickEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)

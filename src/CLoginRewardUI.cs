@@ -22,8 +22,8 @@ public class CLoginRewardUI : CBaseUI
 	{
 		base.InitUI();
 		LoginRewardUI = CPlayerController.GetInstance().LoginRewardTotalCount >= 8;
-		string PrefebRes = LoginRewardUI ? "LoginRewardPerDay" : "LoginReward8day";
-		this.RootMainUI = InstantiateUI(PrefebRes, "PromptUI");
+		string PrefabRes = LoginRewardUI ? "LoginRewardPerDay" : "LoginReward8day";
+		this.RootMainUI = InstantiateUI(PrefabRes, "PromptUI");
 		//双倍奖励
 		Transform RewardBG = this.RootMainUI.transform.Find("ImageBG/DoublePanel/Bg");
 		
@@ -91,15 +91,15 @@ public class CLoginRewardUI : CBaseUI
 
 	}
 	//销毁界面
-	public override void DestoryUI()
+	public override void DestroyUI()
 	{
-		base.DestoryUI();
+		base.DestroyUI();
 	}
 	
 	//广告
-	private void OnWatchAdEvent(bool SueecssState)
+	private void OnWatchAdEvent(bool SuccessState)
 	{
-		OnLoginRewardEvent(GameEventTriggerType.PointerClick, SueecssState, null);
+		OnLoginRewardEvent(GameEventTriggerType.PointerClick, SuccessState, null);
 	}
     private void OnLoginDoubleRewardEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)
 	{
@@ -177,6 +177,6 @@ public class CLoginRewardUI : CBaseUI
 				CurSelectObject.SetActive(true);
 			}
 		}
-		GameMain.WaitForCall(delayTime, () => { CurGameUIManager.DestoryGameUIOjbect(GameUIEnum.LoginRewardUI); });
+		GameMain.WaitForCall(delayTime, () => { CurGameUIManager.DestroyGameUIObject(GameUIEnum.LoginRewardUI); });
 	}
 }

@@ -105,7 +105,7 @@ public class CMainUI : CBaseUI {
     XPointEvent.AutoAddListener(MapButton.gameObject, this.OnSceneUpgradeEvent, null);
 
     CGameMapManager GameMapManager = CGameMapManager.GetInstance();
-    GameMapManager.GameRevenueUpdateAction += this.ReferedGameStatisticsText;
+    GameMapManager.GameRevenueUpdateAction += this.RefreshGameStatisticsText;
     CGameMapManager.GetInstance().CalculationGameRevenue();
 
     //计时器;
@@ -194,7 +194,7 @@ public class CMainUI : CBaseUI {
     CTimerManager.Instance.RegisterTimer(this.CurTurntableCirculateTimer);
     CPlayerController mPlayerData = CPlayerController.GetInstance();
     mPlayerData.TurntableCountdownAction += this.RefreshTurntableCountText;
-    CPlayerController.GetInstance().TurntableMarkAction = this.RefeshTurntableMark;
+    CPlayerController.GetInstance().TurntableMarkAction = this.RefreshTurntableMark;
 
     //问答;
     XPointEvent.AutoAddListener(RootMainUI.transform.Find("Button_Answer/Btn_Image").gameObject, this.OnAnswerButtonEvent, null);
@@ -215,10 +215,10 @@ public class CMainUI : CBaseUI {
   /// <summary>
   /// 刷新转盘标记;
   /// </summary>
-  private void RefeshTurntableMark() {
+  private void RefreshTurntableMark() {
     CPlayerController mPlayerController = CPlayerController.GetInstance();
-    bool ExpendUnredState = mPlayerController.PlayerTurntableCouponsCount >= GameConstant.GetInstance.TurntableItems || mPlayerController.PlayerTurntableCountdown == 0 && mPlayerController.PlayerTurntableCount > 0;
-    this.TurntableMark.SetActive(ExpendUnredState);
+    bool ExpendUnreadState = mPlayerController.PlayerTurntableCouponsCount >= GameConstant.GetInstance.TurntableItems || mPlayerController.PlayerTurntableCountdown == 0 && mPlayerController.PlayerTurntableCount > 0;
+    this.TurntableMark.SetActive(ExpendUnreadState);
   }
   /// <summary>
   /// 刷新转盘的时间;
@@ -240,7 +240,7 @@ public class CMainUI : CBaseUI {
     }
   }
   //刷新营收统计;
-  void ReferedGameStatisticsText(long Statistics) {
+  void RefreshGameStatisticsText(long Statistics) {
     this.CurOnlineEarnings = Statistics;
   }
   public override void Update(float timedelta) {
@@ -281,7 +281,7 @@ public class CMainUI : CBaseUI {
           }
           if (!CGameUIManager.GetInstance().IsGameUIObject(GameUIEnum.FastChargeUI)) {
             CFastChargeUI CurFastChargeUI = (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.FastChargeUI) as CFastChargeUI);
-            CurFastChargeUI.InitData(this.OnSueecssFastChargeWatchAdEvent);
+            CurFastChargeUI.InitData(this.OnSuccessFastChargeWatchAdEvent);
             CurFastChargeUI.ShowUI(true);
             CurFastChargeUI.RefreshWatchAdCount(nFastChargeWatchAdCount);
           }
@@ -407,8 +407,8 @@ public class CMainUI : CBaseUI {
     }
   }
   //广告的回调事件函数;
-  public void OnSueecssWatchAdEvent(bool SueecssState) {
-    if (!SueecssState) {
+  public void OnSuccessWatchAdEvent(bool SuccessState) {
+    if (!SuccessState) {
       return;
     }
     this.nWatchAdCount++;
@@ -426,8 +426,8 @@ public class CMainUI : CBaseUI {
     StateStorage.SaveData<int>(string.Format("{0}={1}", "_WatchAdCount_", playerID), this.nWatchAdCount);
   }
 
-  public void OnSueecssFastChargeWatchAdEvent(bool SueecssState) {
-    if (!SueecssState) {
+  public void OnSuccessFastChargeWatchAdEvent(bool SuccessState) {
+    if (!SuccessState) {
       return;
     }
     this.nFastChargeWatchAdCount++;
@@ -497,8 +497,8 @@ public class CMainUI : CBaseUI {
 
 
 
-  public override void DestoryUI() {
-    base.DestoryUI();
+  public override void DestroyUI() {
+    base.DestroyUI();
   }
   /// <summary>
   /// 任务栏的点击;
@@ -616,7 +616,7 @@ public class CMainUI : CBaseUI {
       case GameEventTriggerType.PointerClick:
         AudioManager.Instance.PlaySound(1000, false);
         this.CurDoubleIncomeUI = (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.DoubleIncomeUI) as CDoubleIncomeUI);
-        this.CurDoubleIncomeUI.InitData(this.OnSueecssWatchAdEvent);
+        this.CurDoubleIncomeUI.InitData(this.OnSuccessWatchAdEvent);
         this.CurDoubleIncomeUI.ShowUI(true);
         this.CurDoubleIncomeUI.RefreshIncomeTime(nDoubleIncomeTime);
         this.CurDoubleIncomeUI.RefreshWatchAdCount(nWatchAdCount);
@@ -712,7 +712,7 @@ public class CMainUI : CBaseUI {
     switch (eventtype) {
       case GameEventTriggerType.PointerClick:
         CTurntableUI CurTurntableUI = (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.TurntableUI) as CTurntableUI);
-        CurTurntableUI.InitTrurntableData(this.CurOnlineEarnings);
+        CurTurntableUI.InitTurntableData(this.CurOnlineEarnings);
         CurTurntableUI.ShowUI(true);
         AudioManager.Instance.PlaySound(1000, false);
         break;
@@ -753,7 +753,7 @@ public class CMainUI : CBaseUI {
       return;
     }
     CFastChargeUI CurFastChargeUI = (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.FastChargeUI) as CFastChargeUI);
-    CurFastChargeUI.InitData(this.OnSueecssFastChargeWatchAdEvent);
+    CurFastChargeUI.InitData(this.OnSuccessFastChargeWatchAdEvent);
     CurFastChargeUI.ShowUI(true);
     CurFastChargeUI.RefreshWatchAdCount(nFastChargeWatchAdCount);
   }

@@ -93,9 +93,9 @@ public class CMedalUI : CBaseUI
     }
 
     //销毁界面
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
     //点击关闭界面事件
@@ -112,7 +112,7 @@ public class CMedalUI : CBaseUI
         //关闭界面特效
         MedalTransform.DOLocalMoveY(MedalYValue, 0.1f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.MedalUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.MedalUI);
         });
     }
 

@@ -13,7 +13,7 @@ public class CObstacleUI : CBaseUI
     private Text CurObstacleTimeText;   //障碍物倒计时text
     private Button CurObstacleButton;    //障碍物按钮
     private Button CurObstacleAdvButton;    //障碍物按钮
-    private Transform ObstancleTransform;   //障碍物界面
+    private Transform ObstacleTransform;   //障碍物界面
     private bool ObstacleUIState = true;    //Obstacle是否已经运行特效
     private CObstacleData CurObstacleData;  //当前指向障碍物数据
 
@@ -35,8 +35,8 @@ public class CObstacleUI : CBaseUI
                  
         //加载父节点
         RootMainUI = InstantiateUI("ObstacleCleanConfirm", "PromptUI");
-        ObstancleTransform = RootMainUI.transform.Find("ImageBG");
-        ObstacleY = ObstancleTransform.localPosition.y;
+        ObstacleTransform = RootMainUI.transform.Find("ImageBG");
+        ObstacleY = ObstacleTransform.localPosition.y;
 
         CurObstacleButton = RootMainUI.transform.Find("ImageBG/BtnBuild").GetComponent<Button>();
         CurObstacleAdvButton= RootMainUI.transform.Find("ImageBG/BtnSkipAdv").GetComponent<Button>();
@@ -94,8 +94,8 @@ public class CObstacleUI : CBaseUI
         CurObstacleButton.gameObject.SetActive(IsCleanState);
         CurObstacleAdvButton.gameObject.SetActive(!IsCleanState);
 
-        XPointEvent.AutoAddListener(CurObstacleButton.gameObject, OnObstancleOkClickEvent);
-        XPointEvent.AutoAddListener(CurObstacleAdvButton.gameObject, OnObstancleOkaAdvlickEvent);
+        XPointEvent.AutoAddListener(CurObstacleButton.gameObject, OnObstacleOkClickEvent);
+        XPointEvent.AutoAddListener(CurObstacleAdvButton.gameObject, OnObstacleOkAdvClickEvent);
     }
 
 
@@ -129,20 +129,20 @@ public class CObstacleUI : CBaseUI
         }
 
         //移入到屏幕内
-        ObstancleTransform.DOLocalMoveY(0.0f, 0.3f).OnComplete(() =>
+        ObstacleTransform.DOLocalMoveY(0.0f, 0.3f).OnComplete(() =>
         {
             //绑定关闭点击事件
-            XPointEvent.AutoAddListener(RootMainUI.transform.Find("BG").gameObject, OnCloseObstancleUIEvent);
+            XPointEvent.AutoAddListener(RootMainUI.transform.Find("BG").gameObject, OnCloseObstacleUIEvent);
         });
 
 
     }
 
     //播放广告回调
-    public void OnSueecssWatchAdEvent(bool SueecssState)
+    public void OnSuccessWatchAdEvent(bool SuccessState)
     {
         //观看失败
-        if (SueecssState == false)
+        if (SuccessState == false)
         {
             return;
         }
@@ -153,9 +153,9 @@ public class CObstacleUI : CBaseUI
         if (CPlayerController.GetInstance().GetObstacleTimeData(CurObstacleData.ID, out TimeData))
         {
 
-            Int32 DorpTime = GameConstant.GetInstance.ObstacleDropTime * 60;
+            Int32 DropTime = GameConstant.GetInstance.ObstacleDropTime * 60;
 
-            TimeData.RemainingTime -= (Int32)(DorpTime);
+            TimeData.RemainingTime -= (Int32)(DropTime);
 
             CPlayerController.GetInstance().SaveObstacleTimeData();
 
@@ -184,16 +184,16 @@ public class CObstacleUI : CBaseUI
         }
 
         //将界面向上移出屏幕
-        ObstancleTransform.DOLocalMoveY(ObstacleY, 0.3f).OnComplete(() =>
+        ObstacleTransform.DOLocalMoveY(ObstacleY, 0.3f).OnComplete(() =>
         {
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.ObstacleUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.ObstacleUI);
         });
 
         ObstacleUIState = false;
     }
 
     //点击背景关闭界面
-    private void OnCloseObstancleUIEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
+    private void OnCloseObstacleUIEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
     {
         //判断事件类型
         if (eventtype != GameEventTriggerType.PointerClick || ObstacleUIState == false)
@@ -210,7 +210,7 @@ public class CObstacleUI : CBaseUI
 
 
     //点击确定按钮
-    private void OnObstancleOkClickEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
+    private void OnObstacleOkClickEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
     {
         //判断事件类型
         if (eventtype != GameEventTriggerType.PointerClick || CurObstacleButton == null)
@@ -243,7 +243,7 @@ public class CObstacleUI : CBaseUI
     }
 
     //点击广告按钮
-    private void OnObstancleOkaAdvlickEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
+    private void OnObstacleOkAdvClickEvent(GameEventTriggerType eventtype, System.Object message, UnityEngine.EventSystems.PointerEventData eventData)
     {
         //判断事件类型
         if (eventtype != GameEventTriggerType.PointerClick || CurObstacleAdvButton  == null)
@@ -261,6 +261,6 @@ public class CObstacleUI : CBaseUI
         AudioManager.Instance.PlaySound(1000);
 
         //调用播放广告接口
-        CIntergrateADSDK.PlayRewardVideoAd(OnSueecssWatchAdEvent);
+        CIntergrateADSDK.PlayRewardVideoAd(OnSuccessWatchAdEvent);
     }
 }

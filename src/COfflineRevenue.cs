@@ -158,7 +158,7 @@ public class COfflineRevenue : CBaseUI
     {
 
         //销毁界面
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.OffLineRevenueUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.OffLineRevenueUI);
 
         //播放特效
         (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(30, 50, CurrencyType.Gold, CurOfflineGameRevenue);
@@ -172,7 +172,7 @@ public class COfflineRevenue : CBaseUI
     }
 
     //播放广告回调
-    public void OnSueecssWatchAdEvent(bool SueecssState)
+    public void OnSuccessWatchAdEvent(bool SuccessState)
     {
 
 
@@ -185,9 +185,9 @@ public class COfflineRevenue : CBaseUI
         CloseUI();
     }
     //销毁界面
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
     //点击离线收益关闭界面
@@ -219,7 +219,7 @@ public class COfflineRevenue : CBaseUI
         AudioManager.Instance.PlaySound(1000);
 
         //调用播放广告接口
-        CIntergrateADSDK.PlayRewardVideoAd(OnSueecssWatchAdEvent);
+        CIntergrateADSDK.PlayRewardVideoAd(OnSuccessWatchAdEvent);
 
         //友盟事件
         UMengSDK.EventReport(UMengStatisticsEnum.UMengSE_OfflineAd);

@@ -99,10 +99,10 @@ public class CPlayerTopUI : CBaseUI
         PromptRaidRootPoint.transform.SetParent(RootMainUI.transform, false);
         CTimerCirculateCall CTimer = new CTimerCirculateCall(GameConstant.GetInstance.TalkTimeInterval, this.TalkTimeCallBack);
         CTimerManager.Instance.RegisterTimer(CTimer);
-        var parper = GameMain.instantiate(AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle).LoadAsset("EffectGetMoneysmall")) as GameObject;
-        parper.transform.SetParent(PromptRootPoint.transform, false);
+        var particleObject = GameMain.instantiate(AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle).LoadAsset("EffectGetMoneysmall")) as GameObject;
+        particleObject.transform.SetParent(PromptRootPoint.transform, false);
 
-        CurMoneyParticleSystem = parper.GetComponent<ParticleSystem>();
+        CurMoneyParticleSystem = particleObject.GetComponent<ParticleSystem>();
         CurMoneyParticleSystem.Stop();
 
         CPlayerController MainController = CPlayerController.GetInstance();
@@ -129,7 +129,7 @@ public class CPlayerTopUI : CBaseUI
         var IconObject = GameMain.instantiate(AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle).LoadAsset("TimeIndicator")) as GameObject;
         IconObject.transform.SetParent(PromptRootPoint.transform, false);
         PlayerIconList.Add(new CPlayerIconInfo(Time, PlayerIconType.TimeType, Player, IconObject));
-        RefreshPlayerUIPostion(Player.GetPlayerPosition(), IconObject.transform);
+        RefreshPlayerUIPosition(Player.GetPlayerPosition(), IconObject.transform);
     }
 
     public void RemovePlayerTimeIconUI(CPlayerBase Player)
@@ -171,7 +171,7 @@ public class CPlayerTopUI : CBaseUI
         EmojiInfo.transform.Find("BG/Happy").GetComponent<Image>().sprite = 
                EmojiBundle.LoadAsset<Sprite>(CurEmojiType[Random.Range(0, CurEmojiType.Count)].IconName);
         PlayerIconList.Add(new CPlayerIconInfo(Time, PlayerIconType.IconType, CurPlayer, EmojiInfo));
-        RefreshPlayerUIPostion(CurPlayer.GetPlayerPosition(), EmojiInfo.transform);
+        RefreshPlayerUIPosition(CurPlayer.GetPlayerPosition(), EmojiInfo.transform);
     }
 
     public void AddMoneyIconUI(long Money, Vector3 Position)
@@ -186,22 +186,22 @@ public class CPlayerTopUI : CBaseUI
         AssetBundle AnimationBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         var MoneyIconObject = GameMain.instantiate(AnimationBundle.LoadAsset(PrefabName)) as GameObject;
         MoneyIconObject.transform.SetParent(PromptRootPoint.transform, false);
-        var IconTranform = MoneyIconObject.transform.Find("MoneyIcon");
-        IconTranform.Find("Text").GetComponent<Text>().text = string.Format("+ {0}", GameCommon.MoneyConvertUnitToText(Money));
-        RefreshPlayerUIPostion(Position, MoneyIconObject.transform);
+        var IconTransform = MoneyIconObject.transform.Find("MoneyIcon");
+        IconTransform.Find("Text").GetComponent<Text>().text = string.Format("+ {0}", GameCommon.MoneyConvertUnitToText(Money));
+        RefreshPlayerUIPosition(Position, MoneyIconObject.transform);
 
-        float EndValue = IconTranform.GetComponent<RectTransform>().localPosition.y + 100f;
+        float EndValue = IconTransform.GetComponent<RectTransform>().localPosition.y + 100f;
         if (RefreshState)
         {
-            IconTranform.DOLocalMoveY(EndValue, 1).OnUpdate(() =>
+            IconTransform.DOLocalMoveY(EndValue, 1).OnUpdate(() =>
             {
-                RefreshPlayerUIPostion(Position, MoneyIconObject.transform);
+                RefreshPlayerUIPosition(Position, MoneyIconObject.transform);
             })
              .OnComplete(() => UnityEngine.Object.Destroy(MoneyIconObject));
         }
         else
         {
-            IconTranform.DOLocalMoveY(EndValue, 1).OnComplete(() => UnityEngine.Object.Destroy(MoneyIconObject));
+            IconTransform.DOLocalMoveY(EndValue, 1).OnComplete(() => UnityEngine.Object.Destroy(MoneyIconObject));
         }
     }
 
@@ -217,7 +217,7 @@ public class CPlayerTopUI : CBaseUI
             CurDamageText.color = Color.red;
         }
         CurDamageText.text = GameCommon.MoneyConvertUnitToText(Damage);
-        RefreshPlayerUIPostion(Position, DamageObject.transform);
+        RefreshPlayerUIPosition(Position, DamageObject.transform);
         
         DamageObject.transform.DOLocalMoveY(DamageObject.transform.localPosition.y + 100f, 1).OnComplete(()=>UnityEngine.Object.Destroy(DamageObject));
     }
@@ -264,7 +264,7 @@ public class CPlayerTopUI : CBaseUI
         RootMainUI.transform.SetAsFirstSibling();
     }
 
-    private void RefreshPlayerUIPostion(Vector3 Position, Transform IconTransform)
+    private void RefreshPlayerUIPosition(Vector3 Position, Transform IconTransform)
     {
         Camera MainCamera = CPlayerController.GetInstance().GetMainCamera();
         IconTransform.localPosition = GameFunction.WorldToLocalPointInRectangle(Position, MainCamera, UICanvas, UICamera);
@@ -277,7 +277,7 @@ public class CPlayerTopUI : CBaseUI
         foreach (var IconInfo in PlayerIconList)
         {
             IconInfo.UpdateTime(timedelta);
-            RefreshPlayerUIPostion(IconInfo.CurPlayer.GetPlayerPosition(), IconInfo.CurIconObject.transform);
+            RefreshPlayerUIPosition(IconInfo.CurPlayer.GetPlayerPosition(), IconInfo.CurIconObject.transform);
         }
 
         PlayerIconList.RemoveAll(Value =>
@@ -295,13 +295,13 @@ public class CPlayerTopUI : CBaseUI
             GameObject Obstacle;
             if (CGameMapManager.GetInstance ().GetObstacle (IconInfo.Key, out Obstacle))
             {
-                RefreshPlayerUIPostion (Obstacle.transform.position, IconInfo.Value.transform);
+                RefreshPlayerUIPosition (Obstacle.transform.position, IconInfo.Value.transform);
             }
         }
     }
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
     public void TalkTimeCallBack(params object[] args)

@@ -27,7 +27,7 @@ public class CRaidOperationUI : CBaseUI
     //火情的血量
     private Text CurRaidHpText = null;
     //灭火UI对象
-    private Transform ExtinguishingTransfrom = null;
+    private Transform ExtinguishingTransform = null;
     //进度血条对象
     private RectTransform CurRaidHpRectTransform = null;
     //当前消防队员列表
@@ -53,7 +53,7 @@ public class CRaidOperationUI : CBaseUI
 
         CurRaidHpText = RootMainUI.transform.Find("Top/Fire_Hp_BG/Text_Fire_hp").GetComponent<Text>();
 
-        ExtinguishingTransfrom = RootMainUI.transform.Find("Button_Fire");
+        ExtinguishingTransform = RootMainUI.transform.Find("Button_Fire");
 
         CurRaidHpRectTransform = RootMainUI.transform.Find("Top/Fire_Hp_BG/HpMask").GetComponent<RectTransform>();
 
@@ -73,7 +73,7 @@ public class CRaidOperationUI : CBaseUI
 
         SetExtinguishingActive(false);
 
-        XPointEvent.AutoAddListener(ExtinguishingTransfrom.gameObject, OnExtinguishingClick);
+        XPointEvent.AutoAddListener(ExtinguishingTransform.gameObject, OnExtinguishingClick);
 
 
         #endregion
@@ -147,11 +147,11 @@ public class CRaidOperationUI : CBaseUI
     /// <param name="ActiveState"></param>
     public void SetExtinguishingActive(bool ActiveState)
     {
-        if (ExtinguishingTransfrom == null)
+        if (ExtinguishingTransform == null)
         {
             return;
         }
-        ExtinguishingTransfrom.gameObject.SetActive(ActiveState);
+        ExtinguishingTransform.gameObject.SetActive(ActiveState);
 
     }
 
@@ -304,13 +304,13 @@ public class CRaidOperationUI : CBaseUI
     public override void CloseUI()
     {
         //删除对象
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.RaidOperationUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.RaidOperationUI);
     }
 
 
     #region  按钮事件
     //灭火按钮
-    private void OnExtinguishingClick(GameEventTriggerType eventtype, object parma, PointerEventData eventData)
+    private void OnExtinguishingClick(GameEventTriggerType eventtype, object param, PointerEventData eventData)
     {
 
         if (eventtype == GameEventTriggerType.PointerDown || eventtype == GameEventTriggerType.Press)
@@ -326,14 +326,14 @@ public class CRaidOperationUI : CBaseUI
     }
 
     //领取奖励按钮事件
-    private void OnReceiveAwardClick(GameEventTriggerType eventtype, object parma, PointerEventData eventData)
+    private void OnReceiveAwardClick(GameEventTriggerType eventtype, object param, PointerEventData eventData)
     {
         if (eventtype != GameEventTriggerType.PointerClick)
         {
             return;
         }
         //获取当前火情ID
-        int RaidID = (int)parma;
+        int RaidID = (int)param;
 
         CFireRaidData CurFireRaidData = CGameDataMgr.Instance.FireRaidDataMgr.GetFireRaidData((byte)RaidID);
 
@@ -348,16 +348,16 @@ public class CRaidOperationUI : CBaseUI
         CPlayerController.GetInstance().DestroyDuplicate(true);
 
         // 显示主界面
-        CInformationUI InfomationUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI;
+        CInformationUI InformationUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI;
 
-        InfomationUI.ShowUI(true);
+        InformationUI.ShowUI(true);
         
         GameUIManager.GetGameUIObject(GameUIEnum.MainUI).ShowUI();
         var PlayerData = CPlayerController.GetInstance().PlayerData;
 
 
         //删除灭火对象
-        GameUIManager.DestoryGameUIOjbect(GameUIEnum.RaidOperationUI);
+        GameUIManager.DestroyGameUIObject(GameUIEnum.RaidOperationUI);
 
 
 
@@ -374,7 +374,7 @@ public class CRaidOperationUI : CBaseUI
             //播放货币播放动画 
             CurrencyType CurCurrencyType = CurFireRaidData.RewardType == 1 ? CurrencyType.Gold : CurrencyType.Diamond;
 
-            InfomationUI.PlayCurrencyEffect(30, 50, CurCurrencyType, (int)(CurFireRaidData.RewardValue));
+            InformationUI.PlayCurrencyEffect(30, 50, CurCurrencyType, (int)(CurFireRaidData.RewardValue));
         }
         else if (CurFireRaidData.RewardType == 4)
         {
@@ -386,7 +386,7 @@ public class CRaidOperationUI : CBaseUI
         //添加勋章震动
         if (CurFireRaidData.MedalReward > 0)
         {
-            InfomationUI.PlayCurrentMedalEffect(CurFireRaidData.MedalReward);
+            InformationUI.PlayCurrentMedalEffect(CurFireRaidData.MedalReward);
         }
 
         if (DialogObject != null)
@@ -397,7 +397,7 @@ public class CRaidOperationUI : CBaseUI
     }
 
     //再次挑战按钮
-    private void OnRaidAgainClick(GameEventTriggerType eventtype, object parma, PointerEventData eventData) {
+    private void OnRaidAgainClick(GameEventTriggerType eventtype, object param, PointerEventData eventData) {
         if (eventtype != GameEventTriggerType.PointerClick)
         {
             return;
@@ -414,7 +414,7 @@ public class CRaidOperationUI : CBaseUI
 
         FirRaidUI.ShowRaidInfo(CurRaidId);
         //再次挑战
-        GameUIManager.DestoryGameUIOjbect(GameUIEnum.RaidOperationUI);
+        GameUIManager.DestroyGameUIObject(GameUIEnum.RaidOperationUI);
 
         if (DialogObject != null)
         {
@@ -425,7 +425,7 @@ public class CRaidOperationUI : CBaseUI
     }
 
     //返回主界面按钮
-    private void OnRaidBackToClick(GameEventTriggerType eventtype, object parma, PointerEventData eventData) {
+    private void OnRaidBackToClick(GameEventTriggerType eventtype, object param, PointerEventData eventData) {
         if (eventtype != GameEventTriggerType.PointerClick)
         {
             return;
@@ -438,7 +438,7 @@ public class CRaidOperationUI : CBaseUI
 
         GameUIManager.GetGameUIObject(GameUIEnum.MainUI).ShowUI();
 
-        GameUIManager.DestoryGameUIOjbect(GameUIEnum.RaidOperationUI);
+        GameUIManager.DestroyGameUIObject(GameUIEnum.RaidOperationUI);
         if (DialogObject != null)
         {
             GameObject.Destroy(DialogObject);

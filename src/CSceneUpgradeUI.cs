@@ -14,7 +14,7 @@ public class CSceneUpgradeUI : CBaseUI
     //动画对象Y位置
     private float SceneUpgradeY;
 
-    private Transform BgTransfrom;
+    private Transform BgTransform;
 
 
     //当前地图数据集合
@@ -32,7 +32,7 @@ public class CSceneUpgradeUI : CBaseUI
     /// </summary>
     private void InitMapData()
     {
-        Transform GridLayoutContent = BgTransfrom.Find("Gridlayout/ViewPort/Content");
+        Transform GridLayoutContent = BgTransform.Find("Gridlayout/ViewPort/Content");
 
         //获取当前地图数据集合
         List<CMapData> CurMapDataList;
@@ -157,8 +157,8 @@ public class CSceneUpgradeUI : CBaseUI
         //实例化对象
         RootMainUI = InstantiateUI("MapSelect", "UI");
         //场景强化背景
-        BgTransfrom = RootMainUI.transform.Find("BG");
-        SceneUpgradeY = BgTransfrom.localPosition.y;
+        BgTransform = RootMainUI.transform.Find("BG");
+        SceneUpgradeY = BgTransform.localPosition.y;
     }
     public override void ShowUI(bool activeState = true) {
         base.ShowUI(activeState);
@@ -167,11 +167,11 @@ public class CSceneUpgradeUI : CBaseUI
             InitMapData();
             UIAnimationState = false;
 
-            BgTransfrom.DOLocalMoveY(0, 0.2f).OnComplete(() =>
+            BgTransform.DOLocalMoveY(0, 0.2f).OnComplete(() =>
             {
                 UIAnimationState = true;
                 //关闭按钮
-                XPointEvent.AutoAddListener(BgTransfrom.Find("Button_Close").gameObject, OnCloseUIEvent);
+                XPointEvent.AutoAddListener(BgTransform.Find("Button_Close").gameObject, OnCloseUIEvent);
             });
         }
     }
@@ -180,8 +180,8 @@ public class CSceneUpgradeUI : CBaseUI
         base.CloseUI();
         CPlayerController.GetInstance().PlayerData.RemoveListenerPlayerCoinAction(RefreshUpgradeUI);
 
-        BgTransfrom.DOLocalMoveY(SceneUpgradeY, 0.2f).OnComplete(()=>{
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.SceneUpgradeUI);
+        BgTransform.DOLocalMoveY(SceneUpgradeY, 0.2f).OnComplete(()=>{
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.SceneUpgradeUI);
 
         });
     }
@@ -194,16 +194,16 @@ public class CSceneUpgradeUI : CBaseUI
             return;
         }
 
-        GameObject OnClikedObject = (GameObject)(message);
+        GameObject OnClickedObject = (GameObject)(message);
 
-        if (!OnClikedObject.GetComponent<Button>().interactable)
+        if (!OnClickedObject.GetComponent<Button>().interactable)
         {
             return;
         }
 
         int CurMapLockMoney;
 
-        if (!Int32.TryParse(OnClikedObject.transform.GetChild(0).name, out CurMapLockMoney))
+        if (!Int32.TryParse(OnClickedObject.transform.GetChild(0).name, out CurMapLockMoney))
         {
             return;
         }
@@ -215,7 +215,7 @@ public class CSceneUpgradeUI : CBaseUI
             return;
         }
 
-        OnClikedObject.SetActive(false);
+        OnClickedObject.SetActive(false);
 
         PlayerController.MapLevel += 1;
 

@@ -31,7 +31,7 @@ public class CSettingUI : CBaseUI
         {
             AudioManager.Instance.PlaySound(1000);
             AudioManager.Instance.MusicMuteState = !IsOnState;
-            XPointEvent.ExcuteCallBackState = true;
+            XPointEvent.ExecuteCallBackState = true;
         });
 
         Toggle TogSound = SettingTransform.Find("Soundbg/Toggle_sound").GetComponent<Toggle>();
@@ -40,7 +40,7 @@ public class CSettingUI : CBaseUI
          {
              AudioManager.Instance.PlaySound(1000);
              AudioManager.Instance.SoundMuteState = !IsOnState;
-             XPointEvent.ExcuteCallBackState = true;
+             XPointEvent.ExecuteCallBackState = true;
 
          });
     }
@@ -65,7 +65,7 @@ public class CSettingUI : CBaseUI
     {
         SettingTransform.DOLocalMoveY(SettingViewY, 0.3f).OnComplete(()=>{
 
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.SettingUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.SettingUI);
         });
     }
 

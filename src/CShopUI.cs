@@ -81,8 +81,8 @@ public class CShopUI : CBaseUI
         {
             return;
         }
-        int ReaminSeconds = Mathf.CeilToInt((float)RemainTime[0]);
-        if (ReaminSeconds == 0)
+        int RemainSeconds = Mathf.CeilToInt((float)RemainTime[0]);
+        if (RemainSeconds == 0)
         {
             obj.Find("Text_Time").GetComponent<Text>().gameObject.SetActive(false);
             obj.Find("Button_Adv").GetComponent<Button>().interactable = true;
@@ -93,7 +93,7 @@ public class CShopUI : CBaseUI
             obj.Find("Button_Adv/Image").gameObject.SetActive(false);
             obj.Find("Text_Time").GetComponent<Text>().gameObject.SetActive(true);
             obj.Find("Button_Adv").GetComponent<Button>().interactable = false;
-            obj.Find("Text_Time").GetComponent<Text>().text = GameCommon.FormatTime(ReaminSeconds);
+            obj.Find("Text_Time").GetComponent<Text>().text = GameCommon.FormatTime(RemainSeconds);
         }
     }
 
@@ -192,7 +192,7 @@ public class CShopUI : CBaseUI
             {
                 FreeBoxGetTimer.SetDeleteFlag(true);
             }
-            CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.ShopUI);
+            CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.ShopUI);
         });
     }
 
@@ -292,7 +292,7 @@ public class CShopUI : CBaseUI
         {
             return;
         }
-        XPointEvent.ExcuteCallBackState = true;
+        XPointEvent.ExecuteCallBackState = true;
         FreeBoxGetTime = GameCommon.ConvertDataTimeToLong(System.DateTime.Now) + GameConstant.GetInstance.FreeBoxInterval;
         CLocalPlayerData PlayerData = CPlayerController.GetInstance().PlayerData;
         string freekey = string.Format("{0}BoxFreeTime", PlayerData.PlayerID);
@@ -347,9 +347,9 @@ public class CShopUI : CBaseUI
         StateStorage.SaveData<byte[]>(key, WatchAdvCount);
     }
 
-    public void OnWatchAdCallBack(bool SueecssState)
+    public void OnWatchAdCallBack(bool SuccessState)
     {
-        if (!SueecssState)
+        if (!SuccessState)
         {
             return;
         }
@@ -364,14 +364,14 @@ public class CShopUI : CBaseUI
         {
             return false;
         }
-        int randTotalWeihgt = shopdata.BlueWeight + shopdata.CommonWeight + shopdata.PurpleWeight;
+        int randTotalWeight = shopdata.BlueWeight + shopdata.CommonWeight + shopdata.PurpleWeight;
         int randValue = 0;
         byte[] CardLvCountList = new byte[3] { 0, shopdata.BlueCarNum, shopdata.PurpleCarNum };
 
         int RestCardNum = shopdata.CardTotalNum - shopdata.BlueCarNum - shopdata.PurpleCarNum;
         for (int i = 0; i < RestCardNum; ++i)
         {
-            randValue = Random.Range(0, randTotalWeihgt);
+            randValue = Random.Range(0, randTotalWeight);
             if (randValue < shopdata.BlueWeight)
             {
                 CardLvCountList[1]++;
@@ -475,26 +475,26 @@ public class CShopUI : CBaseUI
         go.transform.SetAsLastSibling();
 
         string cardimgBg = null;
-        Transform AnimatiTf ;
+        Transform AnimationTf ;
         if (CardData.Quality -1 == (byte)CardQulity_Enum.CardQulity_Common)
         {
-            AnimatiTf = go.transform.Find("Effect/Common");
+            AnimationTf = go.transform.Find("Effect/Common");
             cardimgBg = "Cardbg_Com";
         }
         else if (CardData.Quality - 1 == (byte)CardQulity_Enum.CardQulity_Rare)
         {
-            AnimatiTf = go.transform.Find("Effect/Rare");
+            AnimationTf = go.transform.Find("Effect/Rare");
             cardimgBg = "Cardbg_Blue";
         }
         else
         {
-            AnimatiTf = go.transform.Find("Effect/Lengend");
+            AnimationTf = go.transform.Find("Effect/Lengend");
             cardimgBg = "Cardbg_Epic";
         }
-        AnimatiTf.gameObject.SetActive(true);
-        AnimatiTf.DOScale(1.0f, 0.6f);
-        AnimatiTf.DORotate(new Vector3(0, 720, 0), 0.6f, RotateMode.FastBeyond360).OnComplete(()=> {
-            AnimatiTf.gameObject.SetActive(false);
+        AnimationTf.gameObject.SetActive(true);
+        AnimationTf.DOScale(1.0f, 0.6f);
+        AnimationTf.DORotate(new Vector3(0, 720, 0), 0.6f, RotateMode.FastBeyond360).OnComplete(()=> {
+            AnimationTf.gameObject.SetActive(false);
             go.transform.Find("Cardbord").gameObject.SetActive(true);
             go.transform.Find("Cardbord/Image/Text_Num").GetComponent<Text>().text = "X" + card.Value.nCardNum.ToString();
             go.transform.Find("Cardbord/Image_Icon").GetComponent<Image>().sprite = bundle.LoadAsset<Sprite>(CardData.Icon);
@@ -640,7 +640,7 @@ public class CShopUI : CBaseUI
                 {
                     FreeBoxGetTimer.SetDeleteFlag(true);
                 }
-                CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.ShopUI);
+                CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.ShopUI);
                 Object.Destroy(ShowCardResultUI);
             });
         }

@@ -147,14 +147,14 @@ public  class CTaskUI : CBaseUI
         // only when the tween finishes.
         TaskViewTransform.DOLocalMoveY(TaskViewStartY, 0.3f).OnComplete(() =>
             {
-                CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.TaskUI);
+                CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.TaskUI);
             }
                 );
     }
 
-    public override void DestoryUI()
+    public override void DestroyUI()
     {
-        base.DestoryUI();
+        base.DestroyUI();
     }
 
     private void OnCloseEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)

@@ -1,5 +1,5 @@
 /*
- * Runs a six-slot prize wheel popup. InitTrurntableData should store the online earnings before
+ * Runs a six-slot prize wheel popup. InitTurntableData should store the online earnings before
  * InitUI runs, because the slot labels scale coin rewards by them. InitUI labels the slots, picks
  * which spin button is shown and subscribes to the player's turntable countdown; CloseUI
  * unsubscribes before destroying the panel. A spin picks a random slot, rotates the wheel onto it,
@@ -20,7 +20,7 @@ public  class CTurntableUI : CBaseUI
     #region 数据
     private float TurntableViewY;
     /// <summary>
-    /// Online earnings from InitTrurntableData; type-1 slots pay these earnings times MoneyMul plus
+    /// Online earnings from InitTurntableData; type-1 slots pay these earnings times MoneyMul plus
     /// Reward.
     /// </summary>
     private long CurOnlineEarnings;
@@ -51,7 +51,7 @@ public  class CTurntableUI : CBaseUI
         MaxTurntableIntervalCount = GameConstant.GetInstance.TurntableIntervalDataList.Count;
     }
 
-    public void InitTrurntableData(long OnlineEarnings)
+    public void InitTurntableData(long OnlineEarnings)
     {
         CurOnlineEarnings = OnlineEarnings;
     }
@@ -195,7 +195,7 @@ public  class CTurntableUI : CBaseUI
         CPlayerController PlayerController = CPlayerController.GetInstance();
         // Unsubscribes so the destroyed panel no longer receives countdown ticks.
         PlayerController.TurntableCountdownAction -= RefreshTurntableCountText;
-        CGameUIManager.GetInstance().DestoryGameUIOjbect(GameUIEnum.TurntableUI);
+        CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.TurntableUI);
     }
     private void OnCloseEvent(GameEventTriggerType eventtype, object message, PointerEventData eventData)
     {

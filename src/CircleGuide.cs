@@ -13,13 +13,13 @@ public class CircleGuide : GuideBase
     private float r;
     private float scaleR;
 
-    public override void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxConllider = null)
+    public override void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxCollider = null)
     {
-        base.Guide(_canvas, _target, _translateType, _moveTime, _scale, _scaleTime, worldBoxConllider);
+        base.Guide(_canvas, _target, _translateType, _moveTime, _scale, _scaleTime, worldBoxCollider);
 
         float w = (targetCorners[3].x - targetCorners[0].x) * 0.5f;
         float h = (targetCorners[1].y - targetCorners[0].y) * 0.5f;
-        if (worldBoxConllider != null)
+        if (worldBoxCollider != null)
         {
             w = _target.rect.width * 0.5f;
             h = _target.rect.height * 0.5f;

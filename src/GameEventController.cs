@@ -96,7 +96,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
         CBuildingUI UIData = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.BuildingUI) as CBuildingUI;
         UIData.InitBuildingData(BuildID, TaskID, TaskAction);
         UIData.ShowUI(true);
-        XPointEvent.ExcuteCallBackState =true;
+        XPointEvent.ExecuteCallBackState =true;
     }
 
 
@@ -108,7 +108,7 @@ public class GameEventController : MonoBehaviour, IPointerUpHandler,IScrollHandl
         CBuildConfirm UIData = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.BuildConfirmUI) as CBuildConfirm;
         UIData.SetBuildingID(BuildID, TaskAction);
         UIData.ShowUI(true);
-        XPointEvent.ExcuteCallBackState = true;
+        XPointEvent.ExecuteCallBackState = true;
     }
 
 

@@ -51,17 +51,17 @@ public class GuideBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Highlights _target. With worldBoxConllider the highlight goes where the main camera shows
+    /// Highlights _target. With worldBoxCollider the highlight goes where the main camera shows
     /// that collider, sized as _target.
     /// </summary>
-    public virtual void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxConllider = null)
+    public virtual void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxCollider = null)
     {
         material = GetComponent<Image>().material;
         Camera CanvasCamera = GameMain.UICamera.GetComponent<Camera>();
         Vector3 Position;
-        if (worldBoxConllider != null)
+        if (worldBoxCollider != null)
         {
-            Position = GameFunction.WorldToLocalPointInRectangle(worldBoxConllider.transform.position, GameMain.MainCamera.GetComponent<Camera>(), _canvas, CanvasCamera);
+            Position = GameFunction.WorldToLocalPointInRectangle(worldBoxCollider.transform.position, GameMain.MainCamera.GetComponent<Camera>(), _canvas, CanvasCamera);
         }
         else
         {

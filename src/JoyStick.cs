@@ -153,7 +153,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         // The canvas is found by the name "Canvas" and is later used for the screen-to-local
         // conversions and as the area the drag must stay inside.
         GameCanvasUI = GameObject.Find("Canvas").GetComponent<Canvas>();
-        // The position captured here is the one that ResetJoyStickPostion restores after every
+        // The position captured here is the one that ResetJoyStickPosition restores after every
         // release or cancel.
         FormerJoyStickLocalPosition = this.transform.localPosition;
     }
@@ -192,18 +192,18 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
     }
 
     //获取容器得位置
-    public Vector3 GetViewportPostion()
+    public Vector3 GetViewportPosition()
     {
-        Vector3 postion = Vector3.zero;
+        Vector3 position = Vector3.zero;
         if (viewPivot)
         {
             // Adds the viewport's local position to its parent's, then shifts left by the viewport
             // width plus 20; with the parent at (500,100), the viewport at (0,0) and a width of
             // 200, the result is (280,100).
-            postion = viewPivot.localPosition + viewPivot.parent.localPosition;
-            postion.x -= (viewPivot.sizeDelta.x + 20);
+            position = viewPivot.localPosition + viewPivot.parent.localPosition;
+            position.x -= (viewPivot.sizeDelta.x + 20);
         }
-        return (postion);
+        return (position);
     }
     
 	#region 注册摇杆事件
@@ -211,7 +211,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
     /// Each call replaces the slot's current handler instead of adding to it, so calling without a
     /// handler clears that slot; JoySitck_None is ignored.
     /// </summary>
-    public void RigisterJoyStickHandler(JoySitckEvent _eventType, JoyStickHandler _onJoyStickHandler = null)
+    public void RegisterJoyStickHandler(JoySitckEvent _eventType, JoyStickHandler _onJoyStickHandler = null)
     {
         switch (_eventType)
         {
@@ -250,7 +250,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
     }
     //注销对应事件
-    public void UnRigisterJoyStickHandler(JoySitckEvent _eventType)
+    public void UnRegisterJoyStickHandler(JoySitckEvent _eventType)
     {
         switch (_eventType)
         {
@@ -289,25 +289,25 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
     }
     //记载raycasttarget事件
-    public void RigisterJoyStickRaycastTargetHandler(JoyStickRaycastTargetHandler _onUpHandler, JoyStickRaycastTargetHandler _onDownHandler)
+    public void RegisterJoyStickRaycastTargetHandler(JoyStickRaycastTargetHandler _onUpHandler, JoyStickRaycastTargetHandler _onDownHandler)
     {
         this.raycastDownHandler = _onDownHandler;
         this.raycastUpHandler = _onUpHandler;
     }
     //释放
-    public void UnRigisterJoyStickRaycastTargetHandler()
+    public void UnRegisterJoyStickRaycastTargetHandler()
     {
         // Clears both raycast callbacks in one assignment.
         this.raycastDownHandler = this.raycastUpHandler = null;
     }
     //重置所有事件
-    public void ResetRigisterJoyStickHandler()
+    public void ResetRegisterJoyStickHandler()
     {
         // Drops every joystick listener, but the raycast callbacks are kept.
         this.moveHandler = this.beginHandler = this.endHandler = this.upHandler = this.downHandler = this.longPressHandler = null;
     }
     //重置初始位置
-    void ResetJoyStickPostion()
+    void ResetJoyStickPosition()
     {
         this.transform.localPosition = this.FormerJoyStickLocalPosition;
     }
@@ -323,7 +323,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
 
         //超出tagter范围内返回
-        bool reysetPostionState = false;
+        bool resetPositionState = false;
         Vector2 localPost = Vector2.zero;
         RectTransform targetRetTransform = GameCanvasUI.transform as RectTransform;
         // The pointer is read from Input.mousePosition and converted into the canvas's local space
@@ -331,7 +331,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         RectTransformUtility.ScreenPointToLocalPointInRectangle(targetRetTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPost);
         if (targetRetTransform.rect.Contains(localPost) == false)
         {
-            reysetPostionState = true;
+            resetPositionState = true;
             // Leaving the canvas ends the drag with this as the sender, just like a normal end.
             CallEndHandler(this);
         }
@@ -341,17 +341,17 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
             RectTransformUtility.ScreenPointToLocalPointInRectangle(disableRetTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPost);
             if (disableRetTransform.rect.Contains(localPost))
             {
-                reysetPostionState = true;
+                resetPositionState = true;
                 // Releasing over the cancel button is reported with a null sender, which is what
                 // lets listeners tell a cancel apart from a normal end; because CallEndHandler
                 // ignores a second call, only the first end counts.
                 this.CallEndHandler(null);
             }
         }
-        if(reysetPostionState)
+        if(resetPositionState)
         {
             this.pot.anchoredPosition = Vector2.zero;
-            this.ResetJoyStickPostion();
+            this.ResetJoyStickPosition();
             this.RefreshJoyStickUI(false);
             // Turning off both axes stops the ScrollRect from moving the knob again until the next
             // press turns them back on.
@@ -517,7 +517,7 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
         // The position reset, the hiding of the visuals and the clearing of the direction happen on
         // every release, including the forced one from JoyStickEnable.
-        this.ResetJoyStickPostion();
+        this.ResetJoyStickPosition();
         this.RefreshJoyStickUI(false);
         this.offset = Vector3.zero;
         this.potScale = 0f;
@@ -543,11 +543,11 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
     }
 
     //设置百分比数值
-    public void RefreshJoyStickCoolingTime(float CollingTime)
+    public void RefreshJoyStickCoolingTime(float CoolingTime)
     {
         if(JoyStickCoolingImage != null)
         {
-            JoyStickCoolingImage.fillAmount = CollingTime;
+            JoyStickCoolingImage.fillAmount = CoolingTime;
         }
     }
 }

@@ -12,9 +12,9 @@ public class RectGuide : GuideBase
     private float scaleWidth;
     private float scaleHeight;
 
-    public override void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxConllider = null)
+    public override void Guide(Canvas _canvas, RectTransform _target, TranslateType _translateType = TranslateType.Direct, float _moveTime = 1.0f, float _scale = 0.0f, float _scaleTime = 0.0f, BoxCollider worldBoxCollider = null)
     {
-        base.Guide(_canvas, _target, _translateType, _moveTime, _scale, _scaleTime, worldBoxConllider);
+        base.Guide(_canvas, _target, _translateType, _moveTime, _scale, _scaleTime, worldBoxCollider);
 
         width = (targetCorners[3].x - targetCorners[0].x) * 0.5f;
         height = (targetCorners[1].y - targetCorners[0].y) * 0.5f;

@@ -1,7 +1,7 @@
 /*
  * Pointer input on a UI object, handed to one callback as GameEventTriggerType values: PointerDown,
  * Press every frame while held, PointerUp and PointerClick, each with the message given when the
- * callback was set. A click also sets ExcuteCallBackState, which the tutorial waits on.
+ * callback was set. A click also sets ExecuteCallBackState, which the tutorial waits on.
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,7 +14,7 @@ public class XPointEvent : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     /// Set to true after every click handled here; the guide clears it and waits for it, and code
     /// that reacts to clicks by other means sets it itself.
     /// </summary>
-    public static bool ExcuteCallBackState { get; set; }
+    public static bool ExecuteCallBackState { get; set; }
 
     private PointEventCallBack CallBack;
     private object Message;
@@ -52,7 +52,7 @@ public class XPointEvent : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         Report(GameEventTriggerType.PointerClick, eventData);
-        ExcuteCallBackState = true;
+        ExecuteCallBackState = true;
     }
 
     private void Update()

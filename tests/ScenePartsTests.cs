@@ -147,12 +147,12 @@ public class ScenePartsTests : IDisposable
         stick.JoyStickEnable = true;
         var events = new List<string>();
         JoyStickArgs lastMove = null;
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_Down, (o, e) => events.Add("down"));
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_Up, (o, e) => events.Add("up"));
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_LongPress, (o, e) => events.Add("long"));
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_BeginDrag, (o, e) => events.Add("begin"));
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_MoveDrag, (o, e) => lastMove = e);
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_EndDrag, (o, e) => events.Add(o == null ? "cancel" : "end"));
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_Down, (o, e) => events.Add("down"));
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_Up, (o, e) => events.Add("up"));
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_LongPress, (o, e) => events.Add("long"));
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_BeginDrag, (o, e) => events.Add("begin"));
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_MoveDrag, (o, e) => lastMove = e);
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_EndDrag, (o, e) => events.Add(o == null ? "cancel" : "end"));
         PointerEventData data = new PointerEventData(EventSystem.current);
         RectTransform knob = (RectTransform)stick.transform.Find("Viewport/Joy");
 
@@ -206,7 +206,7 @@ public class ScenePartsTests : IDisposable
         Frames(0.1f);
         var events = new List<string>();
         foreach (JoySitckEvent kind in new[] { JoySitckEvent.JoySitck_Down, JoySitckEvent.JoySitck_Up, JoySitckEvent.JoySitck_BeginDrag, JoySitckEvent.JoySitck_EndDrag, JoySitckEvent.JoySitck_LongPress })
-            stick.RigisterJoyStickHandler(kind, (o, e) => events.Add(kind.ToString()));
+            stick.RegisterJoyStickHandler(kind, (o, e) => events.Add(kind.ToString()));
         PointerEventData data = new PointerEventData(EventSystem.current);
 
         // Not enabled yet: nothing.
@@ -227,7 +227,7 @@ public class ScenePartsTests : IDisposable
         // A cooldown set during a drag still lets the release end it, and no move follows.
         events.Clear();
         int moves = 0;
-        stick.RigisterJoyStickHandler(JoySitckEvent.JoySitck_MoveDrag, (o, e) => moves++);
+        stick.RegisterJoyStickHandler(JoySitckEvent.JoySitck_MoveDrag, (o, e) => moves++);
         stick.RefreshJoyStickCoolingTime(0f);
         StubEngine.Press(touch);
         stick.OnBeginDrag(data);
@@ -241,7 +241,7 @@ public class ScenePartsTests : IDisposable
         // A press outside the touch button (on the cancel button's spot) starts nothing.
         events.Clear();
         stick.RefreshJoyStickCoolingTime(0f);
-        stick.UnRigisterJoyStickHandler(JoySitckEvent.JoySitck_LongPress);
+        stick.UnRegisterJoyStickHandler(JoySitckEvent.JoySitck_LongPress);
         StubEngine.Press(cancel);
         StubEngine.Release(cancel);
         Assert.Empty(events);
