@@ -1,4 +1,4 @@
-// Jobs 8-10: random and double-money events, double income, speed-up and fast charge.
+// Random and double-money events, double income, speed-up and fast charge.
 using System.Text.RegularExpressions;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 21 through the host: one finger pans the camera (with inertia, inside the CamBox), two pinch between the zoom
+// Through the host: one finger pans the camera (with inertia, inside the CamBox), two pinch between the zoom
 // limits, and a tap with no movement routes to a building, a lock icon or a zone.
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Jobs 2-5: the tutorial, unlocking buildings, building and upgrading furniture, income.
+// The tutorial, unlocking buildings, building and upgrading furniture, income.
 using Xunit;
 
 public class CoreLoopTests

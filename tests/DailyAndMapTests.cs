@@ -1,4 +1,4 @@
-// Jobs 16-20: login reward, offline income, obstacles, map upgrade, settings.
+// Login reward, offline income, obstacles, map upgrade, settings.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;

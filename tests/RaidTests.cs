@@ -1,4 +1,4 @@
-// Jobs 14-15: the fire raid (list, team, the raid on the map, win and loss) and the medals.
+// The fire raid (list, team, the raid on the map, win and loss) and the medals.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 24: the parts only a scene or a caller places, placed here in-process as a scene would and run on the engine stand-in's frames.
+// The parts only a scene or a caller places, placed here in-process as a scene would and run on the engine stand-in's frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Jobs 11-13: the lucky wheel, the quiz, the card collection and the shop.
+// The lucky wheel, the quiz, the card collection and the shop.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Job 23: the visitor login against the server stand-in, saving to it, its messages' dialogs and the reconnect.
+// The visitor login against the server stand-in, saving to it, its messages' dialogs and the reconnect.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 6 and 7: the staff (firemen, the dispatcher, hotline calls, the truck) and the tasks.
+// The staff (firemen, the dispatcher, hotline calls, the truck) and the tasks.
 using System.Collections.Generic;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Jobs 1 and 22: the start, the map, the top bar, the saves across a restart, and the game clock.
+// The start, the map, the top bar, the saves across a restart, and the game clock.
 using Xunit;
 
 public class StartTests
