@@ -38,7 +38,7 @@ public class CGameDataMgr
         CardDataMgr.LoadCardDataFile();
         RolePrefabDataMgr.LoadRolePrefabDataFile();
         FireRaidDataMgr.LoadFireRaidDataFile();
-        MedalDatMgr.LoadMedalDataFile();
+        MedalDataMgr.LoadMedalDataFile();
         LoginRewardDataMgr.LoadLoginRewardDataFile();
         TurntableDataMgr.LoadTurntableDataFile();
         QuestionDataMgr.LoadAnswerRewardDataFile();
@@ -65,7 +65,7 @@ public class CGameDataMgr
     public CCardDataMgr CardDataMgr = new CCardDataMgr();
     public CRolePrefabDataMgr RolePrefabDataMgr = new CRolePrefabDataMgr();
     public CFireRaidDataMgr FireRaidDataMgr = new CFireRaidDataMgr();
-    public CMedalDataMgr MedalDatMgr = new CMedalDataMgr();
+    public CMedalDataMgr MedalDataMgr = new CMedalDataMgr();
     public CLoginRewardDataMgr LoginRewardDataMgr = new CLoginRewardDataMgr();
     public CTurntableDataMgr TurntableDataMgr = new CTurntableDataMgr();
     public CQuestionDataMgr QuestionDataMgr = new CQuestionDataMgr();

@@ -136,12 +136,12 @@ public class CGuideDataMgr
     /// list is always new and non-null, and empty when the group is unknown, though the step
     /// objects in it are the stored ones.
     /// </summary>
-    public void GetGuideData(int GuidID, out List< CGuideData> OutGuideDataList)
+    public void GetGuideData(int GuideID, out List< CGuideData> OutGuideDataList)
     {
         OutGuideDataList = new List<CGuideData>();
-        if (GuideDataDictionary.ContainsKey(GuidID))
+        if (GuideDataDictionary.ContainsKey(GuideID))
         {
-            OutGuideDataList.AddRange(GuideDataDictionary[GuidID]);
+            OutGuideDataList.AddRange(GuideDataDictionary[GuideID]);
         }
     }
 }

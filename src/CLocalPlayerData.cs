@@ -74,7 +74,7 @@ public class CLocalPlayerData
     public List<ushort> TaskIdList { get { return CurTaskIdList; } set { CurTaskIdList = value; } }
     public string GuideKey { get { return strGuideKey; } }
 
-    private string GuidCompleteKey = "-GuidCompleteKey_{0}";
+    private string GuideCompleteKey = "-GuidCompleteKey_{0}";
     private List<int> CurGuideCompleteList = new List<int>();
 
 
@@ -176,7 +176,7 @@ public class CLocalPlayerData
         {
             nOfflineTime = GameCommon.ConvertDataTimeToLong(DateTime.Now) - StateStorage.LoadData<long>(Key);
         }
-        Key = string.Format(GuidCompleteKey, PlayerID);
+        Key = string.Format(GuideCompleteKey, PlayerID);
         if (StateStorage.HasKey(Key))
         {
             CurGuideCompleteList = StateStorage.LoadData<List<int>>(Key);
@@ -436,7 +436,7 @@ public class CLocalPlayerData
             PlayerMedalAction(nMedalCount);
         }
         float AdditionRate = 0;
-        CGameDataMgr.Instance.MedalDatMgr.GetMedalAddition(nMedalCount, out AdditionRate);
+        CGameDataMgr.Instance.MedalDataMgr.GetMedalAddition(nMedalCount, out AdditionRate);
         fMedalIncomeRate = nMedalCount * GameConstant.GetInstance.MedalCountIncomeRatio + AdditionRate;
         StateStorage.SaveData<uint>(string.Format("{0}MedalCount", PlayerID), nMedalCount);
     }
@@ -533,7 +533,7 @@ public class CLocalPlayerData
         if (CurGuideCompleteList.Contains(GuideID) == false)
         {
             CurGuideCompleteList.Add(GuideID);
-            string Key = string.Format(GuidCompleteKey, PlayerID);
+            string Key = string.Format(GuideCompleteKey, PlayerID);
             StateStorage.SaveData<List<int>>(Key, CurGuideCompleteList);
         }
     }

@@ -47,7 +47,7 @@ public class CMedalUI : CBaseUI
 
         //获得metal条目列表
         List<CMedalData> MedalDataList;
-        CGameDataMgr.Instance.MedalDatMgr.GetMedalDataList(out MedalDataList);
+        CGameDataMgr.Instance.MedalDataMgr.GetMedalDataList(out MedalDataList);
 
         foreach (CMedalData MedalDataMgr in MedalDataList)
         {

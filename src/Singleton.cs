@@ -145,12 +145,12 @@ public class StringUnit {
         return value;
     }
     public int ReadInt() {
-        int value = int.Parse(this.ClearZeroLefe(mInfo.Substring(index, mCountLen)));
+        int value = int.Parse(this.ClearZeroLeft(mInfo.Substring(index, mCountLen)));
         index += mCountLen;
         return value;
     }
     public float ReadFloat() {
-        float value = float.Parse(this.ClearZeroLefe(mInfo.Substring(index, mCountLen)));
+        float value = float.Parse(this.ClearZeroLeft(mInfo.Substring(index, mCountLen)));
         index += mCountLen;
         return value;
     }
@@ -165,7 +165,7 @@ public class StringUnit {
     /// steps back one at the dot and gives "0.50", while "001.50" gives "1.50". An all-zero field
     /// comes back unchanged.
     /// </summary>
-    string ClearZeroLefe(string _value) {
+    string ClearZeroLeft(string _value) {
         int num = 0;
         for (int i = 0; i < _value.Length; i++) {
             if (_value[i].ToString() == "0") {
