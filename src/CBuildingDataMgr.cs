@@ -278,10 +278,10 @@ public class CBuildingDataMgr
     /// Builds a fresh list of every building whose BuildingType equals the argument, and returns
     /// true even when that list is empty.
     /// </summary>
-    public bool GetBuildingData(int ByteType, out List<CBuildingData> BuildingDataList)
+    public bool GetBuildingData(int BuildingType, out List<CBuildingData> BuildingDataList)
     {
 
-        BuildingDataList = GameBuildingDataDictionary.Values.ToList().FindAll(Value => Value.BuildingType== ByteType);
+        BuildingDataList = GameBuildingDataDictionary.Values.ToList().FindAll(Value => Value.BuildingType== BuildingType);
         return true;
     }
     /// <summary>

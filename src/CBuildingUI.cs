@@ -646,7 +646,7 @@ public class CBuildingUI : CBaseUI {
         CurBuilding.SaveBuildingData ();
         CurObjectClickState = false;
 
-        if (_PlayerController.MapLevel == 1 && Furniture.CurLevel >= MapData.ObjMaxLevel && !_PlayerController.PlayerData.IsGuideID(2000)) {
+        if (_PlayerController.MapLevel == 1 && Furniture.CurLevel >= MapData.ObjMaxLevel && !_PlayerController.PlayerData.IsCompleteGuideID(2000)) {
             CloseUI();
             CGuideUI _GuideUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.GuideUI) as CGuideUI;
             _GuideUI.InitGuideID(2000);

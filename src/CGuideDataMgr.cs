@@ -57,16 +57,16 @@ public class CGuideDataMgr
             {
                 // The format is "text|x*y*z". Missing or bad coordinates stay 0, so "Tap|1.5"
                 // places the prompt at (1.5, 0, 0).
-                string[] TempOne = rows[i][3].Split('|');
-                if(TempOne.Length >= 1)
+                string[] PromptStr = rows[i][3].Split('|');
+                if(PromptStr.Length >= 1)
                 {
-                    NewGuideData.PromptText = TempOne[0];
+                    NewGuideData.PromptText = PromptStr[0];
                 }
-                if (TempOne.Length >= 2)
+                if (PromptStr.Length >= 2)
                 {
                     float f = 0.0f;
                     Vector3 Pos = Vector3.zero;
-                    string[] PosStr = TempOne[1].Split('*');
+                    string[] PosStr = PromptStr[1].Split('*');
                     if (PosStr.Length >= 1 && float.TryParse(PosStr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                     {
                         Pos.x = f;

@@ -522,7 +522,7 @@ public class CLocalPlayerData
     /// </summary>
     /// <param name="GuideID"></param>
     /// <returns></returns>
-    public bool IsGuideID(int GuideID)
+    public bool IsCompleteGuideID(int GuideID)
     {
         return CurGuideCompleteList.Contains(GuideID);
     }

@@ -82,10 +82,10 @@ public class CObjectDataMgr
             // Column 8 uses the form "attrID#value|attrID#value". For example, "1#0.5|3#2" gives
             // {1: 0.5, 3: 2}. Pieces without '#' are ignored, a non-numeric part becomes 0, and an
             // attribute ID repeated within one row throws. Column 9 is never read.
-            string[] str1 = readerRet[i][8].Split('|');
+            string[] attArray = readerRet[i][8].Split('|');
             int attID;
             float attValue;
-            foreach (var item in str1)
+            foreach (var item in attArray)
             {
                 str = item.Split('#');
                 if (str.Length >= 2)

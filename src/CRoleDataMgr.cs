@@ -41,8 +41,8 @@ public class CRoleDataMgr
 
             int value = 0;
             // Non-numeric pieces are skipped, so "3|4|" gives [3, 4].
-            string[] str1 = readerRet[i][2].Split('|');
-            foreach (string item in str1)
+            string[] prefabArray = readerRet[i][2].Split('|');
+            foreach (string item in prefabArray)
             {
                 if (int.TryParse(item, out value))
                 {

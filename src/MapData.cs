@@ -87,10 +87,10 @@ public class MapData
 
     public ConstructData GetConstructData(byte cstId)
     {
-        ConstructData CurStatusData;
-        if (CstDataMap.TryGetValue(cstId, out CurStatusData) == true)
+        ConstructData CurConstructData;
+        if (CstDataMap.TryGetValue(cstId, out CurConstructData) == true)
         {
-            return CurStatusData;
+            return CurConstructData;
         }
         else
         {
