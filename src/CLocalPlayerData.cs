@@ -533,8 +533,7 @@ public class CLocalPlayerData
         if (CurGuideCompleteList.Contains(GuideID) == false)
         {
             CurGuideCompleteList.Add(GuideID);
-            string Key = string.Format(GuideCompleteKey, PlayerID);
-            StateStorage.SaveData<List<int>>(Key, CurGuideCompleteList);
+            StateStorage.SaveData<List<int>>(string.Format(GuideCompleteKey, PlayerID), CurGuideCompleteList);
         }
     }
 

@@ -66,8 +66,7 @@ public class StringUnit {
     /// characters to take: "ab" appends "00000000002ab".
     /// </summary>
     public void Write(string _value) {
-        int temp = _value.Length;
-        mInfo = mInfo + GetString(temp) + _value;
+        mInfo = mInfo + GetString(_value.Length) + _value;
     }
 
     public void Write(int _value) {
