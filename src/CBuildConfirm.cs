@@ -10,7 +10,7 @@ public class CBuildConfirm : CBaseUI
 {
     private UnityEvent activeStateEvent = new UnityEvent();
     int CurSelectBuildingID = -1;
-    float MoveFormYValue = 0.0f;
+    float MoveFromYValue = 0.0f;
     long CurBuildMoney = 0;
     private UnityAction CurTaskAction;
 
@@ -36,7 +36,7 @@ public class CBuildConfirm : CBaseUI
         BgImageObject = RootMainUI.transform.Find("BG").gameObject;
         BuildButtonImage = MoveBgTransform.Find("BtnBuild").GetComponent<Image>();
 
-        MoveFormYValue = MoveBgTransform.localPosition.y;
+        MoveFromYValue = MoveBgTransform.localPosition.y;
     }
 
     public override void ShowUI(bool activeState = true)
@@ -61,7 +61,7 @@ public class CBuildConfirm : CBaseUI
 
     public override void CloseUI()
     {
-        MoveBgTransform.DOLocalMoveY(MoveFormYValue, 0.1f).OnComplete(() => 
+        MoveBgTransform.DOLocalMoveY(MoveFromYValue, 0.1f).OnComplete(() => 
         {
             CGameUIManager.GetInstance().DestroyGameUIObject(GameUIEnum.BuildConfirmUI);
         });
@@ -77,7 +77,7 @@ public class CBuildConfirm : CBaseUI
     {
         CurBuildMoney = -1;
         CBuildingData BuildingData = null;
-        CGameMapManager GameMaoManager = CGameMapManager.GetInstance();
+        CGameMapManager GameMapManager = CGameMapManager.GetInstance();
         if (CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(CurSelectBuildingID, out BuildingData))
         {
             Text NeedMoney = MoveBgTransform.Find("BtnBuild/Image/NeedMoney").GetComponent<Text>();
@@ -93,7 +93,7 @@ public class CBuildConfirm : CBaseUI
             {
                 BuildingIconImage.sprite = UIAssetBundle.LoadAsset<Sprite>(BuildingData.IconPrefab);
             }
-            CurBuildMoney = (long)(Mathf.CeilToInt((float)BuildingData.Money * (1 + GameMaoManager.CurMapData.CostRate)));
+            CurBuildMoney = (long)(Mathf.CeilToInt((float)BuildingData.Money * (1 + GameMapManager.CurMapData.CostRate)));
             NeedMoney.text = GameCommon.MoneyConvertUnitToText(CurBuildMoney);
 
             CPlayerController PlayerController = CPlayerController.GetInstance();

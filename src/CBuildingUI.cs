@@ -11,7 +11,7 @@ public class CBuildingUI : CBaseUI {
     private float CurBuildingLevel = 0f;
     // 建筑最大等级(累计最大等级)
     private float MaxBuildingLevel = 0f;
-    private float MoveFormYValue;
+    private float MoveFromYValue;
     private float MoveToYValue;
     // 升级建筑需要消耗的金币
     private long CurBuildMoney = 0L;
@@ -493,7 +493,7 @@ public class CBuildingUI : CBaseUI {
         BgTransform = RootMainUI.transform.Find ("Bg");
         BgCloseEventTransform = RootMainUI.transform.Find ("Bg_Close");
         MoveToYValue = BgTransform.GetComponent<RectTransform> ().rect.height;
-        MoveFormYValue = MoveToYValue + BgTransform.localPosition.y;
+        MoveFromYValue = MoveToYValue + BgTransform.localPosition.y;
         BuildingViewTransform = RootMainUI.transform.Find ("Bg/BuildingContent");
         WorkerViewTransform = RootMainUI.transform.Find ("Bg/Stafff");
         WorkerViewTransform.gameObject.SetActive (false);
@@ -526,7 +526,7 @@ public class CBuildingUI : CBaseUI {
                 }
                 TimeState++;
             });
-            BgTransform.DOLocalMoveY (MoveFormYValue, 0.3f).OnComplete (() => {
+            BgTransform.DOLocalMoveY (MoveFromYValue, 0.3f).OnComplete (() => {
                 XPointEvent.AutoAddListener (BgCloseEventTransform.gameObject, OnCloseClickEvent, null);
                 if (TimeState == 1) {
                     UIAnimationState = true;

@@ -39,7 +39,7 @@ public class CFireRaidUI : CBaseUI
         RaidTransform = RootMainUI.transform.Find("Bg");
         RaidViewY = RaidTransform.localPosition.y;
         XPointEvent.AutoAddListener(RaidTransform.Find("Bg_Close").gameObject, OnCloseUI, null);
-        XPointEvent.AutoAddListener(RaidTransform.Find("BuildingContent/ObjInfo/Image_help").gameObject, OnMedalUIEven, null);
+        XPointEvent.AutoAddListener(RaidTransform.Find("BuildingContent/ObjInfo/Image_help").gameObject, OnMedalUIEvent, null);
         InitFireRaidResetTime();
     }
 
@@ -539,7 +539,7 @@ public class CFireRaidUI : CBaseUI
         (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.MainUI) as CMainUI).ShowRaidRedDianTips(bResult);       
     }
 
-    void OnMedalUIEven(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
+    void OnMedalUIEvent(GameEventTriggerType eventtype, System.Object message, PointerEventData eventData)
     {
         if (eventtype != GameEventTriggerType.PointerClick)
             return;

@@ -72,12 +72,12 @@ public class CObstacleUI : CBaseUI
 
         //实例化解锁banner的list
         Transform UnlockTransform = RootMainUI.transform.Find("ImageBG/UnlockBG/UnlockObject");
-        foreach (string ObjicnName in CurObstacleData.UnlockIconList)
+        foreach (string ObjIconName in CurObstacleData.UnlockIconList)
         {
             //加载父节点
             GameObject ObjectCell = InstantiateUI("ObstacleObjlock", UnlockTransform);
             //设置object coin Icon
-            ObjectCell.transform.Find("ObjIcon").GetComponent<Image>().sprite = ObjectAssetBundle.LoadAsset<Sprite>(ObjicnName);
+            ObjectCell.transform.Find("ObjIcon").GetComponent<Image>().sprite = ObjectAssetBundle.LoadAsset<Sprite>(ObjIconName);
 
         }
 

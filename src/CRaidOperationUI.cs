@@ -194,25 +194,25 @@ public class CRaidOperationUI : CBaseUI
                 //当前的商品
                 CShopData CurShopData = null;
                 //放置奖励的父物体
-                var RewardParentcsTransform = DialogObject.transform.Find("ImageBG/ImageRewardBG");
+                var RewardParentTransform = DialogObject.transform.Find("ImageBG/ImageRewardBG");
 
                 if (CurFireRaidData.RewardType == 3)
                 {
                     if (CGameDataMgr.Instance.ShopDataMgr.GetShopData((byte)(CurFireRaidData.RewardValue), out CurShopData))
                     {
-                        AddRewardUI(CurShopData.Icon, 1, RewardParentcsTransform);
+                        AddRewardUI(CurShopData.Icon, 1, RewardParentTransform);
                     }
                 }
                 else
                 {
                     List<string> IconNameList = new List<string>() { "", "CashIcon", "zs 1", "", "zpq" };
-                    AddRewardUI(IconNameList[CurFireRaidData.RewardType], CurFireRaidData.RewardValue, RewardParentcsTransform);
+                    AddRewardUI(IconNameList[CurFireRaidData.RewardType], CurFireRaidData.RewardValue, RewardParentTransform);
                 }
 
                 //添加勋章
                 if (CurFireRaidData.MedalReward > 0)
                 {
-                    AddRewardUI("Icon_Medal", CurFireRaidData.MedalReward, RewardParentcsTransform);
+                    AddRewardUI("Icon_Medal", CurFireRaidData.MedalReward, RewardParentTransform);
                 }
             }
             //减少这次出战人物的状态
@@ -408,11 +408,11 @@ public class CRaidOperationUI : CBaseUI
 
         GameUIManager.GetGameUIObject(GameUIEnum.MainUI).ShowUI();
 
-        CFireRaidUI FirRaidUI = GameUIManager.GetGameUIObject(GameUIEnum.FireRaidUI) as CFireRaidUI;
+        CFireRaidUI FireRaidUI = GameUIManager.GetGameUIObject(GameUIEnum.FireRaidUI) as CFireRaidUI;
 
-        FirRaidUI.ShowUI(true);
+        FireRaidUI.ShowUI(true);
 
-        FirRaidUI.ShowRaidInfo(CurRaidId);
+        FireRaidUI.ShowRaidInfo(CurRaidId);
         //再次挑战
         GameUIManager.DestroyGameUIObject(GameUIEnum.RaidOperationUI);
 

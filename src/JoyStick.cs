@@ -324,12 +324,12 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
 
         //超出tagter范围内返回
         bool resetPositionState = false;
-        Vector2 localPost = Vector2.zero;
-        RectTransform targetRetTransform = GameCanvasUI.transform as RectTransform;
+        Vector2 localPos = Vector2.zero;
+        RectTransform targetRectTransform = GameCanvasUI.transform as RectTransform;
         // The pointer is read from Input.mousePosition and converted into the canvas's local space
         // so it can be tested against the canvas rect.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(targetRetTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPost);
-        if (targetRetTransform.rect.Contains(localPost) == false)
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(targetRectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPos);
+        if (targetRectTransform.rect.Contains(localPos) == false)
         {
             resetPositionState = true;
             // Leaving the canvas ends the drag with this as the sender, just like a normal end.
@@ -337,9 +337,9 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
         if (BreakButtonTransform)
         {
-            RectTransform disableRetTransform = BreakButtonTransform as RectTransform;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(disableRetTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPost);
-            if (disableRetTransform.rect.Contains(localPost))
+            RectTransform disableRectTransform = BreakButtonTransform as RectTransform;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(disableRectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPos);
+            if (disableRectTransform.rect.Contains(localPos))
             {
                 resetPositionState = true;
                 // Releasing over the cancel button is reported with a null sender, which is what
@@ -464,12 +464,12 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         }
 
         //初始化摇杆
-        Vector2 localPost = Vector2.zero;
+        Vector2 localPos = Vector2.zero;
         // The press is tested against the touch button, or against the parent when that child is
         // missing; only a hit inside it starts a gesture.
-        RectTransform targetRetTransform = (SkilltouchTransform == null) ? transform.parent as RectTransform : SkilltouchTransform as RectTransform;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(targetRetTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPost);
-        if (targetRetTransform.rect.Contains(localPost))
+        RectTransform targetRectTransform = (SkilltouchTransform == null) ? transform.parent as RectTransform : SkilltouchTransform as RectTransform;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(targetRectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out localPos);
+        if (targetRectTransform.rect.Contains(localPos))
         {
             this.EventState = JoySitckEvent.JoySitck_Down;
 
@@ -479,12 +479,12 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
             // The pointer is taken into the space of the stick's parent and compared with the
             // stick's localPosition; the clamp keeps the whole circle inside the target rect, so
             // with a radius of 98 and a rect from 0 to 400, x = 30 becomes 98 and x = 380 becomes 302.
-            Vector2 parentPost = Vector2.zero;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(this.transform.parent as RectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out parentPost);
-            if (this.JoyStickMoveState && Vector3.Distance(parentPost, this.transform.localPosition) > this.radius)
+            Vector2 parentPos = Vector2.zero;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(this.transform.parent as RectTransform, Input.mousePosition, GameCanvasUI.worldCamera, out parentPos);
+            if (this.JoyStickMoveState && Vector3.Distance(parentPos, this.transform.localPosition) > this.radius)
             {
-                JoyStickLocalPosition.x = Mathf.Clamp(parentPost.x, targetRetTransform.rect.xMin + this.radius, targetRetTransform.rect.xMax - radius);
-                JoyStickLocalPosition.y = Mathf.Clamp(parentPost.y, targetRetTransform.rect.yMin + this.radius, targetRetTransform.rect.yMax - radius);
+                JoyStickLocalPosition.x = Mathf.Clamp(parentPos.x, targetRectTransform.rect.xMin + this.radius, targetRectTransform.rect.xMax - radius);
+                JoyStickLocalPosition.y = Mathf.Clamp(parentPos.y, targetRectTransform.rect.yMin + this.radius, targetRectTransform.rect.yMax - radius);
                 this.transform.localPosition = JoyStickLocalPosition;
             }
             this.RefreshJoyStickUI(true);
