@@ -101,7 +101,7 @@ public class CAnswerUI : CBaseUI
         CurScheduleWidth = CurBackgroundTransform.Find("LevelContent/LevelBG").GetComponent<RectTransform>().rect.width / (CurMaxCount * 1.0f);
 
         CurAnswerConfirmObject = InstantiateUI("GameAnswerConfirm", "PromptUI");
-        CTipsDataMgr ConstDataMgr = CGameDataMgr.Instance.TipsDataMgr;
+        CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
         CurAnswerConfirmButton = CurAnswerConfirmObject.transform.Find("ImageBG/ButtonOk").GetComponent<Button>();
         CurRemainingAnswerCountText = CurAnswerConfirmObject.transform.Find("ImageBG/Text_CurNum").GetComponent<Text>();
         CurRemainingAnswerCountText.text = string.Empty;
@@ -116,18 +116,18 @@ public class CAnswerUI : CBaseUI
     //刷新答题时间
     private void RefreshAnswerTime(int RemainingTime)
     {
-        CTipsDataMgr ConstDataMgr = CGameDataMgr.Instance.TipsDataMgr;
+        CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
 
         //处理下时间格式
         bool IsCanParticipate = false;
         if (CPlayerController.GetInstance().PlayerAnswerCount < GameConstant.GetInstance.AnswerIntervalDataList.Count)
         {
             IsCanParticipate = true;
-            CurRemainingAnswerTimeText.text = ConstDataMgr.GetTipsText(2027, GameCommon.FormatTime(RemainingTime));
+            CurRemainingAnswerTimeText.text = TipsDataMgr.GetTipsText(2027, GameCommon.FormatTime(RemainingTime));
         }
         else
         {
-            CurRemainingAnswerTimeText.text = ConstDataMgr.GetTipsData(2026).TipsText;
+            CurRemainingAnswerTimeText.text = TipsDataMgr.GetTipsData(2026).TipsText;
         }
         CurAnswerConfirmButton.interactable = IsCanParticipate && (RemainingTime == 0);
         CurRemainingAnswerTimeText.gameObject.SetActive(!IsCanParticipate || RemainingTime != 0);
@@ -172,8 +172,8 @@ public class CAnswerUI : CBaseUI
         {
             return;
         }
-        CTipsDataMgr ConstDataMgr = CGameDataMgr.Instance.TipsDataMgr;
-        CurBackgroundTransform.Find("Question/Text_Num").GetComponent<Text>().text = ConstDataMgr.GetTipsText(2030, CurAnswerNumber+1);
+        CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
+        CurBackgroundTransform.Find("Question/Text_Num").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2030, CurAnswerNumber+1);
         CurBackgroundTransform.Find("Question/Text").GetComponent<Text>().text = CurQuestionDataList[CurAnswerNumber].Describe;
 
         List<string> OptionsList = new List<string>(CurQuestionDataList[CurAnswerNumber].OptionsList);
@@ -187,9 +187,9 @@ public class CAnswerUI : CBaseUI
             TextTransform.Find("ImageWrong").gameObject.SetActive(false);
             if (OptionsList.Count > 0)
             {
-                int Random = UnityEngine.Random.Range(0, OptionsList.Count);
-                TextTransform.Find("Text").GetComponent<Text>().text = OptionsList[Random];
-                OptionsList.RemoveAt(Random);
+                int RandomIndex = UnityEngine.Random.Range(0, OptionsList.Count);
+                TextTransform.Find("Text").GetComponent<Text>().text = OptionsList[RandomIndex];
+                OptionsList.RemoveAt(RandomIndex);
                 XPointEvent.AutoAddListener(TextTransform.gameObject, OnAnswerEvent, TextTransform);
             }
         }
@@ -199,15 +199,15 @@ public class CAnswerUI : CBaseUI
 
         if (AnswerData != null)
         {
-            AssetBundle VaultLibAsset =  AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
+            AssetBundle UIAssetBundle =  AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
             long Value = AnswerData.RewardValue;
             if (AnswerData.Type == 1)
             {
                 Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + Value);
             }
             CurBackgroundTransform.Find("Question/Reward_Num").GetComponent<Text>().text = string.Format("X{0}",GameCommon.MoneyConvertUnitToText(Value));
-            CurBackgroundTransform.Find("Question/RewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconNameList[AnswerData.Type]);
-            CurBackgroundTransform.Find("RewardContent/Image_Bg/Text_Mul").GetComponent<Text>().text = ConstDataMgr.GetTipsText(2029, AnswerData.Mulrate);
+            CurBackgroundTransform.Find("Question/RewardIcon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(IconNameList[AnswerData.Type]);
+            CurBackgroundTransform.Find("RewardContent/Image_Bg/Text_Mul").GetComponent<Text>().text = TipsDataMgr.GetTipsText(2029, AnswerData.Mulrate);
             int count = 0;
             Transform RewardBGTransform = CurBackgroundTransform.Find("RewardContent/Image_Bg/RewardContentBG");
             foreach (var RewardData in CurQuestionRewardDictionary)
@@ -223,7 +223,7 @@ public class CAnswerUI : CBaseUI
                 {
                     RewardObject = InstantiateUI("RewardContent", RewardBGTransform);
                 }
-                RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
+                RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(IconName);
                 RewardObject.transform.Find("Text_Num").GetComponent<Text>().text = string.Format("X{0}",GameCommon.MoneyConvertUnitToText(RewardData.Value));
                 LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.transform.Find("Text_Num").GetComponent<RectTransform>());
                 LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.GetComponent<RectTransform>());
@@ -243,10 +243,10 @@ public class CAnswerUI : CBaseUI
                 Value = (long)(CurOfflineGameRevenue * AnswerData.MoneyMulrate + Value);
             }
 
-            AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
+            AssetBundle UIAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
             string IconName = IconNameList[AnswerData.Type];
 
-            CurBackgroundTransform.Find("Button/Next/Image/Image").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
+            CurBackgroundTransform.Find("Button/Next/Image/Image").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(IconName);
             CurBackgroundTransform.Find("Button/Next/Image/Text").GetComponent<Text>().text = string.Format("X{0}", GameCommon.MoneyConvertUnitToText(Value));
             LayoutRebuilder.ForceRebuildLayoutImmediate(CurBackgroundTransform.Find("Button/Next/Image/Text").GetComponent<RectTransform>());
         }
@@ -261,21 +261,21 @@ public class CAnswerUI : CBaseUI
     //初始化答题奖励结算界面
     private void InitAnswerRewardUI()
     {
-        CTipsDataMgr ConstDataMgr = CGameDataMgr.Instance.TipsDataMgr;
+        CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
         RewardDialogObject = InstantiateUI("Success_Dialog", "PromptUI");
-        RewardDialogObject.transform.Find("ImageBG/TextTop").GetComponent<Text>().text = ConstDataMgr.GetTipsData(2024).TipsText;
+        RewardDialogObject.transform.Find("ImageBG/TextTop").GetComponent<Text>().text = TipsDataMgr.GetTipsData(2024).TipsText;
         int CurNum = Mathf.Clamp(CurAnswerNumber + 1, 0, CurMaxCount);
         RewardDialogObject.transform.Find("ImageBG/ImageTalkBG/TextContent").GetComponent<Text>().text =
-            ConstDataMgr.GetTipsText(2025, CurNum, 0.5f + CurNum * 0.03f + CurNum / 5 * 0.01f + UnityEngine.Random.Range(0.001f, 0.01f));
+            TipsDataMgr.GetTipsText(2025, CurNum, 0.5f + CurNum * 0.03f + CurNum / 5 * 0.01f + UnityEngine.Random.Range(0.001f, 0.01f));
 
         Transform RewardBGTransform = RewardDialogObject.transform.Find("ImageBG/ImageRewardBG");
-        AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
+        AssetBundle UIAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         foreach (var RewardData in CurQuestionRewardDictionary)
         {
             string IconName = IconNameList[RewardData.Key];
 
             GameObject RewardObject = InstantiateUI("RewardContent", RewardBGTransform);
-            RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
+            RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(IconName);
             RewardObject.transform.Find("Text_Num").GetComponent<Text>().text = string.Format("X{0}", GameCommon.MoneyConvertUnitToText((long)(RewardData.Value * CurMulrate)));
             LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.transform.Find("Text_Num").GetComponent<RectTransform>());
             LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.GetComponent<RectTransform>());
@@ -289,13 +289,13 @@ public class CAnswerUI : CBaseUI
         AnswerFailedObject = InstantiateUI("GameAnswerfailed", "PromptUI");
 
         Transform RewardBGTransform = AnswerFailedObject.transform.Find("ImageBG/ImageRewardBG");
-        AssetBundle VaultLibAsset = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
+        AssetBundle UIAssetBundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
         foreach (var RewardData in CurQuestionRewardDictionary)
         {
             string IconName = IconNameList[RewardData.Key];
 
             GameObject RewardObject = InstantiateUI("RewardContent", RewardBGTransform);
-            RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = VaultLibAsset.LoadAsset<Sprite>(IconName);
+            RewardObject.transform.Find("ImageRewardIcon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(IconName);
             RewardObject.transform.Find("Text_Num").GetComponent<Text>().text = GameCommon.MoneyConvertUnitToText((long)(RewardData.Value * CurMulrate));
             LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.transform.Find("Text_Num").GetComponent<RectTransform>());
             LayoutRebuilder.ForceRebuildLayoutImmediate(RewardObject.GetComponent<RectTransform>());
@@ -388,10 +388,10 @@ public class CAnswerUI : CBaseUI
         AudioManager.Instance.PlaySound(1000);
 
         string OptionsText = EventTransform.Find("Text").GetComponent<Text>().text;
-        string FolderName = "ImageWrong";
+        string MarkName = "ImageWrong";
         if (OptionsText == CurQuestionDataList[CurAnswerNumber].OptionsList[0])
         {
-            FolderName = "ImageRight";
+            MarkName = "ImageRight";
             CurNextAnswerObject.SetActive(true);
 
 
@@ -433,7 +433,7 @@ public class CAnswerUI : CBaseUI
             CurTimePersecond = null;
         }
 
-        EventTransform.Find(FolderName).gameObject.SetActive(true);
+        EventTransform.Find(MarkName).gameObject.SetActive(true);
     }
 
     //关闭答题界面确认

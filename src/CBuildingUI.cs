@@ -77,14 +77,14 @@ public class CBuildingUI : CBaseUI {
         int CachePos = 0;
         Toggle _BuildingToggle = null;
         GameObject _CurBuildingObject = null;
-        CPlayerController PlayerData = CPlayerController.GetInstance ();
+        CPlayerController PlayerController = CPlayerController.GetInstance ();
 
         CObjectDataMgr _ObjectDataMgr = CGameDataMgr.Instance.ObjectDataMgr;
 
         AssetBundle _AssetBundle = AssetBundleManager.GetAssetBundle (GameDefine.UIAssetBundle);
         
         foreach (CBuildingObjectData Data in RefreshList) {
-            if (Data.MapLevel > PlayerData.MapLevel) {
+            if (Data.MapLevel > PlayerController.MapLevel) {
                 continue;
             }
             if (CurBuildingDictionary.ContainsKey (Data.ID)) {
@@ -118,17 +118,17 @@ public class CBuildingUI : CBaseUI {
                 _BuildingToggle.group = BuildToggleGroup;
             }
             CurBuildMoney = Mathf.CeilToInt (_OutObjectData.Money * Data.UpCostPower);
-            CurBuildMoney = (long) (CurBuildMoney * (1 + CGameMapManager.GetInstance ().CurMapData.CostRate) * (1 - PlayerData.PlayerData.GetAttributeValue (PropertyType_Enum.BuildingConsumptionType)));
+            CurBuildMoney = (long) (CurBuildMoney * (1 + CGameMapManager.GetInstance ().CurMapData.CostRate) * (1 - PlayerController.PlayerData.GetAttributeValue (PropertyType_Enum.BuildingConsumptionType)));
             MaxBuildingLevel += _Furniture.MaxLevel;
             CurBuildingLevel += _Furniture.CurLevel;
 
             CurrencyType _CurrencyType = CurrencyType.Gold;
-            bool CurrencyState = (PlayerData.PlayerData.PlayerCoin - CurBuildMoney) >= 0;
+            bool CurrencyState = (PlayerController.PlayerData.PlayerCoin - CurBuildMoney) >= 0;
             if (_OutObjectData.Diamond > 0) {
                 _CurrencyType = CurrencyType.Diamond;
-                CurrencyState = (((long) PlayerData.PlayerData.PlayerDiamond) - (long) _OutObjectData.Diamond) >= 0;
+                CurrencyState = (((long) PlayerController.PlayerData.PlayerDiamond) - (long) _OutObjectData.Diamond) >= 0;
             }
-            _CurBuildingObject.transform.Find ("Image_Lock").gameObject.SetActive (Data.ObstacleID > 0 && !PlayerData.IsBuildingObstacleState (Data.ObstacleID));
+            _CurBuildingObject.transform.Find ("Image_Lock").gameObject.SetActive (Data.ObstacleID > 0 && !PlayerController.IsBuildingObstacleState (Data.ObstacleID));
             RefreshFurnitureUI (_CurBuildingObject, _Furniture, CurrencyState, _CurrencyType);
             Image LockImage = _CurBuildingObject.transform.Find ("Image_Lock").GetComponent<Image> ();
             Image IconImage = _CurBuildingObject.transform.Find ("ObjIcon").GetComponent<Image> ();

@@ -41,7 +41,7 @@ public class CCardUI : CBaseUI
         }
         CLocalPlayerData CurPlayData = CPlayerController.GetInstance().PlayerData;
         GameObject cardGo ;
-        UnityEngine.Object go = UIAssetBundle.LoadAsset("CardInfo");
+        UnityEngine.Object CardInfoPrefab = UIAssetBundle.LoadAsset("CardInfo");
         // 定义遍历的Item；
         var cardDataDic = CGameDataMgr.Instance.CardDataMgr.GetCardDataDic();
         byte Lev = 0;
@@ -51,7 +51,7 @@ public class CCardUI : CBaseUI
         foreach (var item in cardDataDic)
         {
             
-            cardGo = GameMain.instantiate(go) as GameObject;
+            cardGo = GameMain.instantiate(CardInfoPrefab) as GameObject;
             CurCardData = CurPlayData.GetRoleCardData(item.Key);
                 
             if (CurCardData == null)

@@ -35,15 +35,15 @@ public class CDoubleIncomeUI : CBaseUI
         //刷新待机时间ui
         CurIncomeTimeImage = ViewTransform.Find("BGmID/BGtop/TimeRateBg/Imagerate").GetComponent<Image>();
         CurIncomeTimeText = ViewTransform.Find("BGmID/BGtop/TimeRateBg/Text_TimeLast").GetComponent<Text>();
-        Text intro1 = ViewTransform.Find("BGmID/BGtop/Text_Des").GetComponent<Text>();
-        intro1.text = string.Format(intro1.text, GameConstant.GetInstance.IncomeTime);
-        Text intro2 = ViewTransform.Find("BGmID/BGtop/Text").GetComponent<Text>();
-        intro2.text = string.Format(intro2.text, GameConstant.GetInstance.IncomeMaxTime);
+        Text IncomeTimeDesText = ViewTransform.Find("BGmID/BGtop/Text_Des").GetComponent<Text>();
+        IncomeTimeDesText.text = string.Format(IncomeTimeDesText.text, GameConstant.GetInstance.IncomeTime);
+        Text IncomeMaxTimeText = ViewTransform.Find("BGmID/BGtop/Text").GetComponent<Text>();
+        IncomeMaxTimeText.text = string.Format(IncomeMaxTimeText.text, GameConstant.GetInstance.IncomeMaxTime);
         
-        Text intro3 = ViewTransform.Find("BGmID/Bgbottom/Text").GetComponent<Text>();
-        intro3.text = string.Format(intro3.text, GameConstant.GetInstance.WatchAdMaxCount,GameConstant.GetInstance.DiamondIncome);
-        Text intro4 = ViewTransform.Find("BGmID/Bgbottom/Image/Text (1)").GetComponent<Text>();
-        intro4.text = string.Format(intro4.text, GameCommon.MoneyConvertUnitToText(GameConstant.GetInstance.DiamondIncome));
+        Text IncomeTitleText = ViewTransform.Find("BGmID/Bgbottom/Text").GetComponent<Text>();
+        IncomeTitleText.text = string.Format(IncomeTitleText.text, GameConstant.GetInstance.WatchAdMaxCount,GameConstant.GetInstance.DiamondIncome);
+        Text IncomeNumText = ViewTransform.Find("BGmID/Bgbottom/Image/Text (1)").GetComponent<Text>();
+        IncomeNumText.text = string.Format(IncomeNumText.text, GameCommon.MoneyConvertUnitToText(GameConstant.GetInstance.DiamondIncome));
 
         // 次数刷新
         CurIncomeWatchAdText = ViewTransform.Find("BGmID/Bgbottom/AdvRateBg /Text_TimeLast").GetComponent<Text>();

@@ -221,13 +221,13 @@ public class CEventUI : CBaseUI
         }
         else
         {
-            CurrencyType CurProtect = CurrencyType.Gold;
+            CurrencyType CurCurrencyType = CurrencyType.Gold;
             if (CurEventData.RewardType == EventReward_Type.EventReward_Diamond)
             {
-                CurProtect = CurrencyType.Diamond;
+                CurCurrencyType = CurrencyType.Diamond;
             }
             (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(
-                30, 50, CurProtect, CurValue);
+                30, 50, CurCurrencyType, CurValue);
         }
         AudioManager.Instance.PlaySound(1001);
 

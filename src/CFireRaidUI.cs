@@ -45,8 +45,8 @@ public class CFireRaidUI : CBaseUI
 
     void InitFireRaidResetTime()
     {
-        long NowStamp = GameCommon.ConvertDataTimeToLong(ComputeRaidResetTime());
-        FireRaidResetTime = NowStamp - GameCommon.ConvertDataTimeToLong(DateTime.Now);
+        long ResetStamp = GameCommon.ConvertDataTimeToLong(ComputeRaidResetTime());
+        FireRaidResetTime = ResetStamp - GameCommon.ConvertDataTimeToLong(DateTime.Now);
 
         FireRaidResetTimer = new CTimerPersecondCall(FireRaidResetTime, FireRaidResetTimerCall);
         CTimerManager.Instance.RegisterTimer(FireRaidResetTimer);
@@ -65,8 +65,8 @@ public class CFireRaidUI : CBaseUI
         if (StateStorage.HasKey(ResetTimeString))
         {
             ResetTime = StateStorage.LoadData<DateTime>(ResetTimeString);
-            DateTime nowTime = DateTime.Now.AddDays(1);
-            if (nowTime.Year == ResetTime.Year && nowTime.Month == ResetTime.Month && nowTime.Day == ResetTime.Day)
+            DateTime TomorrowTime = DateTime.Now.AddDays(1);
+            if (TomorrowTime.Year == ResetTime.Year && TomorrowTime.Month == ResetTime.Month && TomorrowTime.Day == ResetTime.Day)
             {
                 IsInitData = false;
             }
@@ -85,13 +85,13 @@ public class CFireRaidUI : CBaseUI
 
     void FireRaidResetTimerCall(params object[] RemainTime)
     {
-        int NowTime = Mathf.CeilToInt((float)RemainTime[0]);
-        if (NowTime == 0)
+        int RemainSeconds = Mathf.CeilToInt((float)RemainTime[0]);
+        if (RemainSeconds == 0)
         {
             InitFireRaidResetTime();
             return;
         }
-        RaidTransform.Find("BuildingContent/ObjInfo/Image/Text").GetComponent<Text>().text = GameCommon.FormatTime(NowTime) + "后重置";
+        RaidTransform.Find("BuildingContent/ObjInfo/Image/Text").GetComponent<Text>().text = GameCommon.FormatTime(RemainSeconds) + "后重置";
     }
 
     /// <summary>
@@ -110,10 +110,10 @@ public class CFireRaidUI : CBaseUI
 
         uint PassFireRaidLv = PlayerData.PassFireRaidLv;
         GameObject RaidObj;
-        UnityEngine.Object RaidBundle = bundle.LoadAsset<UnityEngine.Object>("FireRaidInfo");
+        UnityEngine.Object RaidInfoPrefab = bundle.LoadAsset<UnityEngine.Object>("FireRaidInfo");
         foreach (var iter in CGameDataMgr.Instance.FireRaidDataMgr.GetFireRaidDataDic())
         {
-            RaidObj = GameMain.instantiate(RaidBundle) as GameObject;
+            RaidObj = GameMain.instantiate(RaidInfoPrefab) as GameObject;
             RaidObj.transform.Find("Text_Level").GetComponent<Text>().text = string.Format("Level:{0}-{1}", PassFireRaidLv < GameConstant.GetInstance.FireRaidMaxLevel ? PlayerData.MedalCount + 1 : PlayerData.MedalCount, iter.Value.ID);
             RaidObj.transform.Find("FireFight/Text").GetComponent<Text>().text = "X" + iter.Value.MaxMemberNum.ToString();
 
@@ -275,7 +275,7 @@ public class CFireRaidUI : CBaseUI
             RaidHeroSelectUI.transform.Find(string.Format("TeamSelectEmpty/{0}", i + 1)).gameObject.SetActive(true);
         }
         
-        var bundleObject = bundle.LoadAsset<UnityEngine.Object>("CardFireRaidSelectInfo");
+        var CardSelectPrefab = bundle.LoadAsset<UnityEngine.Object>("CardFireRaidSelectInfo");
         ref SerializableDictionary<byte, RoleCardData> PlayerCardDic = ref PlayerData.GetCardDic();
         CCardData goData;
         string QualityColorName = null;
@@ -284,7 +284,7 @@ public class CFireRaidUI : CBaseUI
         {
             if (CGameDataMgr.Instance.CardDataMgr.GetCardData(iter.Key, out goData))
             {
-                CardObject = (GameObject)GameMain.instantiate(bundleObject);
+                CardObject = (GameObject)GameMain.instantiate(CardSelectPrefab);
                 CardObject.name = goData.ID.ToString();
 
                 if (goData.Quality - 1 == 0)

@@ -242,10 +242,10 @@ public class CGuideUI : CBaseUI
                 }
                 else
                 {
-                    int index = 0;
+                    int BuildingID = 0;
                     CBuildingBase CurBuilding = null;
-                    Int32.TryParse(CurGuideData.UIPath,out index);
-                    if (CGameMapManager.GetInstance().GetBuilding(index, out CurBuilding))
+                    Int32.TryParse(CurGuideData.UIPath,out BuildingID);
+                    if (CGameMapManager.GetInstance().GetBuilding(BuildingID, out CurBuilding))
                     {
                         CurGameObject = CurBuilding.GetBuildingObject();
                     }

@@ -9,7 +9,7 @@ using XLua;
 [Hotfix]
 public class CLoginRewardUI : CBaseUI
 {
-	private bool LoginRewardUI;
+	private bool DailyRewardState;
 	private GameObject CurSelectObject;
 	private Button CurNoAdvButton, CurDoubleButton;
 	private System.Action<bool> RewardAdCallback;
@@ -21,14 +21,14 @@ public class CLoginRewardUI : CBaseUI
 	protected override void InitUI()
 	{
 		base.InitUI();
-		LoginRewardUI = CPlayerController.GetInstance().LoginRewardTotalCount >= 8;
-		string PrefabRes = LoginRewardUI ? "LoginRewardPerDay" : "LoginReward8day";
+		DailyRewardState = CPlayerController.GetInstance().LoginRewardTotalCount >= 8;
+		string PrefabRes = DailyRewardState ? "LoginRewardPerDay" : "LoginReward8day";
 		this.RootMainUI = InstantiateUI(PrefabRes, "PromptUI");
 		//双倍奖励
 		Transform RewardBG = this.RootMainUI.transform.Find("ImageBG/DoublePanel/Bg");
 		
 		//初始化每日奖励
-		if (!LoginRewardUI)
+		if (!DailyRewardState)
 		{
 			int index = 0;
 			Transform MainTransform = null;

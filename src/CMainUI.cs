@@ -396,9 +396,9 @@ public class CMainUI : CBaseUI {
       if (this.CurPersecondCall != null) {
         this.CurPersecondCall.SetDeleteFlag(true);
       }
-      this.CurPersecondCall = new CTimerPersecondCall(this.nDoubleIncomeTime, this.DialogTimerCallback);
+      this.CurPersecondCall = new CTimerPersecondCall(this.nDoubleIncomeTime, this.DoubleIncomeTimerCallback);
       CTimerManager.Instance.RegisterTimer(this.CurPersecondCall);
-      this.DialogTimerCallback(new object[] { (float)this.nDoubleIncomeTime });
+      this.DoubleIncomeTimerCallback(new object[] { (float)this.nDoubleIncomeTime });
       CGameMapManager.GetInstance().CalculationGameRevenue();
     }
     if (this.CurDoubleIncomeUI != null) {
@@ -439,7 +439,7 @@ public class CMainUI : CBaseUI {
     uint playerID = CGameController.GetInstance().GetPlayerID();
     StateStorage.SaveData<int>(string.Format("{0}={1}", "_FastChargeWatchAdCount_", playerID), this.nFastChargeWatchAdCount);
   }
-  void DialogTimerCallback(params object[] RemainTime) {
+  void DoubleIncomeTimerCallback(params object[] RemainTime) {
     this.nDoubleIncomeTime = Mathf.CeilToInt((float)RemainTime[0]);
     if (this.nDoubleIncomeTime == 0) {
       this.DoubleIncomeText.gameObject.SetActive(false);
@@ -586,7 +586,7 @@ public class CMainUI : CBaseUI {
     }
     int Value = 0;
     CurrencyType Type = CurrencyType.Gold;
-    CLocalPlayerData data = mPlayerController.PlayerData;
+    CLocalPlayerData PlayerData = mPlayerController.PlayerData;
     if (CurTask.Money > 0) {
       Value = CurTask.Money;
     }
@@ -595,7 +595,7 @@ public class CMainUI : CBaseUI {
       Value = CurTask.Diamond;
     }
     (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.InformationUI) as CInformationUI).PlayCurrencyEffect(10, 20, Type, Value, this.TaskTransform);
-    data.GetNewTaskID((ushort)CurTask.ID);
+    PlayerData.GetNewTaskID((ushort)CurTask.ID);
     if (CurTask.Type == TaskType_Enum.AttendanceCount) {
       List<CBuildingBase> CurBuildingList;
       if (CGameMapManager.GetInstance().GetBuilding((BuildingType_Enum)CurTask.BuildType, out CurBuildingList)) {

@@ -49,18 +49,18 @@ public class CMedalUI : CBaseUI
         List<CMedalData> MedalDataList;
         CGameDataMgr.Instance.MedalDataMgr.GetMedalDataList(out MedalDataList);
 
-        foreach (CMedalData MedalDataMgr in MedalDataList)
+        foreach (CMedalData MedalData in MedalDataList)
         {
-            MedalUnlockState = MedalDataMgr .Number <= PlayerData .MedalCount;
+            MedalUnlockState = MedalData .Number <= PlayerData .MedalCount;
 
             //加载条目
             GameObject MedalObject = InstantiateUI("MedalInfo", MedalContent);
 
             //初始化条目个数
-            MedalObject.transform.Find("Text").GetComponent<Text>().text = String.Format(">={0}", MedalDataMgr.Number);
+            MedalObject.transform.Find("Text").GetComponent<Text>().text = String.Format(">={0}", MedalData.Number);
 
             //初始化介绍文本
-            MedalObject.transform.Find("Text_Info").GetComponent<Text>().text = String.Format(MedalDataMgr.Description , MedalDataMgr.Addition);
+            MedalObject.transform.Find("Text_Info").GetComponent<Text>().text = String.Format(MedalData.Description , MedalData.Addition);
 
             //更新是否解锁
             MedalObject.transform.Find("Image_Lock").gameObject.SetActive(!MedalUnlockState);

@@ -81,14 +81,14 @@ public class COfflineRevenue : CBaseUI
 
         Int64 OfflineHourTime = OfflineMinuteTime / 60;
 
-        Int64 OfflineMinutesTime = OfflineMinuteTime % 60;
+        Int64 OfflineRestMinuteTime = OfflineMinuteTime % 60;
         //获得离线时间最大值
         Int64 MaxMinuteTime = GetOfflineMaxTime();
 
         CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
 
         //文本默认样式
-        String TextInfo = TipsDataMgr.GetTipsText((UInt32)TipsTextType.OfflineRevenueTips, new object[] { OfflineHourTime, OfflineMinutesTime});
+        String TextInfo = TipsDataMgr.GetTipsText((UInt32)TipsTextType.OfflineRevenueTips, new object[] { OfflineHourTime, OfflineRestMinuteTime});
 
         //已经达到离线收益最大值
         if (OfflineMinuteTime > MaxMinuteTime)
@@ -96,7 +96,7 @@ public class COfflineRevenue : CBaseUI
             //将离线收益调整会最大值
             OfflineMinuteTime = MaxMinuteTime;
 
-            TextInfo = TipsDataMgr.GetTipsText((UInt32)TipsTextType.OfflineRevenueMetTips,new System.Object[] { OfflineHourTime , OfflineMinutesTime , MaxMinuteTime / 60 , MaxMinuteTime % 60});
+            TextInfo = TipsDataMgr.GetTipsText((UInt32)TipsTextType.OfflineRevenueMetTips,new System.Object[] { OfflineHourTime , OfflineRestMinuteTime , MaxMinuteTime / 60 , MaxMinuteTime % 60});
         }
 
         //初始化离线时间最大值文本

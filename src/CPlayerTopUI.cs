@@ -315,10 +315,10 @@ public class CPlayerTopUI : CBaseUI
             return;
         TipsData CurTipData = null;
         CPlayerBase CurPlayer = CurList[Random.Range(0, CurList.Count)];
-        var Manager = CGameDataMgr.Instance.TipsDataMgr;
+        var TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
         var TalkInfo = GameMain.instantiate(EmojiBundle.LoadAsset("Talk_head")) as GameObject;
         TalkInfo.transform.SetParent(PromptRootPoint.transform, false);
-        CurTipData = Manager.GetTipsData((uint)Random.Range(GameConstant.GetInstance.TalkMinID, GameConstant.GetInstance.TalkMaxID + 1));
+        CurTipData = TipsDataMgr.GetTipsData((uint)Random.Range(GameConstant.GetInstance.TalkMinID, GameConstant.GetInstance.TalkMaxID + 1));
         TalkInfo.transform.Find("Text").GetComponent<Text>().text =
             CurTipData == null ? "我要变得强大!" : CurTipData.TipsText;
         PlayerIconList.Add(new CPlayerIconInfo(GameConstant.GetInstance.TalkShowTime,
