@@ -93,7 +93,7 @@ public class CBuildConfirm : CBaseUI
             {
                 BuildingIconImage.sprite = UIAssetBundle.LoadAsset<Sprite>(BuildingData.IconPrefab);
             }
-            CurBuildMoney = (long)(Mathf.CeilToInt((float)BuildingData.Money * (1 + GameMapManager.CurMapData.CostRate)));
+            CurBuildMoney = Mathf.CeilToInt(BuildingData.Money * (1 + GameMapManager.CurMapData.CostRate));
             NeedMoney.text = GameCommon.MoneyConvertUnitToText(CurBuildMoney);
 
             CPlayerController PlayerController = CPlayerController.GetInstance();

@@ -126,7 +126,7 @@ public class CBuildingUI : CBaseUI {
             bool CurrencyState = (PlayerController.PlayerData.PlayerCoin - CurBuildMoney) >= 0;
             if (_OutObjectData.Diamond > 0) {
                 _CurrencyType = CurrencyType.Diamond;
-                CurrencyState = (((long) PlayerController.PlayerData.PlayerDiamond) - (long) _OutObjectData.Diamond) >= 0;
+                CurrencyState = (((long) PlayerController.PlayerData.PlayerDiamond) - _OutObjectData.Diamond) >= 0;
             }
             _CurBuildingObject.transform.Find ("Image_Lock").gameObject.SetActive (Data.ObstacleID > 0 && !PlayerController.IsBuildingObstacleState (Data.ObstacleID));
             RefreshFurnitureUI (_CurBuildingObject, _Furniture, CurrencyState, _CurrencyType);
@@ -601,7 +601,7 @@ public class CBuildingUI : CBaseUI {
                 _EventUI.AdvertisingContribution (EventType_Enum.EventType_Diamond);
                 return;
             }
-        } else if (!_PlayerController.PlayerData.ChangePlayerCoin (-(long) CurBuildMoney)) {
+        } else if (!_PlayerController.PlayerData.ChangePlayerCoin (-CurBuildMoney)) {
             AudioManager.Instance.PlaySound(1000);
             _EventUI.AdvertisingContribution (EventType_Enum.EventType_Coin);
             return;
@@ -634,7 +634,7 @@ public class CBuildingUI : CBaseUI {
         bool CurrencyState = (CPlayerController.GetInstance ().PlayerData.PlayerCoin - CurBuildMoney) >= 0;
         if (_ObjectData.Diamond > 0) {
             _CurrencyType = CurrencyType.Diamond;
-            CurrencyState = (((long) CPlayerController.GetInstance ().PlayerData.PlayerDiamond) - (long) _ObjectData.Diamond) >= 0;
+            CurrencyState = (((long) CPlayerController.GetInstance ().PlayerData.PlayerDiamond) - _ObjectData.Diamond) >= 0;
         }
         RefreshFurnitureUI (CurSelectObject, Furniture, CurrencyState, _CurrencyType);
         _PlayerController.CheckTaskState ();

@@ -84,7 +84,7 @@ public  class CTaskUI : CBaseUI
             // the same rule OnTaskRewardEvent pays by.
             int reward = csdata.Money > 0 ? csdata.Money : csdata.Diamond;
             Child.Find("Image_Reward").GetComponent<Image>().sprite = AB.LoadAsset<Sprite>(csdata.Money > 0 ? "Money_2" : "Diamond");
-            Child.Find("Image_Reward/Text_Num").GetComponent<Text>().text = CGameDataMgr.Instance.TipsDataMgr.GetTipsText((uint)2002, GameCommon.MoneyConvertUnitToText(reward));
+            Child.Find("Image_Reward/Text_Num").GetComponent<Text>().text = CGameDataMgr.Instance.TipsDataMgr.GetTipsText(2002, GameCommon.MoneyConvertUnitToText(reward));
             // Shown progress is capped at the target: progress 7 against target 5 reads "5/5".
             Child.Find("Image_FinishRateBG/Text_FinsihNum").GetComponent<Text>().text = string.Format("{0}/{1}", data.Value > csdata.TargetNum ? csdata.TargetNum : data.Value, csdata.TargetNum);
             // A target of 0 is treated as 1 to avoid dividing by zero. Progress 3 of 4 gives 0.75,

@@ -132,12 +132,12 @@ public  class CTurntableUI : CBaseUI
             // shows regardless of time.
             if (Time > 0)
             {
-                Text = TipsDataMgr.GetTipsText((uint)2032, GameCommon.FormatTime(Time));
+                Text = TipsDataMgr.GetTipsText(2032, GameCommon.FormatTime(Time));
             }
         }
         else
         {
-            Text = TipsDataMgr.GetTipsData((uint)2033).TipsText;
+            Text = TipsDataMgr.GetTipsData(2033).TipsText;
         }
         if (TurntableTotalCountText)
         {

@@ -136,10 +136,10 @@ public class JoyStick : MonoBehaviour, IDragHandler, IEventSystemHandler, IBegin
         ViewportTransform = transform.Find("Viewport");
         JoyStickRaycastTargetImage = transform.Find("Viewport1").GetComponent<Image>();
         viewPivot = ViewportTransform.GetComponent<RectTransform>();
-        pot = (RectTransform)ViewportTransform.Find("Joy").GetComponent<RectTransform>();
+        pot = ViewportTransform.Find("Joy").GetComponent<RectTransform>();
         BreakButtonTransform = transform.parent.Find("Button_Skill_1_cancel");
-        SkilltouchTransform = (Transform)ViewportTransform.Find("Button_Skill_1_touch");
-        Transform imagemaskTransform = (Transform)ViewportTransform.Find("Button_Skill_1_touch/Imagemask");
+        SkilltouchTransform = ViewportTransform.Find("Button_Skill_1_touch");
+        Transform imagemaskTransform = ViewportTransform.Find("Button_Skill_1_touch/Imagemask");
         if (imagemaskTransform != null)
         {
             JoyStickCoolingImage = imagemaskTransform.GetComponent<Image>();
