@@ -101,7 +101,6 @@ public class CAnswerUI : CBaseUI
         CurScheduleWidth = CurBackgroundTransform.Find("LevelContent/LevelBG").GetComponent<RectTransform>().rect.width / (CurMaxCount * 1.0f);
 
         CurAnswerConfirmObject = InstantiateUI("GameAnswerConfirm", "PromptUI");
-        CTipsDataMgr TipsDataMgr = CGameDataMgr.Instance.TipsDataMgr;
         CurAnswerConfirmButton = CurAnswerConfirmObject.transform.Find("ImageBG/ButtonOk").GetComponent<Button>();
         CurRemainingAnswerCountText = CurAnswerConfirmObject.transform.Find("ImageBG/Text_CurNum").GetComponent<Text>();
         CurRemainingAnswerCountText.text = string.Empty;

@@ -405,7 +405,6 @@ public class CBuildingUI : CBaseUI {
         if (BuildingObject == null || Furniture == null) {
             return;
         }
-        CPlayerController _PlayerController = CPlayerController.GetInstance ();
         //refresh 图片 刷新家具等级
         BuildingObject.transform.Find ("Image_up/Text_Lev").GetComponent<Text> ().text = Furniture.CurLevel > 0 ? Furniture.CurLevel.ToString () : string.Empty;
         //refresh 是否可建造

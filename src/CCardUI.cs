@@ -201,8 +201,7 @@ public class CCardUI : CBaseUI
         }
         if (CardInfoUI == null)
         {
-            UnityEngine.Object pickUI = UIAssetBundle.LoadAsset("CardStatusPop");
-            CardInfoUI = GameMain.instantiate(pickUI) as GameObject;
+            CardInfoUI = GameMain.instantiate(UIAssetBundle.LoadAsset("CardStatusPop")) as GameObject;
             
                 CardInfoUI.transform.SetParent(CBaseUI.UICanvas.transform.Find("PromptUI"), false);
             

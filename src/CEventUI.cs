@@ -91,8 +91,7 @@ public class CEventUI : CBaseUI
         Transform textmoney = EventTransform.Find("Money");
         textmoney.Find("Text_Money").GetComponent<Text>().text ="+"+ GameCommon.MoneyConvertUnitToText(CurValue);
 
-        RectTransform rect = textmoney.GetComponent<RectTransform>();
-        LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
+        LayoutRebuilder.ForceRebuildLayoutImmediate(textmoney.GetComponent<RectTransform>());
         //按钮刷新
         EventTransform.Find("Button_Adv/Text").GetComponent<Text>().text = CurEventData.AdButtonText;
     }

@@ -33,8 +33,7 @@ public class CInformationUI : CBaseUI
         LocalPlayer.AddListenerPlayerDiamondAction(RefreshGameDiamondText);
 		LocalPlayer.AddListenerPlayerMedalAction(RefreshGameMedalText);
 		//===统计收入
-		CGameMapManager CurGameManager = CGameMapManager.GetInstance();
-		CurGameManager.GameRevenueUpdateAction += RefreshGameStatisticsText;
+		CGameMapManager.GetInstance().GameRevenueUpdateAction += RefreshGameStatisticsText;
 		//===按键事件
 		XPointEvent.AutoAddListener(this.RootMainUI.transform.Find("Medal").gameObject, OnMedalClickEvent, null);
       

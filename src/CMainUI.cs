@@ -192,15 +192,14 @@ public class CMainUI : CBaseUI {
     //转盘动效计时器;
     this.CurTurntableCirculateTimer = new CTimerCirculateCall(UnityEngine.Random.Range(1.0f, 3.0f), this.OnTurntableCirculateEvent);
     CTimerManager.Instance.RegisterTimer(this.CurTurntableCirculateTimer);
-    CPlayerController mPlayerData = CPlayerController.GetInstance();
-    mPlayerData.TurntableCountdownAction += this.RefreshTurntableCountText;
+    mPlayerController.TurntableCountdownAction += this.RefreshTurntableCountText;
     CPlayerController.GetInstance().TurntableMarkAction = this.RefreshTurntableMark;
 
     //问答;
     XPointEvent.AutoAddListener(RootMainUI.transform.Find("Button_Answer/Btn_Image").gameObject, this.OnAnswerButtonEvent, null);
     this.AnswerTimeText = RootMainUI.transform.Find("Button_Answer/Text_Time").GetComponent<Text>();
     this.AnswerMark = RootMainUI.transform.Find("Button_Answer/Image_tanhao").gameObject;
-    mPlayerData.AnswerTimeAction += this.RefreshAnswerTime;
+    mPlayerController.AnswerTimeAction += this.RefreshAnswerTime;
   }
   /// <summary>
   /// 刷新问答时间;

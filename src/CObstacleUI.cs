@@ -24,9 +24,7 @@ public class CObstacleUI : CBaseUI
     //初始化障碍物的数据
     public void InitObstacleData(int ObstacleID)
     {  
-        CGameDataMgr GameDataMgr = CGameDataMgr.Instance;
-
-        GameDataMgr.ObstacleDataMgr.GetObstacleData(ObstacleID,out CurObstacleData);
+        CGameDataMgr.Instance.ObstacleDataMgr.GetObstacleData(ObstacleID,out CurObstacleData);
     }
 
     protected override void InitUI()
@@ -153,9 +151,7 @@ public class CObstacleUI : CBaseUI
         if (CPlayerController.GetInstance().GetObstacleTimeData(CurObstacleData.ID, out TimeData))
         {
 
-            Int32 DropTime = GameConstant.GetInstance.ObstacleDropTime * 60;
-
-            TimeData.RemainingTime -= (Int32)(DropTime);
+            TimeData.RemainingTime -= GameConstant.GetInstance.ObstacleDropTime * 60;
 
             CPlayerController.GetInstance().SaveObstacleTimeData();
 

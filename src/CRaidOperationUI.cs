@@ -353,7 +353,6 @@ public class CRaidOperationUI : CBaseUI
         InformationUI.ShowUI(true);
         
         GameUIManager.GetGameUIObject(GameUIEnum.MainUI).ShowUI();
-        var PlayerData = CPlayerController.GetInstance().PlayerData;
 
 
         //删除灭火对象
