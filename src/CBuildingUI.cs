@@ -126,7 +126,7 @@ public class CBuildingUI : CBaseUI {
             bool CurrencyState = (PlayerController.PlayerData.PlayerCoin - CurBuildMoney) >= 0;
             if (_OutObjectData.Diamond > 0) {
                 _CurrencyType = CurrencyType.Diamond;
-                CurrencyState = (((long) PlayerController.PlayerData.PlayerDiamond) - _OutObjectData.Diamond) >= 0;
+                CurrencyState = (PlayerController.PlayerData.PlayerDiamond - _OutObjectData.Diamond) >= 0;
             }
             _CurBuildingObject.transform.Find ("Image_Lock").gameObject.SetActive (Data.ObstacleID > 0 && !PlayerController.IsBuildingObstacleState (Data.ObstacleID));
             RefreshFurnitureUI (_CurBuildingObject, _Furniture, CurrencyState, _CurrencyType);
@@ -305,7 +305,7 @@ public class CBuildingUI : CBaseUI {
         if (_OutObjectData.Diamond > 0) {
             MoneyPrefabName = "zs 1";
             CurBuildMoney = _OutObjectData.Diamond;
-            MoneyState = (((long) _PlayerController.PlayerData.PlayerDiamond) - CurBuildMoney) >= 0;
+            MoneyState = (_PlayerController.PlayerData.PlayerDiamond - CurBuildMoney) >= 0;
         }
         ObjectTransform.Find ("btn_build/Button_build/Image/Image").GetComponent<Image> ().sprite = _AssetBundle.LoadAsset<Sprite> (MoneyPrefabName);
         Text _NeedMoneyText = ObjectTransform.Find ("btn_build/Button_build/Image/NeedMoney").GetComponent<Text> ();
@@ -633,7 +633,7 @@ public class CBuildingUI : CBaseUI {
         bool CurrencyState = (CPlayerController.GetInstance ().PlayerData.PlayerCoin - CurBuildMoney) >= 0;
         if (_ObjectData.Diamond > 0) {
             _CurrencyType = CurrencyType.Diamond;
-            CurrencyState = (((long) CPlayerController.GetInstance ().PlayerData.PlayerDiamond) - _ObjectData.Diamond) >= 0;
+            CurrencyState = (CPlayerController.GetInstance ().PlayerData.PlayerDiamond - _ObjectData.Diamond) >= 0;
         }
         RefreshFurnitureUI (CurSelectObject, Furniture, CurrencyState, _CurrencyType);
         _PlayerController.CheckTaskState ();

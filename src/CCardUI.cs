@@ -70,7 +70,7 @@ public class CCardUI : CBaseUI
             cardGo.transform.Find("Image_IconBG/Image_Icon").GetComponent<Image>().sprite = UIAssetBundle.LoadAsset<Sprite>(item.Value.Icon);
 
             // 更新进度条
-            float CurProgress = (float)(Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * cardGo.transform.Find("Image_Count_Bg").GetComponent<RectTransform>().rect.width;
+            float CurProgress = (Num) / (float)CGameDataMgr.Instance.CardDataMgr.GetCardUpLvNeedNum(Lev) * cardGo.transform.Find("Image_Count_Bg").GetComponent<RectTransform>().rect.width;
             Vector2 v2size = cardGo.transform.Find("Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta;
             cardGo.transform.Find("Image_Count_Bg/Image").GetComponent<RectTransform>().sizeDelta = new Vector2(CurProgress, v2size.y);
             

@@ -119,7 +119,7 @@ public class CFireRaidUI : CBaseUI
 
             //实际火焰血量
             uint RaidHpValue = (uint)(iter.Value.RaidHp * (1f + PlayerData.MedalCount * iter.Value.MedalAddHpRate));
-            RaidObj.transform.Find("Power/Text_Power").GetComponent<Text>().text = GameCommon.MoneyConvertUnitToText(RaidHpValue / (long)iter.Value.LimitTime);
+            RaidObj.transform.Find("Power/Text_Power").GetComponent<Text>().text = GameCommon.MoneyConvertUnitToText(RaidHpValue / iter.Value.LimitTime);
             if (PassFireRaidLv + 1 == iter.Key)
             {
                 bool CanGoRaid = true;
@@ -265,7 +265,7 @@ public class CFireRaidUI : CBaseUI
         //出火限制时间
         RaidHeroSelectUI.transform.Find("Top/Time/Text_Time").GetComponent<Text>().text = fireRaidData.LimitTime.ToString() + "s";
         //所需火力
-        RaidHeroSelectUI.transform.Find("Top/FirePower/Text_Power").GetComponent<Text>().text = (RaidHpValue / (long)fireRaidData.LimitTime).ToString();
+        RaidHeroSelectUI.transform.Find("Top/FirePower/Text_Power").GetComponent<Text>().text = (RaidHpValue / fireRaidData.LimitTime).ToString();
         //我的火力
         RaidHeroSelectUI.transform.Find("Top/PlayerPower/Text_PlayerPower").GetComponent<Text>().text = "0";
 

@@ -67,7 +67,7 @@ public class CLoginRewardUI : CBaseUI
 		else
 		{
 			CLoginRewardData CurRewardData;
-			CGameDataMgr.Instance.LoginRewardDataMgr.GetLoginRewardData((int)Mathf.Clamp(CPlayerController.GetInstance().LoginRewardTotalCount + 1, (uint)1, (uint)9), out CurRewardData);
+			CGameDataMgr.Instance.LoginRewardDataMgr.GetLoginRewardData((int)Mathf.Clamp(CPlayerController.GetInstance().LoginRewardTotalCount + 1, 1, 9), out CurRewardData);
 			if (CurRewardData != null)
 			{
 				this.RootMainUI.transform.Find("ImageBG/ImageRewardBG/Text_Num").GetComponent<Text>().text = string.Format("X{0}", CurRewardData.RewardNum);
@@ -126,7 +126,7 @@ public class CLoginRewardUI : CBaseUI
 		//获取奖励数据
 		CLoginRewardData hRewardData = null;
 		CPlayerController hPlayerController = CPlayerController.GetInstance();
-		int index = (int)Mathf.Clamp(hPlayerController.LoginRewardTotalCount + 1, (uint)1, (uint)9);
+		int index = (int)Mathf.Clamp(hPlayerController.LoginRewardTotalCount + 1, 1, 9);
 		CGameDataMgr.Instance.LoginRewardDataMgr.GetLoginRewardData(index, out hRewardData);
 		if (hRewardData != null)
 		{
