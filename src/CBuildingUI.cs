@@ -357,10 +357,10 @@ public class CBuildingUI : CBaseUI {
             float ObjRateBase = 1.0f;
             float TotalMultipleSection = 0;
             string _Operation = string.Empty;
-            if (Pos == 1) {
+            if (Pos == (int) ArticlePropertyType_Enum.MoneyType) {
                 ObjRateBase = 1 + PlayerData.GetAttributeValue (PropertyType_Enum.ConstructionRevenueType) + PlayerData.MedalIncomeRate + MapData.MoneyRate;
                 GoldBase = ArticlePropertyPair.Value * ObjRateBase;
-            } else if (Pos == 2) {
+            } else if (Pos == (int) ArticlePropertyType_Enum.InteractionTime) {
                 ObjRateBase = CurBuilding.GetBuildingInteractionTimePercentage ();
                 GoldBase = (CurBuildingData.InteractiveTime + CurBuilding.GetBuildingInteractionTime ()) * ObjRateBase;
             }
