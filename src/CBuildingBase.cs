@@ -472,19 +472,19 @@ public class CBuildingBase
     public void LoadBuildingData(int ID)
     {
         CObjectData OutObjectData = null;
-        CObjectDataMgr ObjectDatMgr = CGameDataMgr.Instance.ObjectDataMgr;
+        CObjectDataMgr ObjectDataMgr = CGameDataMgr.Instance.ObjectDataMgr;
 
         string CurSaveStateID = string.Format("{0}={1}", CGameController.GetInstance().GetPlayerID(), ID);
         if (StateStorage.HasKey(CurSaveStateID))
         {
             List<CFurniture> CurFurnitureList = StateStorage.LoadData<List<CFurniture>>(CurSaveStateID).FindAll(delegate (CFurniture Value)
             {
-                return ObjectDatMgr.GetObjectData(Value.ID / 100, 1, out OutObjectData);
+                return ObjectDataMgr.GetObjectData(Value.ID / 100, 1, out OutObjectData);
             });
 
             foreach (var item in CurFurnitureList)
             {
-                item.MaxLevel = ObjectDatMgr.GetObjectMaxLevel(item.ID / 100);
+                item.MaxLevel = ObjectDataMgr.GetObjectMaxLevel(item.ID / 100);
                 item.CurLevel = Mathf.Clamp(item.CurLevel, 0, item.MaxLevel);
                 FurnitureDictionary.Add(item.ID, item);
             }
@@ -499,14 +499,14 @@ public class CBuildingBase
                 // WidgetDataMap 有一个不在此类表格中的物件ID，需要先进行过滤
                 List<ushort> KeyList = CurWidgetState.Keys.ToList<ushort>().FindAll(delegate (ushort Value)
                 {
-                    return ObjectDatMgr.GetObjectData(Value / 100, 1, out OutObjectData);
+                    return ObjectDataMgr.GetObjectData(Value / 100, 1, out OutObjectData);
                 }
                 );
                 foreach (var item in KeyList)
                 {
                     CurFurniture = new CFurniture();
                     CurFurniture.ID = item;
-                    CurFurniture.CurLevel = Mathf.Clamp((int)CurWidgetState[item], 0, ObjectDatMgr.GetObjectMaxLevel(item / 100));
+                    CurFurniture.CurLevel = Mathf.Clamp((int)CurWidgetState[item], 0, ObjectDataMgr.GetObjectMaxLevel(item / 100));
                     FurnitureDictionary.Add(item, CurFurniture);
                 }
             }

@@ -30,8 +30,8 @@ public class CFireman : CPlayerBase
     public override void CreatePlayer(Transform SpawnPointTransform, int BuildingID = -1)
     {
         base.CreatePlayer(SpawnPointTransform, BuildingID);
-        BehaviourLogicIenumerator = ExecuteBehaviourLogic();
-        GameMain.SC(BehaviourLogicIenumerator);
+        BehaviourLogicIEnumerator = ExecuteBehaviourLogic();
+        GameMain.SC(BehaviourLogicIEnumerator);
         if (PlayerNavMeshAgent)
         {
             //可修改寻路避障精度
@@ -49,7 +49,7 @@ public class CFireman : CPlayerBase
         Transform TriggerPointTransform = CurInteractiveFurniture.ParentRootTransform.Find("TriggerPoint");
         if (TriggerPointTransform.childCount > 0)
         {
-            int TriggerIndex = CurInteractiveFurniture.InteractivePalyerIDSet.Count - 1;
+            int TriggerIndex = CurInteractiveFurniture.InteractivePlayerIDSet.Count - 1;
             Transform TargetPointTransform = null;
             if (TriggerIndex >= 0 && TriggerIndex < TriggerPointTransform.childCount)
             {
@@ -85,17 +85,17 @@ public class CFireman : CPlayerBase
                     playerCount = 1;
                 }
 
-                Transform QueenPointTransform = Value.ParentRootTransform.Find("QueuePoint");
-                if (QueenPointTransform == null || BuildingState == false)
+                Transform FurnitureQueuePointTransform = Value.ParentRootTransform.Find("QueuePoint");
+                if (FurnitureQueuePointTransform == null || BuildingState == false)
                 {
-                    return Value.InteractivePalyerIDSet.Count < playerCount;
+                    return Value.InteractivePlayerIDSet.Count < playerCount;
                 }
                 int furnitureQueueCount = 0;
                 if (CurActionBuilding.QueuingFurnitureDictionary.ContainsKey(Value.ID))
                 {
                     furnitureQueueCount = CurActionBuilding.QueuingFurnitureDictionary[Value.ID].Count;
                 }
-                return furnitureQueueCount < QueenPointTransform.childCount;
+                return furnitureQueueCount < FurnitureQueuePointTransform.childCount;
             }) != null;
         }
 
@@ -132,15 +132,15 @@ public class CFireman : CPlayerBase
                 lastIndex = -1;
             }
             //排队人数多于排队点时站在最后一个排队点（防止越界），队伍位置仍为index
-            Transform QueenPointTransform = QueuePointTransform.GetChild(Mathf.Min(index, QueuePointTransform.childCount - 1));
+            Transform CurQueuePointTransform = QueuePointTransform.GetChild(Mathf.Min(index, QueuePointTransform.childCount - 1));
             StartPlayerMove(PlayerAction != PlayerActionState.Casual ? true : false);
-            SetNavMeshAgent(QueenPointTransform.position);
+            SetNavMeshAgent(CurQueuePointTransform.position);
             yield return new WaitUntil(() =>
             {
                 return !IsMovingState() || PlayerAction == PlayerActionState.StartAttendance;
             });
             yield return new WaitForSeconds(StopPlayerMove(PlayerAction == PlayerActionState.StartAttendance ? true : false));
-            ShortcutExtensions.DORotateQuaternion(PlayerObject.transform, QueenPointTransform.rotation, 0.1f); //停下转身动画优化
+            ShortcutExtensions.DORotateQuaternion(PlayerObject.transform, CurQueuePointTransform.rotation, 0.1f); //停下转身动画优化
             yield return new WaitForSeconds(0.1f);
             if (index == 0)
             {
@@ -164,7 +164,7 @@ public class CFireman : CPlayerBase
                                 playerCount = 1;
                             }
                             int MainID = Value.ID / 100;
-                            if (Value.InteractivePalyerIDSet.Count < playerCount && !InteractiveIDList.Contains(MainID))
+                            if (Value.InteractivePlayerIDSet.Count < playerCount && !InteractiveIDList.Contains(MainID))
                             {
                                 InteractiveIDList.Add(MainID);
                                 return true;
@@ -187,7 +187,7 @@ public class CFireman : CPlayerBase
                             {
                                 playerCount = 1;
                             }
-                            return Furniture.InteractivePalyerIDSet.Count < playerCount;
+                            return Furniture.InteractivePlayerIDSet.Count < playerCount;
                         }) != null;
                     });
                 }
@@ -366,7 +366,7 @@ public class CFireman : CPlayerBase
                             {
                                 playerCount = 1;
                             }
-                            return Furniture.InteractivePalyerIDSet.Count < playerCount;
+                            return Furniture.InteractivePlayerIDSet.Count < playerCount;
                         }) == null || lineSize != 0)
                         {
                             CurActionBuilding.AddFurnitureQueuing(ID, PlayerData.PlayerID);
@@ -387,7 +387,7 @@ public class CFireman : CPlayerBase
                             {
                                 playerCount = 1;
                             }
-                            return Furniture.InteractivePalyerIDSet.Count < playerCount;
+                            return Furniture.InteractivePlayerIDSet.Count < playerCount;
                         }) != null;
                     }));
                     break;
@@ -419,17 +419,17 @@ public class CFireman : CPlayerBase
                             {
                                 playerCount = 1;
                             }
-                            Transform QueenPointTransform = Furniture.ParentRootTransform.Find("QueuePoint");
-                            if (QueenPointTransform == null)
+                            Transform FurnitureQueuePointTransform = Furniture.ParentRootTransform.Find("QueuePoint");
+                            if (FurnitureQueuePointTransform == null)
                             {
-                                return Furniture.InteractivePalyerIDSet.Count < playerCount;
+                                return Furniture.InteractivePlayerIDSet.Count < playerCount;
                             }
                             int furnitureQueueCount = 0;
                             if (CurActionBuilding.QueuingFurnitureDictionary.ContainsKey(Furniture.ID))
                             {
                                 furnitureQueueCount = CurActionBuilding.QueuingFurnitureDictionary[Furniture.ID].Count;
                             }
-                            return furnitureQueueCount < QueenPointTransform.childCount;
+                            return furnitureQueueCount < FurnitureQueuePointTransform.childCount;
                         }) == null)
                         {
                             CurActionBuilding.AddFurnitureQueuing(ID, PlayerData.PlayerID);
@@ -452,7 +452,7 @@ public class CFireman : CPlayerBase
                                 playerCount = 1;
                             }
                             int MainID = Furniture.ID / 100;
-                            if (Furniture.InteractivePalyerIDSet.Count < playerCount && !InteractiveIDList1.Contains(MainID))
+                            if (Furniture.InteractivePlayerIDSet.Count < playerCount && !InteractiveIDList1.Contains(MainID))
                             {
                                 InteractiveIDList1.Add(MainID);
                                 return true;
@@ -490,7 +490,7 @@ public class CFireman : CPlayerBase
                                     playerCount = 1;
                                 }
                                 QueueTransform = Furniture.ParentRootTransform.Find("QueuePoint");
-                                return Furniture.InteractivePalyerIDSet.Count < playerCount || QueueTransform != null;
+                                return Furniture.InteractivePlayerIDSet.Count < playerCount || QueueTransform != null;
                             });
                             if (VacatedFurnitureList.Count == 0)
                             {
@@ -551,7 +551,7 @@ public class CFireman : CPlayerBase
                             {
                                 playerCount1 = 1;
                             }
-                            if (CurInteractiveFurniture.InteractivePalyerIDSet.Count >= playerCount1)
+                            if (CurInteractiveFurniture.InteractivePlayerIDSet.Count >= playerCount1)
                             {
                                 CurActionBuilding.AddFurnitureQueuing(CurInteractiveFurniture.ID, PlayerData.PlayerID);
                                 yield return WaitInLineBehavioralLogic(QueueTransform, new List<CFurniture>()
@@ -566,9 +566,9 @@ public class CFireman : CPlayerBase
                         {
                             playerCount = CurPlayerSlotTransform.childCount;
                         }
-                        if (CurInteractiveID != CurInteractiveFurniture.ID && CurInteractiveFurniture.InteractivePalyerIDSet.Count < playerCount)
+                        if (CurInteractiveID != CurInteractiveFurniture.ID && CurInteractiveFurniture.InteractivePlayerIDSet.Count < playerCount)
                         {
-                            CurInteractiveFurniture.InteractivePalyerIDSet.Add(PlayerData.PlayerID);
+                            CurInteractiveFurniture.InteractivePlayerIDSet.Add(PlayerData.PlayerID);
                         }
                         else
                         {
@@ -609,7 +609,7 @@ public class CFireman : CPlayerBase
                             }
                             PlayInteractionAction(ObjectData.StartAction);
                             Transform PreviousParentTransform = PlayerObject.transform.parent;
-                            Vector3 Prevision = PlayerObject.transform.position;
+                            Vector3 PreviousPosition = PlayerObject.transform.position;
                             PlayerObject.transform.SetParent(PlayerSlotTransform, true);
                             PlayerObject.transform.localPosition = Vector3.zero;
                             PlayerObject.transform.localRotation = Quaternion.identity;
@@ -672,9 +672,9 @@ public class CFireman : CPlayerBase
 
                             //判断位置是否正确，如不正确纠正位置
                             PlayerObject.transform.SetParent(PreviousParentTransform, false);
-                            PlayerObject.transform.position = Prevision;
+                            PlayerObject.transform.position = PreviousPosition;
                             PlayerNavMeshAgent.enabled = true;
-                            PlayerNavMeshAgent.Warp(Prevision);
+                            PlayerNavMeshAgent.Warp(PreviousPosition);
                             //事件效果
                             switch ((InteractiveEventType_Enum)ObjectData.EventType)
                             {
@@ -714,7 +714,7 @@ public class CFireman : CPlayerBase
                         }
                         continue;
                     }
-                    CurInteractiveFurniture.InteractivePalyerIDSet.Remove(PlayerData.PlayerID);
+                    CurInteractiveFurniture.InteractivePlayerIDSet.Remove(PlayerData.PlayerID);
                     CurInteractiveID = 0;
                     CurInteractiveFurniture = null;
                     CurPlayerSlotTransform = null;

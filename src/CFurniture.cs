@@ -41,7 +41,7 @@ public class CFurniture
     public UnityAction<CFurniture> CommanderAction;
     /// <summary> 能进行交互的Player </summary>
     [XmlIgnore()]
-    public HashSet<uint> InteractivePalyerIDSet = new HashSet<uint>();
+    public HashSet<uint> InteractivePlayerIDSet = new HashSet<uint>();
 
     public CFurniture()
     {
@@ -52,7 +52,7 @@ public class CFurniture
         bPropertyState = false;
         ParentRootTransform = null;
         FurnitureObject = null;
-        InteractivePalyerIDSet.Clear();
+        InteractivePlayerIDSet.Clear();
         ArticlePropertyDictionary.Clear();
     }
 

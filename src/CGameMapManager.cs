@@ -185,9 +185,9 @@ public class CGameMapManager
             if (CGameDataMgr.Instance.BuildingDataMgr.GetBuildingData(BuildingId, out OutBuildingData))
             {
                 AssetBundle lockBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
-                GameObject LockPropbObject = GameMain.instantiate(lockBundle.LoadAsset<UnityEngine.Object>(OutBuildingData.LockPrefab)) as GameObject;               
-                LockPropbObject.gameObject.name = OutBuildingData.LockPrefab;
-                LockPropbObject.transform.SetParent(LockParentTransform, false);
+                GameObject LockPropObject = GameMain.instantiate(lockBundle.LoadAsset<UnityEngine.Object>(OutBuildingData.LockPrefab)) as GameObject;               
+                LockPropObject.gameObject.name = OutBuildingData.LockPrefab;
+                LockPropObject.transform.SetParent(LockParentTransform, false);
             }
         }
 

@@ -158,11 +158,11 @@ public class CGameTimeManger
     }
 
     /// <summary> 光照强度反馈 </summary>
-    public void RegisteredUpdateLightAction(UnityAction<float> LightActiona)
+    public void RegisteredUpdateLightAction(UnityAction<float> LightAction)
     {
         // Only one light callback is kept. Registering a new one replaces the old one and sends it
         // the current daylight value at once.
-        CurLightUpdateAction = LightActiona;
+        CurLightUpdateAction = LightAction;
 
         if (CurLightUpdateAction != null) CurLightUpdateAction(CurLightTime);
     }

@@ -19,7 +19,7 @@ public class CPlayerBase
     public CPlayerData PlayerData { get{ return RoleData; } }
     public PlayerActionState PlayerAction { get { return CurPlayerAction; } }
 
-    protected IEnumerator BehaviourLogicIenumerator;
+    protected IEnumerator BehaviourLogicIEnumerator;
 
     protected UnityAction<int, NavMeshAgent, int> AssignBuildingAgentAction;
     public CPlayerBase(CPlayerData playerData)
@@ -256,9 +256,9 @@ public class CPlayerBase
     }
     public virtual void DestroyPlayer()
     {
-        if (null != BehaviourLogicIenumerator)
+        if (null != BehaviourLogicIEnumerator)
         {
-            GameMain.ST(BehaviourLogicIenumerator);
+            GameMain.ST(BehaviourLogicIEnumerator);
         }
         GameObject.Destroy(PlayerObject);
     }

@@ -718,7 +718,7 @@ public class CPlayerController
         else
         {
             //火灾执行倒计时 - 计算灭火伤害
-            RefreshDuplicRoleDamage();
+            RefreshDuplicateRoleDamage();
         }
         if (DuplicateTimeAction != null)
         {
@@ -729,7 +729,7 @@ public class CPlayerController
     /// <summary>
     /// 刷新火灾角色伤害
     /// </summary>
-    private void RefreshDuplicRoleDamage()
+    private void RefreshDuplicateRoleDamage()
     {
         long TempTotalDamageNumber = 0;
         float TempCriticalNumber = 0;
