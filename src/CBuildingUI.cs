@@ -140,7 +140,7 @@ public class CBuildingUI : CBaseUI {
                 if (ActiveState) {
                     OnBuildingIconClickEvent (BuildingID);
                 } else {
-                    CurColor = _Furniture.IsExistState () ? GameConstant.GetInstance.ColorDataList[6].color : GameConstant.GetInstance.ColorDataList[1].color;
+                    CurColor = _Furniture.IsUnbuiltState () ? GameConstant.GetInstance.ColorDataList[6].color : GameConstant.GetInstance.ColorDataList[1].color;
                 }
                 if (_OutObjectData.Diamond > 0) {
                     CurColor = GameConstant.GetInstance.ColorDataList[7].color;
@@ -260,7 +260,7 @@ public class CBuildingUI : CBaseUI {
             return;
         }
         bool UpgradeState = Furniture.IsUpgradeState ();
-        bool ExistState = Furniture.IsExistState ();
+        bool ExistState = Furniture.IsUnbuiltState ();
         AssetBundle _AssetBundle = AssetBundleManager.GetAssetBundle (GameDefine.UIAssetBundle);
         RefreshBuildMaterial (Furniture, _OutObjectData.ObjectPrefab);
         CurOldFurniture = Furniture;
@@ -409,7 +409,7 @@ public class CBuildingUI : CBaseUI {
         BuildingObject.transform.Find ("Image_up/Text_Lev").GetComponent<Text> ().text = Furniture.CurLevel > 0 ? Furniture.CurLevel.ToString () : string.Empty;
         //refresh 是否可建造
         Transform ArrowImageTransform = BuildingObject.transform.Find ("Image_up/Image_arrow");
-        bool ExistState = Furniture.IsExistState ();
+        bool ExistState = Furniture.IsUnbuiltState ();
         bool UpgradeState = Furniture.IsUpgradeState ();
         ArrowImageTransform.gameObject.SetActive (UpgradeState);
         Transform BackImageTransform = BuildingObject.transform.Find ("Image_up");

@@ -151,7 +151,7 @@ public class CFurniture
     /// 是否可显示状态
     /// </summary>
     /// <returns></returns>
-    public bool IsExistState()
+    public bool IsUnbuiltState()
     {
         return (FurnitureObject == null);
     }

@@ -746,10 +746,10 @@ public class CGameMapManager
         (CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.PlayerTopUI) as CPlayerTopUI).AddMoneyInfoUI(ReceiveMoney, Position, "MoneyText", true);
         FountainMoney = 0;
 
-        AssetBundle FountainMoneyHook = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
+        AssetBundle FountainMoneyBundle = AssetBundleManager.GetAssetBundle(GameDefine.BuildingAssetBundle);
         // A coin model appears 3 units above the tap point, spins a full turn in 0.4 s, rises 0.6
         // in 0.3 s, drops back in 0.1 s and is destroyed.
-        GameObject FountainMoneyObject = GameMain.instantiate(FountainMoneyHook.LoadAsset("money")) as GameObject;
+        GameObject FountainMoneyObject = GameMain.instantiate(FountainMoneyBundle.LoadAsset("money")) as GameObject;
         Vector3 MoneyPosition = Position + new Vector3(0, 3f, 0);
         FountainMoneyObject.transform.SetParent(BuildingObjectRoot.transform, false);
         FountainMoneyObject.transform.position = MoneyPosition;

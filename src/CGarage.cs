@@ -181,7 +181,7 @@ public class CGarage : CBuildingBase
                 yield return new WaitForSeconds(0.1f);
                 continue;
             }
-            int CurGarageID = 0;
+            int CurFireTruckID = 0;
             List<uint> CurPlayerList = null;
             // 检测消防车的情况
             foreach (var item in FireTruckDictionary)
@@ -192,8 +192,8 @@ public class CGarage : CBuildingBase
                 }
                 else if (item.Value.Count == 0)
                 {
-                    CurGarageID = item.Key;
-                    if (CurGarageID == 0)
+                    CurFireTruckID = item.Key;
+                    if (CurFireTruckID == 0)
                     {
                         continue;
                     }
@@ -205,7 +205,7 @@ public class CGarage : CBuildingBase
                     }
                     CPlayerManager PlayerMgr = CPlayerManager.GetInstance();
                     List<uint> CurPlayerIDList = null;
-                    GetBuildingPlayer(CurGarageID, out CurPlayerIDList);
+                    GetBuildingPlayer(CurFireTruckID, out CurPlayerIDList);
                     if (CurPlayerIDList.Count >= 4)
                     {
                         CPlayerBase Player = null;
@@ -222,8 +222,8 @@ public class CGarage : CBuildingBase
                         {
                             CurPlayerList.RemoveRange(4, CurPlayerList.Count - 4);
                         }
-                        FireTruckDictionary[CurGarageID].AddRange(CurPlayerList);
-                        GameMain.SC(ExecuteFireTruckAttendanceBehaviourLogic(CurGarageID));
+                        FireTruckDictionary[CurFireTruckID].AddRange(CurPlayerList);
+                        GameMain.SC(ExecuteFireTruckAttendanceBehaviourLogic(CurFireTruckID));
                         HotlineRoom.RefreshAttendanceNumber(-1, CurBuildingType);
                         continue;
                     }

@@ -188,7 +188,7 @@ public class CPlayerController
     /// <summary>
     /// 初始化血量
     /// </summary>
-    private UnityAction<long> RefreshRaidHpAction;
+    private UnityAction<long> CurInitRaidHpAction;
 
     /// <summary>
     /// 火灾结果事件
@@ -461,11 +461,11 @@ public class CPlayerController
     {
         get
         {
-            return RefreshRaidHpAction;
+            return CurInitRaidHpAction;
         }
         set
         {
-            RefreshRaidHpAction = value;
+            CurInitRaidHpAction = value;
         }
     }
 
@@ -592,7 +592,7 @@ public class CPlayerController
         DuplicateTimerPersecondCall = null;
         CurDuplicateTimeAction = null;
         CurRaidHpAction = null;
-        RefreshRaidHpAction = null;
+        CurInitRaidHpAction = null;
         CurDuplicateResultAction = null;
         CurDuplicateAction = null;
         CurDuplicateStateAction = null;
@@ -1050,7 +1050,7 @@ public class CPlayerController
         {
             List<int> TempObstacleIDList = null;
             CGameDataMgr.Instance.BuildingDataMgr.GetObstacleList(out TempObstacleIDList);
-            CObstacleDataMgr TempObstacleData = CGameDataMgr.Instance.ObstacleDataMgr;
+            CObstacleDataMgr TempObstacleDataMgr = CGameDataMgr.Instance.ObstacleDataMgr;
             CObstacleTimeData TempData = null;
             int TempObstacleIDNumber = 0;
             string[] TempStrArr = null;
@@ -1066,7 +1066,7 @@ public class CPlayerController
                     {
                         TempData = new CObstacleTimeData();
                         int.TryParse(TempStrArr[1], out TempData.RemainingTime);
-                        if (TempObstacleData.GetObstacleData(TempObstacleIDNumber, out TempObstacleDataValue))
+                        if (TempObstacleDataMgr.GetObstacleData(TempObstacleIDNumber, out TempObstacleDataValue))
                         {
                             CurObstacleUnLockDictionary.Add(TempObstacleIDNumber, TempData);
                         }

@@ -22,7 +22,7 @@ public class CPlayerManager
     /// Static counter shared by both spawn paths. The first ID given out is 1, and the counter is
     /// not reset by DestroyPlayerManager.
     /// </summary>
-    private static uint PlayerID = 0;
+    private static uint LastPlayerID = 0;
 
     /// <summary>
     /// Queue of pending spawns, keyed by player data, with the building ID as the value. -1 is the
@@ -50,7 +50,7 @@ public class CPlayerManager
     /// <summary> 获取一个唯一ID </summary>
     private uint GetPlayerID()
     {
-        return ++PlayerID;
+        return ++LastPlayerID;
     }
 
     /// <summary> 根据ID获取指定人物    </summary>
