@@ -394,13 +394,13 @@ public class CFireman : CPlayerBase
             }
             //开始进行交互家具选择
             bool bInterrupted = false;
-            List<CFurniture> OutFurnitureList1 = null;
+            List<CFurniture> CurFurnitureList = null;
             foreach (var Value in ActionQueenList)
             {
-                OutFurnitureList1 = null;
+                CurFurnitureList = null;
                 FurnitureIndex = 0;
-                CurActionBuilding.GetInteractiveFurnitureList(Value.Key, out OutFurnitureList1);
-                if (OutFurnitureList1.Count == 0)
+                CurActionBuilding.GetInteractiveFurnitureList(Value.Key, out CurFurnitureList);
+                if (CurFurnitureList.Count == 0)
                 {
                     bInterrupted = true;
                     break;
@@ -410,7 +410,7 @@ public class CFireman : CPlayerBase
                 {
                     if (CurActionBuilding.BuildingData.Actiontype < 2)
                     {
-                        if (OutFurnitureList1.Find((Furniture) =>
+                        if (CurFurnitureList.Find((Furniture) =>
                         {
                             Transform NpcPositionTransform = Furniture.ParentRootTransform.Find("NpcSlot");
                             int playerCount = NpcPositionTransform.childCount;
@@ -433,15 +433,15 @@ public class CFireman : CPlayerBase
                         }) == null)
                         {
                             CurActionBuilding.AddFurnitureQueuing(ID, PlayerData.PlayerID);
-                            yield return WaitInLineBehavioralLogic(QueuePointTransform, OutFurnitureList1, ID);
+                            yield return WaitInLineBehavioralLogic(QueuePointTransform, CurFurnitureList, ID);
                         }
                     }
                     else if (CurActionBuilding.BuildingData.Actiontype == 2)
                     {
-                        HashSet<int> InteractiveIDList1 = new HashSet<int>();
-                        List<CFurniture> OutFurnitureList2 = null;
-                        CurActionBuilding.GetInteractiveFurnitureList(ActionQueenList, out OutFurnitureList2);
-                        if (OutFurnitureList2.FindAll((Furniture) =>
+                        HashSet<int> InteractiveIDList = new HashSet<int>();
+                        List<CFurniture> ActionFurnitureList = null;
+                        CurActionBuilding.GetInteractiveFurnitureList(ActionQueenList, out ActionFurnitureList);
+                        if (ActionFurnitureList.FindAll((Furniture) =>
                         {
                             //当交互家具为一个时需要确定是否交互玩家是否已满
                             Transform NpcPositionTransform = Furniture.ParentRootTransform.Find("NpcSlot");
@@ -452,16 +452,16 @@ public class CFireman : CPlayerBase
                                 playerCount = 1;
                             }
                             int MainID = Furniture.ID / 100;
-                            if (Furniture.InteractivePlayerIDSet.Count < playerCount && !InteractiveIDList1.Contains(MainID))
+                            if (Furniture.InteractivePlayerIDSet.Count < playerCount && !InteractiveIDList.Contains(MainID))
                             {
-                                InteractiveIDList1.Add(MainID);
+                                InteractiveIDList.Add(MainID);
                                 return true;
                             }
                             return false;
                         }).Count < CurActionBuilding.BuildingData.ActionQueenList.Count)
                         {
                             CurActionBuilding.AddFurnitureQueuing(ID, PlayerData.PlayerID);
-                            yield return WaitInLineBehavioralLogic(QueuePointTransform, OutFurnitureList2, ID);
+                            yield return WaitInLineBehavioralLogic(QueuePointTransform, ActionFurnitureList, ID);
                         }
                     }
                 }
@@ -480,7 +480,7 @@ public class CFireman : CPlayerBase
                     {
                         if (Value.Value == 0)
                         {
-                            List<CFurniture> VacatedFurnitureList = OutFurnitureList1.FindAll((Furniture) =>
+                            List<CFurniture> VacatedFurnitureList = CurFurnitureList.FindAll((Furniture) =>
                             {
                                 Transform NpcPositionTransform = Furniture.ParentRootTransform.Find("NpcSlot");
                                 int playerCount = NpcPositionTransform.childCount;
@@ -533,9 +533,9 @@ public class CFireman : CPlayerBase
                         }
                         else
                         {
-                            if (FurnitureIndex < OutFurnitureList1.Count)
+                            if (FurnitureIndex < CurFurnitureList.Count)
                             {
-                                CurInteractiveFurniture = OutFurnitureList1[FurnitureIndex++];
+                                CurInteractiveFurniture = CurFurnitureList[FurnitureIndex++];
                             }
                         }
                     }
@@ -546,12 +546,12 @@ public class CFireman : CPlayerBase
                         if (QueueTransform)
                         {
                             //当前家具是否人满。
-                            int playerCount1 = CurInteractiveFurniture.ParentRootTransform.Find("NpcSlot").childCount;
-                            if (playerCount1 == 0)
+                            int SlotPlayerCount = CurInteractiveFurniture.ParentRootTransform.Find("NpcSlot").childCount;
+                            if (SlotPlayerCount == 0)
                             {
-                                playerCount1 = 1;
+                                SlotPlayerCount = 1;
                             }
-                            if (CurInteractiveFurniture.InteractivePlayerIDSet.Count >= playerCount1)
+                            if (CurInteractiveFurniture.InteractivePlayerIDSet.Count >= SlotPlayerCount)
                             {
                                 CurActionBuilding.AddFurnitureQueuing(CurInteractiveFurniture.ID, PlayerData.PlayerID);
                                 yield return WaitInLineBehavioralLogic(QueueTransform, new List<CFurniture>()

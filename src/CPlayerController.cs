@@ -734,7 +734,7 @@ public class CPlayerController
         long TempTotalDamageNumber = 0;
         float TempCriticalNumber = 0;
         long TempLevelResonanceNumber = 0;
-        bool TempBoolean = false;
+        bool TempCriticalState = false;
         RoleCardData TempRoleCardData = null;
         CPlayerTopUI TempCPlayerTopUI = CGameUIManager.GetInstance().GetGameUIObject(GameUIEnum.PlayerTopUI) as CPlayerTopUI;
         //计算火灾卡牌属性伤害
@@ -750,8 +750,8 @@ public class CPlayerController
                 }
                 TempTotalDamageNumber = Temp.Key.Damage + TempLevelResonanceNumber * Temp.Key.AddDam;
                 TempCriticalNumber = Temp.Key.CriticalRate + TempLevelResonanceNumber * Temp.Key.AddCriticalRate;
-                TempBoolean = Random.Range(0, 1f) <= TempCriticalNumber;
-                if (TempBoolean)//是否暴击
+                TempCriticalState = Random.Range(0, 1f) <= TempCriticalNumber;
+                if (TempCriticalState)//是否暴击
                 {
                     TempTotalDamageNumber = (long)(TempTotalDamageNumber * (Temp.Key.CriticalDamMul + TempLevelResonanceNumber * Temp.Key.AddCriticalDamMul));
                 }
@@ -769,7 +769,7 @@ public class CPlayerController
                     RaidHpAction(CurRaidHp);
                 }
 
-                TempCPlayerTopUI.AddDamageUI(TempTotalDamageNumber, Temp.Value.position, TempBoolean);
+                TempCPlayerTopUI.AddDamageUI(TempTotalDamageNumber, Temp.Value.position, TempCriticalState);
 
                 if (CurRaidHp == 0)
                 {
@@ -969,8 +969,8 @@ public class CPlayerController
         }
         else
         {
-            System.DateTime TLTempDateTime = System.DateTime.Parse(StateStorage.LoadData<string>(string.Format("_TurntalbeTime{0}_", PlayerData.PlayerID)));
-            if ((TempDateTime - TLTempDateTime).TotalDays >= 1)
+            System.DateTime TempTurntableDateTime = System.DateTime.Parse(StateStorage.LoadData<string>(string.Format("_TurntalbeTime{0}_", PlayerData.PlayerID)));
+            if ((TempDateTime - TempTurntableDateTime).TotalDays >= 1)
             {
                 PlayerTurntableCountdown = 0;
                 PlayerTurntableCount = GameConstant.GetInstance.TurntableIntervalDataList.Count; ;
