@@ -256,7 +256,7 @@ public class CFireman : CPlayerBase
                 PlayerAction == PlayerActionState.ReturnEquipment
             )
             {
-                if (CurBuildingData.BuildingType == 8)
+                if (CurBuildingData.BuildingType == (int)BuildingType_Enum.AmbulanceGarage)
                 {
                     GameMapManager.GetBuilding(BuildingType_Enum.EquipmentRescueRoom, out BuildingList);
                 }
