@@ -506,7 +506,7 @@ public class CBuildingBase
                 {
                     CurFurniture = new CFurniture();
                     CurFurniture.ID = item;
-                    CurFurniture.CurLevel = Mathf.Clamp((int)CurWidgetState[item], 0, ObjectDataMgr.GetObjectMaxLevel(item / 100));
+                    CurFurniture.CurLevel = Mathf.Clamp(CurWidgetState[item], 0, ObjectDataMgr.GetObjectMaxLevel(item / 100));
                     FurnitureDictionary.Add(item, CurFurniture);
                 }
             }

@@ -79,7 +79,7 @@ public class CGameTimeManger
     {
         // Seconds are turned into game minutes and added to the current time. For example, 8:50
         // plus 20 minutes gives hour (8 + 70/60) % 24 = 9 and minute 70 % 60 = 10.
-        UInt64 Minutes = (UInt64)((float)Seconds / CurTimeInterval);
+        UInt64 Minutes = (UInt64)(Seconds / CurTimeInterval);
         Hour   = (int)(CurHour + (Int64)(((UInt64)CurMinute + Minutes) / 60)) % 24;
         Minute = (int)(CurMinute +(Int64)Minutes) % 60;
     }
@@ -89,7 +89,7 @@ public class CGameTimeManger
     {
         // Uses the seconds alone as a duration. With a 1-second interval, 3700 seconds gives 3700
         // minutes, which is 61 % 24 = 13 hours and 40 minutes.
-        UInt64 Minutes = (UInt64)((float)Seconds / CurTimeInterval);
+        UInt64 Minutes = (UInt64)(Seconds / CurTimeInterval);
         Hour   = (int)(Minutes / 60) % 24;
         Minute = (int)Minutes % 60;
     }
