@@ -162,8 +162,7 @@ public class CGameSceneManger
         if (LoadingProgressUI == null)
         {
             AssetBundle bundle = AssetBundleManager.GetAssetBundle(GameDefine.UIAssetBundle);
-            UnityEngine.Object SkillObject = bundle.LoadAsset<UnityEngine.Object>("Loading");
-            LoadingProgressUI = GameMain.instantiate(SkillObject) as GameObject;
+            LoadingProgressUI = GameMain.instantiate(bundle.LoadAsset<UnityEngine.Object>("Loading")) as GameObject;
             LoadingProgressUI.transform.SetParent(GameMain.PromptUIPointTransform,false);
         }
 

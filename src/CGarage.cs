@@ -273,8 +273,7 @@ public class CGarage : CBuildingBase
         {
             if (CPlayerManager.GetInstance().GetPlayer(item, out Player))
             {
-                object[] ParamsValueArray = new object[] { CurFurniture };
-                Player.SetPlayerAction(PlayerActionState.StartAttendance, ParamsValueArray);
+                Player.SetPlayerAction(PlayerActionState.StartAttendance, new object[] { CurFurniture });
                 PlayerList.Add(Player);
             }
         }

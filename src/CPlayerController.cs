@@ -1112,8 +1112,7 @@ public class CPlayerController
     /// </summary>
     public void RegisterTurntableTimer()
     {
-        CTimerPersecondCall TempTimerPersecondCall = new CTimerPersecondCall(TurntableCountdown, TurntableCountdownCallBack);
-        CTimerManager.Instance.RegisterTimer(TempTimerPersecondCall);
+        CTimerManager.Instance.RegisterTimer(new CTimerPersecondCall(TurntableCountdown, TurntableCountdownCallBack));
     }
 
     /// <summary>
@@ -1121,8 +1120,7 @@ public class CPlayerController
     /// </summary>
     public void RegisterAnswerTimer(float AnswerTime)
     {
-        CTimerPersecondCall TempTimerPersecondCall = new CTimerPersecondCall(AnswerTime, AnswerTimeCallBack);
-        CTimerManager.Instance.RegisterTimer(TempTimerPersecondCall);
+        CTimerManager.Instance.RegisterTimer(new CTimerPersecondCall(AnswerTime, AnswerTimeCallBack));
     }
 
     //转盘倒计时回调

@@ -172,8 +172,7 @@ public class CPlayerManager
         if (NewAliveCPlayerBase != null)
         {
             //生成角色
-            CBuildingPathManager pathManager = CBuildingPathManager.GetInstance();
-            NewAliveCPlayerBase.CreatePlayer(pathManager.GetRandSpawnPointTransform(false), SpawnPlayerData.Value);
+            NewAliveCPlayerBase.CreatePlayer(CBuildingPathManager.GetInstance().GetRandSpawnPointTransform(false), SpawnPlayerData.Value);
             //放入存活Map中
             AliveDictionary.Add(NewAliveCPlayerBase.PlayerData.PlayerID, NewAliveCPlayerBase);
         }
