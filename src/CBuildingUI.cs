@@ -260,7 +260,7 @@ public class CBuildingUI : CBaseUI {
             return;
         }
         bool UpgradeState = Furniture.IsUpgradeState ();
-        bool ExistState = Furniture.IsUnbuiltState ();
+        bool UnbuiltState = Furniture.IsUnbuiltState ();
         AssetBundle _AssetBundle = AssetBundleManager.GetAssetBundle (GameDefine.UIAssetBundle);
         RefreshBuildMaterial (Furniture, _OutObjectData.ObjectPrefab);
         CurOldFurniture = Furniture;
@@ -272,7 +272,7 @@ public class CBuildingUI : CBaseUI {
         Component _BuildButton = ObjectTransform.Find ("btn_build/Button_build");
         _BuildButton.gameObject.SetActive (UpgradeState);
         ObjectTransform.Find ("btn_build/GameObject").gameObject.SetActive (!UpgradeState); //最大等级星星
-        ObjectTransform.Find ("btn_build/Button_build/Text").GetComponent<Text> ().text = ExistState ? "建造" : "升级";
+        ObjectTransform.Find ("btn_build/Button_build/Text").GetComponent<Text> ().text = UnbuiltState ? "建造" : "升级";
 
         //第二区域
         bool LockState = false;
@@ -285,7 +285,7 @@ public class CBuildingUI : CBaseUI {
 
         //第三区域
         CurBuildMoney = _OutObjectData.Money;
-        if (!ExistState) {
+        if (!UnbuiltState) {
             CObjectData NewObjectData = null;
             if (CGameDataMgr.Instance.ObjectDataMgr.GetObjectData (Furniture.ID / 100, Level + 1, out NewObjectData)) {
                 _OutObjectData = NewObjectData;
@@ -409,23 +409,23 @@ public class CBuildingUI : CBaseUI {
         BuildingObject.transform.Find ("Image_up/Text_Lev").GetComponent<Text> ().text = Furniture.CurLevel > 0 ? Furniture.CurLevel.ToString () : string.Empty;
         //refresh 是否可建造
         Transform ArrowImageTransform = BuildingObject.transform.Find ("Image_up/Image_arrow");
-        bool ExistState = Furniture.IsUnbuiltState ();
+        bool UnbuiltState = Furniture.IsUnbuiltState ();
         bool UpgradeState = Furniture.IsUpgradeState ();
         ArrowImageTransform.gameObject.SetActive (UpgradeState);
         Transform BackImageTransform = BuildingObject.transform.Find ("Image_up");
-        BackImageTransform.gameObject.SetActive (!ExistState);
+        BackImageTransform.gameObject.SetActive (!UnbuiltState);
         BackImageTransform.GetComponent<Image> ().color = CurrencyState && UpgradeState ? GameConstant.GetInstance.ColorDataList[3].color : GameConstant.GetInstance.ColorDataList[4].color;
         //refresh 刷新家具锁状态
         Image AddImage = BuildingObject.transform.Find ("Image_Add").GetComponent<Image> ();
         Image LockImage = BuildingObject.transform.Find ("Image_Lock").GetComponent<Image> ();
-        AddImage.gameObject.SetActive (!LockImage.gameObject.activeSelf && ExistState);
+        AddImage.gameObject.SetActive (!LockImage.gameObject.activeSelf && UnbuiltState);
         Image IconImage = BuildingObject.transform.Find ("ObjIcon").GetComponent<Image> ();
         AddImage.color = CurrencyState ? GameConstant.GetInstance.ColorDataList[3].color : GameConstant.GetInstance.ColorDataList[2].color;
-        BuildingObject.GetComponent<Image> ().color = ExistState ? GameConstant.GetInstance.ColorDataList[4].color : GameConstant.GetInstance.ColorDataList[5].color;
+        BuildingObject.GetComponent<Image> ().color = UnbuiltState ? GameConstant.GetInstance.ColorDataList[4].color : GameConstant.GetInstance.ColorDataList[5].color;
 
         if(CurSelectObject == BuildingObject) {
             IconImage.color = GameConstant.GetInstance.ColorDataList[0].color;
-        } else if (ExistState) {
+        } else if (UnbuiltState) {
             IconImage.color = GameConstant.GetInstance.ColorDataList[6].color;
         } else {
             IconImage.color = GameConstant.GetInstance.ColorDataList[1].color;
