@@ -38,7 +38,7 @@ public struct CBuildingObjectData
 public class CBuildingData
 {
     public int ID;
-    public int NeedBuidID;
+    public int NeedBuildID;
     public int Money;
     public int Actiontype;
     public int BuildingType;
@@ -64,7 +64,7 @@ public class CBuildingData
     /// Holds pairs of action value and key from column 10, in table order; the key is 0 when it is
     /// omitted.
     /// </summary>
-    public List<KeyValuePair<int, int>> ActionQueenList = new List<KeyValuePair<int, int>>();
+    public List<KeyValuePair<int, int>> ActionQueueList = new List<KeyValuePair<int, int>>();
     /// <summary>
     /// Counts repeats of each raw object id across both object columns: it holds 0 after the first
     /// sighting, 1 after the second, and so on.
@@ -228,7 +228,7 @@ public class CBuildingDataMgr
             }
 
 
-            int.TryParse(rows[i][7], out NewBuildingData.NeedBuidID);
+            int.TryParse(rows[i][7], out NewBuildingData.NeedBuildID);
             int.TryParse(rows[i][8], out NewBuildingData.Money);
             int.TryParse(rows[i][9], out NewBuildingData.Actiontype);
             int actionKey = 0;
@@ -248,7 +248,7 @@ public class CBuildingDataMgr
                         int.TryParse(ActionArray[1], out actionKey);
                     }
 
-                    NewBuildingData.ActionQueenList.Add(new KeyValuePair<int, int>(Value, actionKey));
+                    NewBuildingData.ActionQueueList.Add(new KeyValuePair<int, int>(Value, actionKey));
                 }
 
             }

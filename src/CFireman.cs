@@ -170,14 +170,14 @@ public class CFireman : CPlayerBase
                                 return true;
                             }
                             return false;
-                        }).Count >= CurActionBuilding.BuildingData.ActionQueenList.Count;
+                        }).Count >= CurActionBuilding.BuildingData.ActionQueueList.Count;
                     });
                 }
                 else if (CurActionBuilding.BuildingData.Actiontype == 3)
                 {
                     yield return new WaitUntil(() =>
                     {
-                        CurActionBuilding.GetInteractiveFurnitureList(CurActionBuilding.BuildingData.ActionQueenList, out CurFurnitureList);
+                        CurActionBuilding.GetInteractiveFurnitureList(CurActionBuilding.BuildingData.ActionQueueList, out CurFurnitureList);
                         return CurFurnitureList.Find((Furniture) =>
                         {
                             Transform NpcSlotTransform = Furniture.ParentRootTransform.Find("NpcSlot");
@@ -333,17 +333,17 @@ public class CFireman : CPlayerBase
                     QueuePointTransform = QueuePointTransform.GetChild(1);
                 }
             }
-            List<KeyValuePair<int, int>> ActionQueenList = new List<KeyValuePair<int, int>>();
+            List<KeyValuePair<int, int>> ActionQueueList = new List<KeyValuePair<int, int>>();
 
             switch (CurActionBuilding.BuildingData.Actiontype)
             {
                 case 0://随机交互
-                    int index = UnityEngine.Random.Range(0, CurActionBuilding.BuildingData.ActionQueenList.Count);
-                    ActionQueenList.Add(CurActionBuilding.BuildingData.ActionQueenList[index]);
+                    int index = UnityEngine.Random.Range(0, CurActionBuilding.BuildingData.ActionQueueList.Count);
+                    ActionQueueList.Add(CurActionBuilding.BuildingData.ActionQueueList[index]);
                     break;
                 case 1://顺序交互   
                 case 2://同时交互
-                    ActionQueenList.AddRange(CurActionBuilding.BuildingData.ActionQueenList);
+                    ActionQueueList.AddRange(CurActionBuilding.BuildingData.ActionQueueList);
                     break;
                 case 3://检查交互
                     if (QueuePointTransform != null)
@@ -356,7 +356,7 @@ public class CFireman : CPlayerBase
                         }
 
                         //当没有空闲的交互家具或者已有消防员排队时，消防员加入排队队列
-                        CurActionBuilding.GetInteractiveFurnitureList(CurActionBuilding.BuildingData.ActionQueenList, out TargetFurnitureList);
+                        CurActionBuilding.GetInteractiveFurnitureList(CurActionBuilding.BuildingData.ActionQueueList, out TargetFurnitureList);
                         if (TargetFurnitureList.Find((Furniture) =>
                         {
                             Transform NpcPositionTransform = Furniture.ParentRootTransform.Find("NpcSlot");
@@ -375,7 +375,7 @@ public class CFireman : CPlayerBase
                     }
                     //选择第一个有空闲交互家具的交互队列
                     List<CFurniture> OutFurnitureList = null;
-                    ActionQueenList.Add(CurActionBuilding.BuildingData.ActionQueenList.Find((Value) =>
+                    ActionQueueList.Add(CurActionBuilding.BuildingData.ActionQueueList.Find((Value) =>
                     {
                         CurActionBuilding.GetInteractiveFurnitureList(Value.Key, out OutFurnitureList);
                         return OutFurnitureList.Find((Furniture) =>
@@ -395,7 +395,7 @@ public class CFireman : CPlayerBase
             //开始进行交互家具选择
             bool bInterrupted = false;
             List<CFurniture> CurFurnitureList = null;
-            foreach (var Value in ActionQueenList)
+            foreach (var Value in ActionQueueList)
             {
                 CurFurnitureList = null;
                 FurnitureIndex = 0;
@@ -406,7 +406,7 @@ public class CFireman : CPlayerBase
                     break;
                 }
                 //优化多消防员走到一块的情况
-                if (Value.Key == ActionQueenList[0].Key && QueuePointTransform != null)
+                if (Value.Key == ActionQueueList[0].Key && QueuePointTransform != null)
                 {
                     if (CurActionBuilding.BuildingData.Actiontype < 2)
                     {
@@ -440,7 +440,7 @@ public class CFireman : CPlayerBase
                     {
                         HashSet<int> InteractiveIDList = new HashSet<int>();
                         List<CFurniture> ActionFurnitureList = null;
-                        CurActionBuilding.GetInteractiveFurnitureList(ActionQueenList, out ActionFurnitureList);
+                        CurActionBuilding.GetInteractiveFurnitureList(ActionQueueList, out ActionFurnitureList);
                         if (ActionFurnitureList.FindAll((Furniture) =>
                         {
                             //当交互家具为一个时需要确定是否交互玩家是否已满
@@ -458,7 +458,7 @@ public class CFireman : CPlayerBase
                                 return true;
                             }
                             return false;
-                        }).Count < CurActionBuilding.BuildingData.ActionQueenList.Count)
+                        }).Count < CurActionBuilding.BuildingData.ActionQueueList.Count)
                         {
                             CurActionBuilding.AddFurnitureQueuing(ID, PlayerData.PlayerID);
                             yield return WaitInLineBehavioralLogic(QueuePointTransform, ActionFurnitureList, ID);

@@ -18,11 +18,11 @@ public class CShopData
     /// <summary>
     /// 其中必出蓝卡数量
     /// </summary>
-    public byte BlueCarNum;
+    public byte BlueCardNum;
     /// <summary>
     /// 其中必出紫卡数量
     /// </summary>
-    public byte PurpleCarNum;
+    public byte PurpleCardNum;
     public short BlueWeight;
     /// <summary>
     /// 紫色卡出现概率
@@ -70,8 +70,8 @@ public class CShopDataMgr
 
             byte.TryParse(readerRet[i][2], out ShopData.CardTotalNum);
 
-            byte.TryParse(readerRet[i][3], out ShopData.BlueCarNum);
-            byte.TryParse(readerRet[i][4], out ShopData.PurpleCarNum);
+            byte.TryParse(readerRet[i][3], out ShopData.BlueCardNum);
+            byte.TryParse(readerRet[i][4], out ShopData.PurpleCardNum);
 
             short.TryParse(readerRet[i][5], out ShopData.BlueWeight);
             short.TryParse(readerRet[i][6], out ShopData.PurpleWeight);

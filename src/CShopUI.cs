@@ -126,8 +126,8 @@ public class CShopUI : CBaseUI
         }
 
         obj.Find("CardTotal/Text_CardNum").GetComponent<Text>().text = "X" + ShopData.CardTotalNum.ToString();
-        obj.Find("CardSpecial/Image_Blue/Text_CardNum").GetComponent<Text>().text = "X" + ShopData.BlueCarNum.ToString();
-        obj.Find("CardSpecial/Image_purple/Text_CardNum").GetComponent<Text>().text = "X" + ShopData.PurpleCarNum.ToString();
+        obj.Find("CardSpecial/Image_Blue/Text_CardNum").GetComponent<Text>().text = "X" + ShopData.BlueCardNum.ToString();
+        obj.Find("CardSpecial/Image_purple/Text_CardNum").GetComponent<Text>().text = "X" + ShopData.PurpleCardNum.ToString();
         if (uiname.CompareTo("Box_Free") == 0)
         {
             InitFreeGetBoxTime();
@@ -366,9 +366,9 @@ public class CShopUI : CBaseUI
         }
         int randTotalWeight = shopdata.BlueWeight + shopdata.CommonWeight + shopdata.PurpleWeight;
         int randValue = 0;
-        byte[] CardLvCountList = new byte[3] { 0, shopdata.BlueCarNum, shopdata.PurpleCarNum };
+        byte[] CardLvCountList = new byte[3] { 0, shopdata.BlueCardNum, shopdata.PurpleCardNum };
 
-        int RestCardNum = shopdata.CardTotalNum - shopdata.BlueCarNum - shopdata.PurpleCarNum;
+        int RestCardNum = shopdata.CardTotalNum - shopdata.BlueCardNum - shopdata.PurpleCardNum;
         for (int i = 0; i < RestCardNum; ++i)
         {
             randValue = Random.Range(0, randTotalWeight);
