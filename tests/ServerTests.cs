@@ -133,7 +133,7 @@ public class ServerTests
             {
                 Assert.Contains("2 login (asked id " + id + ",", server.Text);
                 host.FinishTutorial();
-                coins = host.Coins();
+                coins = host.SettledCoins();
                 host.Quit();
                 string saved = server.WaitFor("client disconnected", 4);
                 Assert.Contains("220 saved player " + id + ": coin ", saved);
@@ -144,7 +144,7 @@ public class ServerTests
             using (var host = LoggedInHost(server, dataDir))
             {
                 Assert.Matches("-> player " + id + ": coin [1-9][0-9]*, diamond 0, map [1-9], tasks [0-9,]+, buildings [1-9]", server.Text);
-                Assert.Equal(coins, host.Coins());
+                GameHost.AssertChangedBy(host.Coins() - coins, 0, GameHost.Meanwhile());
                 Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
                 // The day's login reward was taken in the first session under the same id.
                 Assert.DoesNotContain("LoginReward", host.Run("show " + Prompt));

@@ -31,7 +31,8 @@ public class StartTests
         using (var host = new GameHost(dataDir))
         {
             host.Run("wait 3");
-            Assert.Equal(coins, host.Coins());
+            // A fireman may end his rest on the sofa between the count and the quit, or after the restart.
+            GameHost.AssertChangedBy(host.Coins() - coins, 0, GameHost.Meanwhile());
             Assert.StartsWith("no active object", host.Run("show Canvas_AlwaysUI/UI/Guide(Clone)"));
             Assert.Contains("\"1/3\"", host.Run("show BuildingRoot/5") + host.Run("click BuildingRoot/5/Lounge_1(Clone)") + host.Run("show Canvas_AlwaysUI/UI/BuildingPop(Clone)/Bg/BuildingContent/ObjInfo/Image"));
         }
